@@ -1,0 +1,131 @@
+using Iris.Contracts.Brokers.Models;
+using Microsoft.AspNetCore.Components;
+
+namespace Iris.Components.Brokers.ConnectionDetails;
+
+/// <summary>
+/// Renders peek and receive buttons for a provider, showing each one only when the matching
+/// capability flag is set. The buttons have no click handlers, so they display options but trigger
+/// nothing.
+/// </summary>
+public class DefaultReadView : ComponentBase, IConnectionReadView
+{
+    [Parameter] public required Provider Provider { get; set; }
+    [Parameter] public required ReaderCapabilitiesDto Capabilities { get; set; }
+
+    /// <summary>
+    /// Sequence numbers in this render tree are fixed literals per call site. Blazor's diffing
+    /// relies on them being stable across renders, so a new frame needs a fresh number rather than
+    /// a reuse.
+    /// </summary>
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<MudBlazor.MudStack>(0);
+        builder.AddComponentParameter(1, nameof(MudBlazor.MudStack.Spacing), 3);
+        builder.AddAttribute(2, nameof(MudBlazor.MudStack.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder2) =>
+        {
+            builder2.OpenComponent<MudBlazor.MudStack>(3);
+            builder2.AddComponentParameter(4, nameof(MudBlazor.MudStack.Row), true);
+            builder2.AddComponentParameter(5, nameof(MudBlazor.MudStack.Spacing), 2);
+            builder2.AddAttribute(6, nameof(MudBlazor.MudStack.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder3) =>
+            {
+                // With both CanPeek and CanReceive false, this row still renders as an empty
+                // stack.
+                if (Capabilities.CanPeek)
+                {
+                    builder3.OpenComponent<MudBlazor.MudButton>(7);
+                    builder3.AddComponentParameter(8, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
+                    // StartIcon takes raw SVG path markup. The peek and dead-letter peek buttons
+                    // use the same path, so changing one icon means changing both.
+                    builder3.AddComponentParameter(9, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M12 6c3.79 0 7.17 2.13 8.82 5.5C19.17 14.87 15.79 17 12 17s-7.17-2.13-8.82-5.5C4.83 8.13 8.21 6 12 6m0-2C7 4 2.73 7.11 1 11.5 2.73 15.89 7 19 12 19s9.27-3.11 11-7.5C21.27 7.11 17 4 12 4zm0 5c1.38 0 2.5 1.12 2.5 2.5S13.38 14 12 14s-2.5-1.12-2.5-2.5S10.62 9 12 9m0-2c-2.48 0-4.5 2.02-4.5 4.5S9.52 16 12 16s4.5-2.02 4.5-4.5S14.48 7 12 7z""/>");
+                    builder3.AddAttribute(10, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
+                    {
+                        builder4.AddMarkupContent(11, @"
+                Peek
+            ");
+                    }));
+                    builder3.CloseComponent();
+                }
+                if (Capabilities.CanReceive)
+                {
+                    builder3.OpenComponent<MudBlazor.MudButton>(12);
+                    builder3.AddComponentParameter(13, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
+                    builder3.AddComponentParameter(14, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M19 3H5c-1.1 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2V5c0-1.1-.9-2-2-2zm0 16H5v-3h3.56c.69 1.19 1.97 2 3.45 2s2.75-.81 3.45-2H19v3zm0-5h-4.99c0 1.1-.9 2-2 2s-2-.9-2-2H5V5h14v9z""/>");
+                    builder3.AddAttribute(15, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
+                    {
+                        builder4.AddMarkupContent(16, @"
+                Receive
+            ");
+                    }));
+                    builder3.CloseComponent();
+                }
+            }));
+            builder2.CloseComponent();
+            // The divider, heading and dead-letter row appear together only when at least one
+            // dead-letter capability is set. This keeps an empty "Dead Letter" section from
+            // showing.
+            if (Capabilities.CanPeekDeadLetter || Capabilities.CanReceiveDeadLetter)
+            {
+                builder2.OpenComponent<MudBlazor.MudDivider>(17);
+                builder2.CloseComponent();
+                builder2.AddMarkupContent(18, @"
+        ");
+                builder2.OpenComponent<MudBlazor.MudText>(19);
+                builder2.AddComponentParameter(20, nameof(MudBlazor.MudText.Typo), MudBlazor.Typo.subtitle2);
+                builder2.AddAttribute(21, nameof(MudBlazor.MudText.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder3) =>
+                {
+                    builder3.AddContent(22, "Dead Letter");
+                }));
+                builder2.CloseComponent();
+                builder2.AddMarkupContent(23, @"
+        ");
+                builder2.OpenComponent<MudBlazor.MudStack>(24);
+                builder2.AddComponentParameter(25, nameof(MudBlazor.MudStack.Row), true);
+                builder2.AddComponentParameter(26, nameof(MudBlazor.MudStack.Spacing), 2);
+                builder2.AddAttribute(27, nameof(MudBlazor.MudStack.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder3) =>
+                {
+                    if (Capabilities.CanPeekDeadLetter)
+                    {
+                        builder3.OpenComponent<MudBlazor.MudButton>(28);
+                        builder3.AddComponentParameter(29, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
+                        builder3.AddComponentParameter(30, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M12 6c3.79 0 7.17 2.13 8.82 5.5C19.17 14.87 15.79 17 12 17s-7.17-2.13-8.82-5.5C4.83 8.13 8.21 6 12 6m0-2C7 4 2.73 7.11 1 11.5 2.73 15.89 7 19 12 19s9.27-3.11 11-7.5C21.27 7.11 17 4 12 4zm0 5c1.38 0 2.5 1.12 2.5 2.5S13.38 14 12 14s-2.5-1.12-2.5-2.5S10.62 9 12 9m0-2c-2.48 0-4.5 2.02-4.5 4.5S9.52 16 12 16s4.5-2.02 4.5-4.5S14.48 7 12 7z""/>");
+                        builder3.AddAttribute(31, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
+                        {
+                            builder4.AddMarkupContent(32, @"
+                    Peek Dead Letter
+                ");
+                        }));
+                        builder3.CloseComponent();
+                    }
+                    if (Capabilities.CanReceiveDeadLetter)
+                    {
+                        builder3.OpenComponent<MudBlazor.MudButton>(33);
+                        builder3.AddComponentParameter(34, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
+                        builder3.AddComponentParameter(35, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M19 3H5c-1.1 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2V5c0-1.1-.9-2-2-2zm0 16H5v-3h3.56c.69 1.19 1.97 2 3.45 2s2.75-.81 3.45-2H19v3zm0-5h-4.99c0 1.1-.9 2-2 2s-2-.9-2-2H5V5h14v9z""/>");
+                        builder3.AddAttribute(36, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
+                        {
+                            builder4.AddMarkupContent(37, @"
+                    Receive Dead Letter
+                ");
+                        }));
+                        builder3.CloseComponent();
+                    }
+                }));
+                builder2.CloseComponent();
+            }
+            // This caption is outside the dead-letter condition, so it always renders whatever the
+            // capabilities are.
+            builder2.OpenComponent<MudBlazor.MudText>(38);
+            builder2.AddComponentParameter(39, nameof(MudBlazor.MudText.Typo), MudBlazor.Typo.caption);
+            builder2.AddComponentParameter(40, nameof(MudBlazor.MudText.Class), "mt-2");
+            builder2.AddAttribute(41, nameof(MudBlazor.MudText.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder3) =>
+            {
+                builder3.AddMarkupContent(42, @"
+        Read results panel coming with the read-side wiring task.
+    ");
+            }));
+            builder2.CloseComponent();
+        }));
+        builder.CloseComponent();
+    }
+}

@@ -1,0 +1,5 @@
+namespace Iris.Components.Shared;
+
+public partial class FlexSpacer
+{
+}

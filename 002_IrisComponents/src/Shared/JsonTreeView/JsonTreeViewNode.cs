@@ -1,0 +1,218 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace Iris.Components.Shared.JsonTreeView;
+
+/// <summary>
+/// Renders the members of one JSON object as tree rows, choosing icon and value text by the kind of
+/// each member. A node that is not an object renders nothing.
+/// </summary>
+public class JsonTreeViewNode : ComponentBase
+{
+    [Parameter][EditorRequired] public required JsonNode Node { get; set; }
+    [Parameter] public bool Sorted { get; set; } = false;
+
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+        if (Node is JsonObject)
+        {
+            // With Sorted, keys are ordered by the default string comparer; otherwise the object's
+            // own key order is kept. Copying into a dictionary relies on keys being unique, which
+            // JsonObject already enforces.
+            var child = Sorted ? Node.AsObject().OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value) : Node.AsObject().ToDictionary(x => x.Key, x => x.Value);
+
+            foreach (var item in child)
+            {
+                // Checks to see if the Child Node is a Value Type
+                if (item.Value is JsonValue value)
+                {
+                    // The value is read as a JsonElement to learn its JSON kind; this covers
+                    // values that came from parsing.
+                    var type = value.AsValue().GetValue<JsonElement>().ValueKind;
+
+                    switch (type)
+                    {
+                        case JsonValueKind.String:
+                            // If the Value Type is a string, switch string values (e.g. null | date | guid)
+                            var currentValue = value.AsValue().GetValue<string>();
+                            if (currentValue == "null")  // Check if value is null and handle
+                            {
+                                __builder.OpenComponent<JsonTreeViewItem>(0);
+                                __builder.AddComponentParameter(1, "Key", item.Key);
+                                __builder.AddComponentParameter(2, "Value", "null");
+                                __builder.AddComponentParameter(3, "Icon", "bi-slash-lg");
+                                __builder.CloseComponent();
+                            }
+                            else if (DateTime.TryParse(currentValue, out var resultDate))  // Check if value is DateTime and handle
+                            {
+                                __builder.OpenComponent<JsonTreeViewItem>(4);
+                                __builder.AddComponentParameter(5, "Key", item.Key);
+                                __builder.AddComponentParameter(6, "Value", resultDate.ToString());
+                                __builder.AddComponentParameter(7, "Icon", "bi-calendar");
+                                __builder.CloseComponent();
+                            }
+                            else if (Guid.TryParse(currentValue, out var resultGuid))  // Check if value is Guid and handle
+                            {
+                                __builder.OpenComponent<JsonTreeViewItem>(8);
+                                __builder.AddComponentParameter(9, "Key", item.Key);
+                                __builder.AddComponentParameter(10, "Value", currentValue);
+                                __builder.AddComponentParameter(11, "Icon", "bi-key");
+                                __builder.CloseComponent();
+                            }
+                            else
+                            {
+                                __builder.OpenComponent<JsonTreeViewItem>(12);
+                                __builder.AddComponentParameter(13, "Key", item.Key);
+                                __builder.AddComponentParameter(14, "Value", currentValue);
+                                __builder.AddComponentParameter(15, "Icon", "bi-fonts");
+                                __builder.CloseComponent();
+                            }
+                            break;
+                        case JsonValueKind.Number:
+                            // If the Value Type is a number, switch number values (e.g. int | float | decimal)
+                            if (value.AsValue().TryGetValue<int>(out var resultIntValue))  // Check if value is an int and handle
+                            {
+                                __builder.OpenComponent<JsonTreeViewItem>(16);
+                                __builder.AddComponentParameter(17, "Key", item.Key);
+                                __builder.AddComponentParameter(18, "Value", resultIntValue.ToString());
+                                __builder.AddComponentParameter(19, "Icon", "bi-hash");
+                                __builder.CloseComponent();
+                            }
+                            else if (value.AsValue().TryGetValue<float>(out var resultFloatValue))
+                            {
+                                __builder.OpenComponent<JsonTreeViewItem>(20);
+                                __builder.AddComponentParameter(21, "Key", item.Key);
+                                __builder.AddComponentParameter(22, "Value", resultFloatValue.ToString());
+                                __builder.AddComponentParameter(23, "Icon", "bi-hash");
+                                __builder.CloseComponent();
+                            }
+                            else if (value.AsValue().TryGetValue<decimal>(out var resultDecimalValue))
+                            {
+                                __builder.OpenComponent<JsonTreeViewItem>(24);
+                                __builder.AddComponentParameter(25, "Key", item.Key);
+                                __builder.AddComponentParameter(26, "Value", resultDecimalValue.ToString());
+                                __builder.AddComponentParameter(27, "Icon", "bi-hash");
+                                __builder.CloseComponent();
+                            }
+                            break;
+                        case JsonValueKind.True:
+                            // If the Value Type is a boolean, switch boolean value (e.g. true | false)
+                            __builder.OpenComponent<JsonTreeViewItem>(28);
+                            __builder.AddComponentParameter(29, "Key", item.Key);
+                            __builder.AddComponentParameter(30, "Value", "true");
+                            __builder.AddComponentParameter(31, "Icon", "bi-check2");
+                            __builder.CloseComponent();
+                            break;
+                        case JsonValueKind.False:
+                            __builder.OpenComponent<JsonTreeViewItem>(32);
+                            __builder.AddComponentParameter(33, "Key", item.Key);
+                            __builder.AddComponentParameter(34, "Value", "false");
+                            __builder.AddComponentParameter(35, "Icon", "bi-x");
+                            __builder.CloseComponent();
+                            break;
+                        // A JSON null member normally reaches the null branch at the bottom as a
+                        // null node; this case handles a value element whose kind is Null.
+                        case JsonValueKind.Null:
+                            __builder.OpenComponent<JsonTreeViewItem>(36);
+                            __builder.AddComponentParameter(37, "Key", item.Key);
+                            __builder.AddComponentParameter(38, "Value", "null");
+                            __builder.AddComponentParameter(39, "Icon", "bi-slash-lg");
+                            __builder.CloseComponent();
+                            break;
+                    }
+                }
+                else if (item.Value is JsonArray)
+                {
+                    var count = 0;
+                    // One row is emitted per array element, each labelled with the array's name
+                    // and total count, so an array of three gives three sibling rows each holding
+                    // one element. An empty array gives no row at all.
+                    foreach (var arrayItem in item.Value.AsArray())
+                    {
+                        count++;
+                        // The counter is copied into a local so each child fragment keeps its own
+                        // index instead of the value at the end of the loop.
+                        var index = count;
+                        __builder.OpenComponent<JsonTreeViewItem>(40);
+                        __builder.AddComponentParameter(41, "Nested", true);
+                        __builder.AddComponentParameter(42, "Key", item.Value.GetPropertyName());
+                        __builder.AddComponentParameter(43, "Value", $"Array {item.Value.AsArray().Count}");
+                        __builder.AddComponentParameter(44, "Icon", "bi-stack");
+                        __builder.AddAttribute(45, "ChildContent", (RenderFragment)((__builder2) =>
+                        {
+                            // String array items are shown directly, objects and arrays are rendered as nested nodes
+                            if (arrayItem is JsonValue)
+                            {
+                                // Only string elements get a row here, keyed by their zero-based
+                                // position; numbers, booleans and nulls inside an array render
+                                // nothing.
+                                if (arrayItem.AsValue().GetValue<JsonElement>().ValueKind == JsonValueKind.String)
+                                {
+                                    var arrayCurrentValue = arrayItem.AsValue().GetValue<string>();
+                                    __builder2.OpenComponent<JsonTreeViewItem>(46);
+                                    __builder2.AddComponentParameter(47, "Key", $"{index - 1}");
+                                    __builder2.AddComponentParameter(48, "Value", arrayCurrentValue);
+                                    __builder2.AddComponentParameter(49, "Icon", "bi-dash-lg");
+                                    __builder2.CloseComponent();
+                                    return;
+                                }
+                            }
+                            else
+                            {
+                                // Nested objects and arrays go through another node component,
+                                // which renders only object members, so an array directly inside
+                                // an array shows no content.
+                                __builder2.OpenComponent<JsonTreeViewNode>(50);
+                                __builder2.AddComponentParameter(51, "Node", arrayItem);
+                                __builder2.AddComponentParameter(52, "Sorted", Sorted);
+                                __builder2.CloseComponent();
+                            }
+                        }));
+                        __builder.CloseComponent();
+                    }
+                }
+                else if (item.Value is JsonObject)
+                {
+                    var jsonObject = item.Value.AsObject();
+                    // An empty object gets a plain row with "Object Empty" and no children, so it
+                    // shows no expand button.
+                    if (!jsonObject.Any())
+                    {
+                        __builder.OpenComponent<JsonTreeViewItem>(53);
+                        __builder.AddComponentParameter(54, "Key", item.Key);
+                        __builder.AddComponentParameter(55, "Value", "Object Empty");
+                        __builder.AddComponentParameter(56, "Icon", "bi-braces");
+                        __builder.CloseComponent();
+                    }
+                    else
+                    {
+                        __builder.OpenComponent<JsonTreeViewItem>(57);
+                        __builder.AddComponentParameter(58, "Nested", true);
+                        __builder.AddComponentParameter(59, "Key", item.Key);
+                        __builder.AddComponentParameter(60, "Value", $"Object {jsonObject.AsObject().Count}");
+                        __builder.AddComponentParameter(61, "Icon", "bi-braces");
+                        __builder.AddAttribute(62, "ChildContent", (RenderFragment)((__builder2) =>
+                        {
+                            __builder2.OpenComponent<JsonTreeViewNode>(63);
+                            __builder2.AddComponentParameter(64, "Node", item.Value);
+                            __builder2.AddComponentParameter(65, "Sorted", Sorted);
+                            __builder2.CloseComponent();
+                        }));
+                        __builder.CloseComponent();
+                    }
+                }
+                // If value is null, show it as a null item
+                else if (item.Value is null)
+                {
+                    __builder.OpenComponent<JsonTreeViewItem>(66);
+                    __builder.AddComponentParameter(67, "Key", item.Key);
+                    __builder.AddComponentParameter(68, "Value", "null");
+                    __builder.AddComponentParameter(69, "Icon", "bi-slash-lg");
+                    __builder.CloseComponent();
+                }
+            }
+        }
+    }
+}
