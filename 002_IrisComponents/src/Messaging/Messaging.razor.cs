@@ -8,7 +8,7 @@ using Iris.Contracts.Templates.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
-using FluentUI = Microsoft.Fast.Components.FluentUI;
+using FluentUI = Microsoft.FluentUI.AspNetCore.Components;
 
 namespace Iris.Components.Messaging;
 
