@@ -1,3 +1,6 @@
+using Aldania.Framework;
+using Iris.Components;
+using Iris.Stubs;
 using MudBlazor.Services;
 
 namespace Iris.App;
@@ -10,6 +13,9 @@ public static class IrisAppServices
     public static IServiceCollection AddIrisApp(this IServiceCollection services)
     {
         services.AddMudServices();
+        services.AddAldaniaFramework();
+        services.AddIrisComponents();
+        services.AddIrisStubs();
         return services;
     }
 }

@@ -1,0 +1,12 @@
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Iris.Components;
+
+/// <summary>The Iris part's one registration method; the start calls it.</summary>
+public static class IrisComponentsRegistrationExtensions
+{
+    public static IServiceCollection AddIrisComponents(this IServiceCollection services)
+    {
+        return services;
+    }
+}

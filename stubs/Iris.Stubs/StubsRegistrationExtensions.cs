@@ -1,0 +1,12 @@
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Iris.Stubs;
+
+/// <summary>Registers the stand-ins (see the README's "Stand-ins" section).</summary>
+public static class StubsRegistrationExtensions
+{
+    public static IServiceCollection AddIrisStubs(this IServiceCollection services)
+    {
+        return services;
+    }
+}
