@@ -1,3 +1,4 @@
+using Aldania.Framework.Infrastructure.MessageBus;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Aldania.Framework;
@@ -7,6 +8,8 @@ public static class AldaniaFrameworkRegistrationExtensions
 {
     public static IServiceCollection AddAldaniaFramework(this IServiceCollection services)
     {
+        // Message bus, with the consumers and query handlers of this assembly
+        services.AddMessageBus(typeof(IMessageBus).Assembly);
         return services;
     }
 }

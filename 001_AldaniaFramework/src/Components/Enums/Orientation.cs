@@ -1,0 +1,7 @@
+namespace Aldania.Framework.Components.Enums;
+
+public enum Orientation
+{
+    Vertical,
+    Horizontal
+}

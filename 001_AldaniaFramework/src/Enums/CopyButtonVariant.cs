@@ -1,0 +1,7 @@
+namespace Aldania.Framework.Enums;
+
+public enum CopyButtonVariant
+{
+    Icon,
+    Text
+}
