@@ -1,4 +1,6 @@
+using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.MessageBus;
+using Aldania.Framework.Infrastructure.Settings;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Aldania.Framework;
@@ -10,6 +12,9 @@ public static class AldaniaFrameworkRegistrationExtensions
     {
         // Message bus, with the consumers and query handlers of this assembly
         services.AddMessageBus(typeof(IMessageBus).Assembly);
+        // Settings models of this assembly, kept in a JSON file; the start's initialization loads them
+        services.AddSettingsProvider(typeof(SettingsBase).Assembly);
+        services.AddInitializationStep(sp => sp.GetRequiredService<SettingsProvider>().LoadSettingsAsync());
         return services;
     }
 }
