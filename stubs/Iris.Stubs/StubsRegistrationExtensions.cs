@@ -7,6 +7,8 @@ public static class StubsRegistrationExtensions
 {
     public static IServiceCollection AddIrisStubs(this IServiceCollection services)
     {
+        // Desktop shell: link opening
+        services.AddScoped<Aldania.Framework.Infrastructure.ILinkOpenService, DesktopLinkOpenService>();
         return services;
     }
 }

@@ -3,7 +3,7 @@ using MudBlazor;
 
 namespace Aldania.Framework.Components.Progress;
 
-public partial class ProgressCountdown : ComponentBase
+public partial class Countdown : ComponentBase
 {
     /// <summary>
     /// Duration of the countdown in milliseconds.

@@ -1,5 +1,4 @@
 using System.Linq;
-using Aldania.Framework.Panels;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.AspNetCore.Components;
-using Aldania.Framework.Panels;
 
 
 namespace Aldania.Framework.Components.SimpleTabs;

@@ -66,7 +66,7 @@ namespace Aldania.Framework.Components.Snackbar
                 __builder3.OpenComponent<global::MudBlazor.MudSpacer>(8);
                 __builder3.CloseComponent();
                 __builder3.AddMarkupContent(9, "\n    ");
-                __builder3.OpenComponent<ProgressCountdown>(10);
+                __builder3.OpenComponent<Countdown>(10);
                 // The countdown takes the same severity-based duration and color as the text, so
                 // an error counts down from 5500.
                 __builder3.AddComponentParameter(11, "Duration", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(GetDuration(Severity)));

@@ -9,7 +9,7 @@ namespace Aldania.Framework.Components.VirtualizeGrid;
 /// Supports both horizontal and vertical virtualization for large data sets.
 /// </summary>
 /// <typeparam name="TItem">The type of items in the grid.</typeparam>
-public partial class VirtualizeGrid<TItem> : IAsyncDisposable
+public partial class MFVirtualizeGrid<TItem> : IAsyncDisposable
 {
     private const string JsModulePath = "./_content/Aldania.Framework/aldania.js";
 
@@ -72,7 +72,7 @@ public partial class VirtualizeGrid<TItem> : IAsyncDisposable
     private ElementReference _containerRef;
     private IJSObjectReference? _jsModule;
     private IResizeObserver? _resizeObserver;
-    private DotNetObjectReference<VirtualizeGrid<TItem>>? _dotNetRef;
+    private DotNetObjectReference<MFVirtualizeGrid<TItem>>? _dotNetRef;
     private bool _isInitialized;
     private double _containerWidth;
     private double _containerHeight;
