@@ -2,6 +2,8 @@ using Iris.App;
 using Iris.App.Components;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serves the libraries' wwwroot (_content/...) from the build output in any environment, not only Development.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents()
     .AddInteractiveServerComponents();

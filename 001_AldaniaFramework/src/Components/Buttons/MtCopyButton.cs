@@ -28,7 +28,7 @@ public class MtCopyButton : MudComponentBase, IAsyncDisposable
     /// The JS registration is keyed by this id, so it must stay the same for the component's
     /// lifetime.
     /// </summary>
-    private readonly string _elementId = MudBlazor.Identifier.Create("mt-cb-");
+    private readonly string _elementId = Aldania.Framework.Utilities.Identifier.Create("mt-cb-");
     private CopyState _state;
     private CancellationTokenSource? _resetCts;
 
