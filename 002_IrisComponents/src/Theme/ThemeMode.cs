@@ -1,0 +1,3 @@
+namespace Iris.Components.Theme;
+
+public enum ThemeMode { System, Light, Dark }
