@@ -1,4 +1,9 @@
+using Iris.Components.Breadcrumbs;
+using Iris.Components.Shared;
+using Iris.Components.Shared.Time;
+using Iris.Components.Theme;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.FluentUI.AspNetCore.Components;
 
 namespace Iris.Components;
 
@@ -7,6 +12,13 @@ public static class IrisComponentsRegistrationExtensions
 {
     public static IServiceCollection AddIrisComponents(this IServiceCollection services)
     {
+        // Shell: theme, breadcrumbs, tab layout, browser calls, the splitter's FluentUI services.
+        services.AddScoped<IrisAppState>();
+        services.AddBreadcrumbService();
+        services.AddScoped<LayoutState>();
+        services.AddScoped<IJsApiService, JsApiService>();
+        services.AddBrowserTimeProvider();
+        services.AddFluentUIComponents();
         return services;
     }
 }

@@ -7,6 +7,9 @@ public static class StubsRegistrationExtensions
 {
     public static IServiceCollection AddIrisStubs(this IServiceCollection services)
     {
+        // Iris server: bug reports.
+        services.AddSingleton<AdminServiceStandIn>();
+        services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
         return services;
     }
 }

@@ -127,8 +127,8 @@ public class BugReportDialog : ComponentBase
         builder.AddComponentParameter(1, "Class", "w-100");
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(stackBuilder =>
         {
-            stackBuilder.OpenElement(0, "PrimaryDivider");
-            stackBuilder.CloseElement();
+            stackBuilder.OpenComponent<Iris.Components.Shared.Dividers.PrimaryDivider>(0);
+            stackBuilder.CloseComponent();
 
             stackBuilder.OpenComponent<MudStack>(1);
             stackBuilder.AddComponentParameter(2, "Row", true);

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using MudBlazor;
+using Aldania.Framework.Components.Navigation;
 
 namespace Iris.Components.Navigation;
 
@@ -45,11 +46,14 @@ public class IrisNavLink : ComponentBase, IDisposable
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<NavLink2>(0);
-        builder.AddComponentParameter(1, "class", "nav-link");
-        builder.AddComponentParameter(2, "href", Href);
+        // The fuller Aldania link decides the active state and the icon-only tooltip.
+        builder.OpenComponent<MtNavLink>(0);
+        builder.AddComponentParameter(1, "Class", "nav-link");
+        builder.AddComponentParameter(2, "Href", Href);
         builder.AddComponentParameter(3, "Match", Match);
-        builder.AddComponentParameter(4, "ChildContent", (RenderFragment<bool>)(isActive => content => RenderLinkContent(content, isActive)));
+        builder.AddComponentParameter(4, "Icon", Icon);
+        builder.AddComponentParameter(5, "Text", DisplayText);
+        builder.AddComponentParameter(6, "IsCollapsed", IconMenuActive);
         builder.CloseComponent();
     }
 

@@ -1,4 +1,5 @@
 using Iris.Components.Shared;
+using Iris.Components.Shared.Dividers;
 using Iris.Components.Theme;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.CompilerServices;
@@ -71,12 +72,9 @@ public class IrisNavMenu : ComponentBase
                     contentBuilder.CloseComponent();
                     contentBuilder.CloseElement();
                     contentBuilder.AddMarkupContent(28, "\r\n\r\n            ");
-                    // Emitted as a plain element, not a component, so it renders as an unknown
-                    // HTML tag.
-                    contentBuilder.OpenElement(29, "PrimaryDivider");
-                    contentBuilder.AddAttribute(30, "Class", "p-0 mt-0");
-                    contentBuilder.AddAttribute(31, "b-ha5sjob1ea");
-                    contentBuilder.CloseElement();
+                    contentBuilder.OpenComponent<PrimaryDivider>(29);
+                    contentBuilder.AddComponentParameter(30, "Class", "p-0 mt-0");
+                    contentBuilder.CloseComponent();
                     contentBuilder.AddMarkupContent(32, "\r\n\r\n            ");
                     contentBuilder.OpenComponent<MudNavMenu>(33);
                     contentBuilder.AddAttribute(34, "ChildContent", (RenderFragment)(navBuilder =>

@@ -11,7 +11,7 @@ public class IrisSplitter : IrisBaseComponent
 {
     [Parameter] public RenderFragment Panel1 { get; set; }
     [Parameter] public RenderFragment Panel2 { get; set; }
-    [Parameter] public Orientation SplitterOrientation { get; set; } = Orientation.vertical;
+    [Parameter] public Orientation SplitterOrientation { get; set; } = Orientation.Vertical;
     [Parameter] public int BarSize { get; set; } = 3;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
