@@ -72,7 +72,7 @@ public class JsonTreeViewNode : ComponentBase
                             break;
                         case JsonValueKind.Number:
                             // If the Value Type is a number, switch number values (e.g. int | float | decimal)
-                            if (value.AsValue().TryGetValue<int>(out var resultIntValue))  // Check if value is an int and handle
+                            if (value.AsValue().TryGetValue<long>(out var resultIntValue))  // Check if value is an int and handle
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(16);
                                 __builder.AddComponentParameter(17, "Key", item.Key);
@@ -80,7 +80,7 @@ public class JsonTreeViewNode : ComponentBase
                                 __builder.AddComponentParameter(19, "Icon", "bi-hash");
                                 __builder.CloseComponent();
                             }
-                            else if (value.AsValue().TryGetValue<float>(out var resultFloatValue))
+                            else if (value.AsValue().TryGetValue<double>(out var resultFloatValue))
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(20);
                                 __builder.AddComponentParameter(21, "Key", item.Key);

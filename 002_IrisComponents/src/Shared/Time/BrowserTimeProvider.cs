@@ -15,6 +15,6 @@ public class BrowserTimeProvider(IJSRuntime js) : TimeProvider
     public async Task InitializeAsync()
     {
         var id = await js.InvokeAsync<string>("irisTime.zone");
-        if (TimeZoneInfo.TryFindSystemTimeZoneById(id, out var zone)) _browserZone = zone;
+        if (id is not null && TimeZoneInfo.TryFindSystemTimeZoneById(id, out var zone)) _browserZone = zone;
     }
 }
