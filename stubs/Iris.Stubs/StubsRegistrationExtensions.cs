@@ -9,6 +9,9 @@ public static class StubsRegistrationExtensions
     {
         // Desktop shell: link opening
         services.AddScoped<Aldania.Framework.Infrastructure.ILinkOpenService, DesktopLinkOpenService>();
+        // Iris server: bug reports.
+        services.AddSingleton<AdminServiceStandIn>();
+        services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
         return services;
     }
 }
