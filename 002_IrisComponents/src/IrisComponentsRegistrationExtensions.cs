@@ -7,6 +7,8 @@ public static class IrisComponentsRegistrationExtensions
 {
     public static IServiceCollection AddIrisComponents(this IServiceCollection services)
     {
+        // Packages
+        services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
         return services;
     }
 }

@@ -7,6 +7,8 @@ public static class StubsRegistrationExtensions
 {
     public static IServiceCollection AddIrisStubs(this IServiceCollection services)
     {
+        // Packages: the shell's open-file dialog
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileOpenService, FileOpenServiceStub>();
         return services;
     }
 }
