@@ -19,6 +19,8 @@ public static class IrisComponentsRegistrationExtensions
         services.AddScoped<IJsApiService, JsApiService>();
         services.AddBrowserTimeProvider();
         services.AddFluentUIComponents();
+        // Packages
+        services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
         return services;
     }
 }

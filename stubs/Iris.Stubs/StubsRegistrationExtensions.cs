@@ -12,6 +12,8 @@ public static class StubsRegistrationExtensions
         // Iris server: bug reports.
         services.AddSingleton<AdminServiceStandIn>();
         services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
+        // Packages: the shell's open-file dialog
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileOpenService, FileOpenServiceStub>();
         return services;
     }
 }
