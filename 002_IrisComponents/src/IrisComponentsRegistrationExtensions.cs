@@ -2,6 +2,8 @@ using Iris.Components.Breadcrumbs;
 using Iris.Components.Shared;
 using Iris.Components.Shared.Time;
 using Iris.Components.Theme;
+using Iris.Components.Brokers;
+using Iris.Components.Brokers.ConnectionDetails;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.FluentUI.AspNetCore.Components;
 
@@ -21,6 +23,12 @@ public static class IrisComponentsRegistrationExtensions
         services.AddFluentUIComponents();
         // Packages
         services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
+        // Brokers: the connection form per broker kind (key: kind name without spaces, lower case), and the
+        // views of a connection's details page per transport or kind (keys: letters and digits, lower case)
+        services.AddSingleton(new Dictionary<string, Type> { ["rabbitmq"] = typeof(RabbitMqConnectionData) });
+        services.AddSingleton(new EndpointsViewRegistry { ["azureservicebus"] = typeof(AzureServiceBusEndpointsView), ["rabbitmq"] = typeof(RabbitMqEndpointsView) });
+        services.AddSingleton<ReadViewRegistry>();
+        services.AddSingleton<SendViewRegistry>();
         return services;
     }
 }

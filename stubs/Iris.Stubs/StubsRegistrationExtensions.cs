@@ -1,3 +1,4 @@
+using Iris.Components.Brokers;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Iris.Stubs;
@@ -14,6 +15,9 @@ public static class StubsRegistrationExtensions
         services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
         // Packages: the shell's open-file dialog
         services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileOpenService, FileOpenServiceStub>();
+        // Iris server: brokers
+        services.AddSingleton<IrisServer>();
+        services.AddScoped<IBrokerService, StandInBrokerService>();
         return services;
     }
 }

@@ -27,7 +27,7 @@ namespace Iris.Components.Brokers
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudSelect<Provider>>(0);
-            builder.AddComponentParameter(1, "bind-Value", Value);
+            builder.AddComponentParameter(1, "Value", Value);
             // Forwarding the parent's ValueChanged keeps this a pass-through two-way binding; the
             // selector holds no value of its own.
             builder.AddComponentParameter(2, "ValueChanged", EventCallback.Factory.Create<Provider>(this, ValueChanged));
