@@ -25,7 +25,7 @@ public static class IrisComponentsRegistrationExtensions
         services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
         // Brokers: the connection form per broker kind (key: kind name without spaces, lower case), and the
         // views of a connection's details page per transport or kind (keys: letters and digits, lower case)
-        services.AddSingleton(new Dictionary<string, Type> { ["rabbitmq"] = typeof(RabbitMqConnectionData) });
+        services.AddSingleton(new Dictionary<string, Type> { ["rabbitmq"] = typeof(RabbitMqConnectionData), ["amazon"] = typeof(AmazonConnectionData) });
         services.AddSingleton(new EndpointsViewRegistry { ["azureservicebus"] = typeof(AzureServiceBusEndpointsView), ["rabbitmq"] = typeof(RabbitMqEndpointsView) });
         services.AddSingleton<ReadViewRegistry>();
         services.AddSingleton<SendViewRegistry>();

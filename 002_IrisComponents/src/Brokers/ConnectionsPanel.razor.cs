@@ -1,4 +1,3 @@
-using Iris.Contracts.Brokers.Endpoints.GetEndpoints;
 using Iris.Contracts.Brokers.Models;
 using Iris.Contracts.Results;
 

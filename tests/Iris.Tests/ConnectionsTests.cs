@@ -1,0 +1,60 @@
+using Bunit;
+using Iris.App.Components;
+using Iris.Components.Brokers;
+using Iris.Contracts.Brokers.Models;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+
+namespace Iris.Tests;
+
+public class ConnectionsTests : AppTestContext
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    private IBrokerService Brokers => Services.GetRequiredService<IBrokerService>();
+
+    private IRenderedComponent<MainLayout> RenderConnections() =>
+        Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<Connections>(0); b.CloseComponent(); })));
+
+    private static void Click(IRenderedComponent<MainLayout> cut, string text) => cut.WaitForAssertion(() =>
+        cut.FindAll("button").First(b => b.TextContent.Trim().Equals(text, StringComparison.OrdinalIgnoreCase)).Click(), Wait);
+
+    [Fact]
+    public async Task Added_connection_is_listed_with_its_discovered_endpoints()
+    {
+        var cut = RenderConnections();
+        Click(cut, "Add Connection");
+        var select = cut.WaitForComponent<MudSelect<SupportedProvider>>(Wait);
+        await cut.InvokeAsync(() => select.Instance.SelectOption(cut.FindComponent<AddConnectionDialog>().Instance.SupportedProviders!.First(p => p.Name == "RabbitMQ")));
+        cut.FindComponent<RabbitMqConnectionData>().Find("input").Change("amqp://127.0.0.1:5672");
+        Click(cut, "Connect");
+
+        cut.WaitForAssertion(() => Assert.Equal("5", cut.FindComponent<ConnectionCard>().Find("h6.text-muted").TextContent.Trim()), Wait);
+        Assert.Contains("amqp://127.0.0.1:5672", cut.FindComponent<ConnectionCard>().Markup);
+    }
+
+    [Fact]
+    public async Task Empty_form_is_refused_with_the_required_message()
+    {
+        var cut = RenderConnections();
+        Click(cut, "Add Connection");
+        Click(cut, "Connect");
+
+        cut.WaitForAssertion(() => Assert.Contains("Required", cut.FindComponent<AddConnectionDialog>().Markup), Wait);
+        Assert.Empty(await Brokers.GetProvidersAsync());
+    }
+
+    [Fact]
+    public async Task Connection_is_deleted_after_confirmation()
+    {
+        await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "RabbitMQ", Uri = "amqp://127.0.0.1:5672" });
+        var cut = RenderConnections();
+        cut.FindComponent<ConnectionCard>().Find("button.icon-btn-danger").Click();
+        Assert.Contains("Are you sure", cut.FindComponent<DeleteConnectionModal>().Markup);
+        Click(cut, "Delete");
+
+        cut.WaitForAssertion(() => Assert.Contains("No Connections", cut.Markup), Wait);
+        Assert.Empty(await Brokers.GetEndpointsAsync());
+    }
+}
