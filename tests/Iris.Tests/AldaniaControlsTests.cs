@@ -1,4 +1,7 @@
+using Aldania.Framework.Components.Badge;
+using Aldania.Framework.Components.Buttons;
 using Aldania.Framework.Components.HoverStack;
+using Aldania.Framework.Components.Input;
 using Aldania.Framework.Components.Links;
 using Aldania.Framework.Components.Navigation;
 using Aldania.Framework.Components.SimpleTabs;
@@ -135,5 +138,100 @@ public class AldaniaControlsTests : AppTestContext
         Assert.Contains("active", cut.Find("a").ClassName);
         nav.NavigateTo("/toolsx");
         Assert.DoesNotContain("active", cut.Find("a").ClassName);
+    }
+
+    [Fact]
+    public void MtBadge_runs_OnClick_on_click_Enter_and_Space_but_not_while_disabled()
+    {
+        var clicks = 0;
+        var cut = Render<MtBadge>(p => p.Add(b => b.Text, "New").Add(b => b.OnClick, () => clicks++));
+        var badge = cut.Find(".aldania-badge");
+
+        badge.Click();
+        badge.KeyDown("Enter");
+        badge.KeyDown(" ");
+        badge.KeyDown("a");
+        Assert.Equal(3, clicks);
+
+        cut.Render(p => p.Add(b => b.Disabled, true));
+        Assert.Throws<MissingEventHandlerException>(() => cut.Find(".aldania-badge").Click());
+        cut.Find(".aldania-badge").KeyDown("Enter");
+        Assert.Equal(3, clicks);
+        Assert.Null(cut.Find(".aldania-badge").GetAttribute("tabindex"));
+    }
+
+    [Fact]
+    public async Task MtCopyButton_registers_its_text_and_shows_the_copied_state_until_the_reset()
+    {
+        var module = JSInterop.SetupModule("./_content/Aldania.Framework/aldania.js");
+        module.SetupVoid("registerClipboard", _ => true);
+        Render<MudPopoverProvider>();
+        var cut = Render<MtCopyButton>(p => p.Add(b => b.Text, "secret").Add(b => b.ResetDelay, TimeSpan.FromMilliseconds(50)));
+
+        Assert.Equal("secret", module.VerifyInvoke("registerClipboard").Arguments[1]);
+        var copy = cut.InvokeAsync(() => cut.Instance.OnCopyResult(true));
+        Assert.Contains("mt-copy-button--copied", cut.Find("span").ClassName);
+        Assert.Contains("mud-success-text", cut.Markup);
+        await copy;
+        Assert.DoesNotContain("--copied", cut.Find("span").ClassName);
+
+        cut.Render(p => p.Add(b => b.Text, ""));
+        Assert.True(cut.Find("button").HasAttribute("disabled"));
+    }
+
+    [Fact]
+    public void ProtectedTextField_toggles_between_masked_and_plain()
+    {
+        var cut = Render<ProtectedTextField>(p => p.Add(f => f.Value, "pw").Add(f => f.Dense, true));
+
+        Assert.Equal("password", cut.Find("input").GetAttribute("type"));
+        cut.Find(".mud-input-adornment button").Click();
+        Assert.Equal("text", cut.Find("input").GetAttribute("type"));
+        cut.Find(".mud-input-adornment button").Click();
+        Assert.Equal("password", cut.Find("input").GetAttribute("type"));
+    }
+
+    [Fact]
+    public void VirtualizeContainer_renders_its_items_once_it_has_a_size()
+    {
+        MeasureAs(300, 200);
+        var cut = Render<VirtualizeContainer<int>>(p => p.Add(c => c.Items, Enumerable.Range(0, 1000).ToList()).Add(c => c.ChildContent, Cell));
+
+        cut.WaitForAssertion(() => Assert.Contains("#0<", cut.Markup));
+        Assert.DoesNotContain("#999<", cut.Markup);
+    }
+
+    [Fact]
+    public async Task MtSelectItems_register_with_their_select_and_leave_it_when_removed()
+    {
+        Render<MudPopoverProvider>();
+        RenderFragment Items(params string[] values) => b =>
+        {
+            foreach (var v in values)
+            {
+                b.OpenComponent<MtSelectItem<string>>(0);
+                b.SetKey(v);
+                b.AddComponentParameter(1, "Value", v);
+                b.CloseComponent();
+            }
+        };
+        var cut = Render<MtSelect<string>>(p => p.Add(s => s.ChildContent, Items("red", "blue")));
+
+        Assert.Equal(2, cut.FindComponents<MudSelectItem<string>>().Count);
+        cut.Render(p => p.Add(s => s.ChildContent, Items("blue")));
+        Assert.Equal("blue", Assert.Single(cut.FindComponents<MudSelectItem<string>>()).Instance.Value);
+    }
+
+    [Fact]
+    public void MtIconButton_with_a_tooltip_shows_its_symbol_and_runs_OnClick()
+    {
+        var clicks = 0;
+        Render<MudPopoverProvider>();
+        var cut = Render<MtIconButton>(p => p.Add(b => b.Icon, Aldania.Framework.AldaniaFrameworkIcons.Add).Add(b => b.Tooltip, "Add").Add(b => b.OnClick, () => clicks++));
+
+        cut.Find("button").Click();
+
+        Assert.Equal(1, clicks);
+        Assert.Equal("add", cut.Find("button .material-symbols-rounded").TextContent);
     }
 }

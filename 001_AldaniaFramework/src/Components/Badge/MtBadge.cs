@@ -19,7 +19,7 @@ public class MtBadge : MudComponentBase
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "class", this.GetBadgeClass());
         __builder.AddAttribute(2, "style", this.GetBadgeStyle());
-        __builder.AddAttribute(3, "onclick", this.OnClick);
+        __builder.AddAttribute(3, "onclick", this.Disabled ? default : this.OnClick);
         __builder.AddAttribute(4, "onkeydown", (Func<KeyboardEventArgs, Task>) (e => this.HandleKeyDown(e)));
         // Blazor omits an attribute whose value is null. A badge without a click handler therefore
         // gets no button role.
