@@ -1,6 +1,5 @@
 using Iris.Components.Breadcrumbs;
 using Iris.Components.Shared;
-using Iris.Components.Shared.Time;
 using Iris.Components.Theme;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.FluentUI.AspNetCore.Components;
@@ -17,8 +16,9 @@ public static class IrisComponentsRegistrationExtensions
         services.AddBreadcrumbService();
         services.AddScoped<LayoutState>();
         services.AddScoped<IJsApiService, JsApiService>();
-        services.AddBrowserTimeProvider();
         services.AddFluentUIComponents();
+        // Text snackbars, so IrisSnackbar's countdown bar shows in its severity colour.
+        services.Configure<MudBlazor.SnackbarConfiguration>(c => c.SnackbarVariant = MudBlazor.Variant.Text);
         return services;
     }
 }
