@@ -19,6 +19,8 @@ public static class IrisComponentsRegistrationExtensions
         services.AddFluentUIComponents();
         // Text snackbars, so IrisSnackbar's countdown bar shows in its severity colour.
         services.Configure<MudBlazor.SnackbarConfiguration>(c => c.SnackbarVariant = MudBlazor.Variant.Text);
+        // Packages
+        services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
         return services;
     }
 }

@@ -7,9 +7,13 @@ public static class StubsRegistrationExtensions
 {
     public static IServiceCollection AddIrisStubs(this IServiceCollection services)
     {
+        // Desktop shell: link opening
+        services.AddScoped<Aldania.Framework.Infrastructure.ILinkOpenService, DesktopLinkOpenService>();
         // Iris server: bug reports.
         services.AddSingleton<AdminServiceStandIn>();
         services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
+        // Packages: the shell's open-file dialog
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileOpenService, FileOpenServiceStub>();
         return services;
     }
 }
