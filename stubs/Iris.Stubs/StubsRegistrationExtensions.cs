@@ -12,7 +12,8 @@ public static class StubsRegistrationExtensions
         // Iris server: bug reports.
         services.AddSingleton<AdminServiceStandIn>();
         services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
-        // Packages: the shell's open-file dialog
+        // Packages: the Iris server's package store and the shell's open-file dialog
+        services.AddSingleton<Iris.Components.PackageManagement.IPackageService, PackageServiceStub>();
         services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileOpenService, FileOpenServiceStub>();
         return services;
     }

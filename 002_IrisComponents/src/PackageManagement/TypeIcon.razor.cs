@@ -21,8 +21,7 @@ public partial class TypeIcon : ComponentBase
             {
                 TypeKind.Enum => IrisIcons.Types.Enum,
                 TypeKind.Array => IrisIcons.Types.Array,
-                TypeKind.Object => IrisIcons.Types.Object,
-                TypeKind.Primitive => IrisIcons.Types.Object,
+                TypeKind.Class => IrisIcons.Types.Object,
                 _ => GetIconByTypeName()
             };
         }

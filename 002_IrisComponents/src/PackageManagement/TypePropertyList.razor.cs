@@ -52,7 +52,7 @@ public class TypePropertyList: ComponentBase
 
         // Children are rendered only for complex kinds, and they get RenderPropertyRow rather than
         // RenderProperty, so nesting stops at one level and grandchildren never appear.
-        if (prop.Children is { Count: > 0 } && prop.Kind == TypeKind.Complex)
+        if (prop.Children is { Count: > 0 } && prop.Kind == TypeKind.Class)
         {
             builder.OpenComponent<MudList<PropertyData>>(10);
             builder.AddComponentParameter(11, "Dense", true);
