@@ -21,6 +21,8 @@ public static class IrisComponentsRegistrationExtensions
         services.AddFluentUIComponents();
         // Packages
         services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
+        // MCP server: served under the app's name
+        services.Configure<Aldania.Framework.Infrastructure.Mcp.Server.McpServerOptions>(o => o.ServerName = "Iris");
         return services;
     }
 }
