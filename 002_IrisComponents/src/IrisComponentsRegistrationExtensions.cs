@@ -29,6 +29,8 @@ public static class IrisComponentsRegistrationExtensions
         services.AddSingleton(new EndpointsViewRegistry { ["azureservicebus"] = typeof(AzureServiceBusEndpointsView), ["rabbitmq"] = typeof(RabbitMqEndpointsView) });
         services.AddSingleton<ReadViewRegistry>();
         services.AddSingleton<SendViewRegistry>();
+        // MCP server: served under the app's name
+        services.Configure<Aldania.Framework.Infrastructure.Mcp.Server.McpServerOptions>(o => o.ServerName = "Iris");
         return services;
     }
 }
