@@ -1,6 +1,5 @@
 using Iris.Components.Breadcrumbs;
 using Iris.Components.Shared;
-using Iris.Components.Shared.Time;
 using Iris.Components.Theme;
 using Iris.Components.Brokers;
 using Iris.Components.Brokers.ConnectionDetails;
@@ -19,8 +18,9 @@ public static class IrisComponentsRegistrationExtensions
         services.AddBreadcrumbService();
         services.AddScoped<LayoutState>();
         services.AddScoped<IJsApiService, JsApiService>();
-        services.AddBrowserTimeProvider();
         services.AddFluentUIComponents();
+        // Text snackbars, so IrisSnackbar's countdown bar shows in its severity colour.
+        services.Configure<MudBlazor.SnackbarConfiguration>(c => c.SnackbarVariant = MudBlazor.Variant.Text);
         // Packages
         services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
         // Brokers: the connection form per broker kind (key: kind name without spaces, lower case), and the
@@ -29,6 +29,8 @@ public static class IrisComponentsRegistrationExtensions
         services.AddSingleton(new EndpointsViewRegistry { ["azureservicebus"] = typeof(AzureServiceBusEndpointsView), ["rabbitmq"] = typeof(RabbitMqEndpointsView) });
         services.AddSingleton<ReadViewRegistry>();
         services.AddSingleton<SendViewRegistry>();
+        // MCP server: served under the app's name
+        services.Configure<Aldania.Framework.Infrastructure.Mcp.Server.McpServerOptions>(o => o.ServerName = "Iris");
         return services;
     }
 }
