@@ -57,4 +57,15 @@ public class ConnectionsTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Contains("No Connections", cut.Markup), Wait);
         Assert.Empty(await Brokers.GetEndpointsAsync());
     }
+
+    [Fact]
+    public async Task Connections_panel_lists_the_connections_with_their_endpoint_counts()
+    {
+        await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "Azure Service Bus", ConnectionString = "Endpoint=sb://iris.servicebus.windows.net/;SharedAccessKey=k" });
+        var cut = Render<ConnectionsPanel>();
+
+        cut.WaitForAssertion(() => Assert.Contains("1 active connection", cut.Markup), Wait);
+        Assert.Contains("sb://iris.servicebus.windows.net/", cut.Markup);
+        Assert.Equal("5", cut.FindComponent<MudChip<string>>().Find(".mud-chip-content").TextContent.Trim());
+    }
 }
