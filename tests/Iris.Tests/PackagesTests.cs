@@ -1,6 +1,10 @@
+using AngleSharp.Dom;
+using Bunit;
+using Iris.App.Components;
 using Iris.Components.PackageManagement;
 using Iris.Contracts.Assemblies;
 using Iris.Stubs;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Iris.Tests;
@@ -27,5 +31,35 @@ public class PackagesTests : AppTestContext
         var json = Services.GetRequiredService<ISampleJsonGenerator>().GenerateSample(type).ToJsonString();
 
         Assert.Equal("""{"OrderId":"string","Quantity":0,"Status":"Created","Tags":["string"],"ShipTo":{"City":"string","Zip":0}}""", json);
+    }
+
+    // The page in the layout; "Upload Package" opens the shell's path dialog, where the path is typed.
+    private IRenderedComponent<MainLayout> Upload(string path)
+    {
+        var cut = Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<Packages>(0); b.CloseComponent(); })));
+        cut.FindAll("button").Single(b => b.TextContent.Contains("Upload Package")).Click();
+        cut.WaitForElement(".mud-dialog input").Input(path);
+        cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK").Click();
+        return cut;
+    }
+
+    [Fact]
+    public void Uploaded_package_shows_its_types_and_a_type_its_properties()
+    {
+        var cut = Upload(SampleDll);
+
+        cut.WaitForAssertion(() => cut.FindAll("td").Single(td => td.TextContent == "OrderCreated").Click());
+        var details = cut.WaitForElement(".mud-drawer .mud-list").TextContent;
+        Assert.Contains("ShipToAddressCityStringZipInt32", details);
+        Assert.Contains("Values: Created, Paid, Shipped", details);
+        Assert.Contains("TagsList<String>", details);
+    }
+
+    [Fact]
+    public void A_file_that_is_not_an_assembly_is_refused()
+    {
+        var cut = Upload(Path.Combine(AppContext.BaseDirectory, "Iris.Tests.deps.json"));
+
+        cut.WaitForAssertion(() => Assert.Contains("Error uploading package", cut.Markup));
     }
 }
