@@ -1,3 +1,4 @@
+using Iris.Components.Brokers;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Iris.Stubs;
@@ -12,8 +13,12 @@ public static class StubsRegistrationExtensions
         // Iris server: bug reports.
         services.AddSingleton<AdminServiceStandIn>();
         services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
-        // Packages: the shell's open-file dialog
+        // Packages: the Iris server's package store and the shell's open-file dialog
+        services.AddSingleton<Iris.Components.PackageManagement.IPackageService, PackageServiceStub>();
         services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileOpenService, FileOpenServiceStub>();
+        // Iris server: brokers
+        services.AddSingleton<IrisServer>();
+        services.AddScoped<IBrokerService, StandInBrokerService>();
         return services;
     }
 }
