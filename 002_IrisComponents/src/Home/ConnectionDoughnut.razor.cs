@@ -55,7 +55,8 @@ public class ConnectionDoughnut : ComponentBase
         Iris.Components.Theme.IrisColors.Opacity(IrisColors[0], .8), Iris.Components.Theme.IrisColors.Opacity(IrisColors[1], .8),
         Iris.Components.Theme.IrisColors.Opacity(IrisColors[2], .8), Iris.Components.Theme.IrisColors.Opacity(IrisColors[3], .8),
         Iris.Components.Theme.IrisColors.Opacity(IrisColors[4], .8), Iris.Components.Theme.IrisColors.Opacity(IrisColors[5], .8),
-        Iris.Components.Theme.IrisColors.Opacity(IrisColors[6], .8), Iris.Components.Theme.IrisColors.Opacity(IrisColors[7], .8)
+        Iris.Components.Theme.IrisColors.Opacity(IrisColors[6], .8), Iris.Components.Theme.IrisColors.Opacity(IrisColors[7], .8),
+        Iris.Components.Theme.IrisColors.Opacity(IrisColors[8], .8)
     };
 
     private string[] backgroundColors = new[]
@@ -224,7 +225,7 @@ public class ConnectionDoughnut : ComponentBase
             }
         };
 
-        config.Data.Labels = Connections.Select(x => x.Address.Replace("https:", "").Replace("/", "") ?? "").Distinct()
+        config.Data.Labels = Connections.Select(x => x.Address).Distinct().Select(x => x.Replace("https:", "").Replace("/", ""))
             .ToList();
         config.Data.Datasets = await GetDefaultDataSets(1);
 
@@ -259,7 +260,7 @@ public class ConnectionDoughnut : ComponentBase
             {
                 Label = "Endpoints",
                 Data = labelValues,
-                BackgroundColor = IrisBackgroundColors.ToList(),
+                BackgroundColor = labelValues.Select((_, k) => IrisBackgroundColors[k % IrisBackgroundColors.Length]).ToList(),
                 HoverOffset = 2
             });
         }

@@ -371,10 +371,8 @@ namespace Iris.Components.Home
 
             var index = -1;
 
-            // The carousel index is the address's position among endpoints grouped by address, in
-            // order of first appearance. For example, endpoints at A, B, A, C give A=0, B=1, C=2,
-            // so selecting C moves to slide 2.
-            var providers = EndpointsToProviders(_endpoints!);
+            // The carousel index is the address's position among the carousel's own connections.
+            var providers = _activeProviders ?? [];
 
             for (int x = 0; x < providers.Count; x++)
             {

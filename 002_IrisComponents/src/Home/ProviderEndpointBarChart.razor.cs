@@ -141,9 +141,9 @@ public class ProviderEndpointBarChart : ComponentBase
                 // A type's colour is its position among the distinct types. The bars use the same
                 // first-appearance order over the same filtered list, so each chip matches its
                 // bar's colour.
-                EndpointTypeToColor[t.Value] = IrisColors[t.Key];
+                EndpointTypeToColor[t.Value] = IrisColors[t.Key % IrisColors.Length];
                 chips.OpenComponent<IrisChip>(37);
-                chips.AddComponentParameter(38, "Color", IrisColors[t.Key]);
+                chips.AddComponentParameter(38, "Color", IrisColors[t.Key % IrisColors.Length]);
                 chips.AddComponentParameter(39, "Text", t.Value);
                 chips.AddComponentParameter(40, "OnClick", EventCallback.Factory.Create<string>(this, EndpointFilterUpdated));
                 // The lookup is keyed by type name, and a chip rendered again overwrites its

@@ -1,0 +1,57 @@
+using Bunit;
+using Iris.Components.Home;
+using Iris.Contracts.Brokers.Models;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Iris.Tests;
+
+public class HomeTests : AppTestContext
+{
+    private static EndpointDetails E(string address, string name, string type) => new() { Address = address, Name = name, Type = type, Provider = "rabbitmq" };
+
+    [Fact]
+    public void Bar_chart_counts_endpoints_by_type_past_four_types_and_a_chip_raises_its_filter()
+    {
+        IReadOnlyCollection<string>? filters = null;
+        var endpoints = new[] { "Queue", "Topic", "Queue", "Subscription", "Exchange", "Stream" }.Select((t, i) => E("amqp://a", "e" + i, t)).ToList();
+        var cut = Render<ProviderEndpointBarChart>(p => p.Add(c => c.Endpoints, endpoints)
+            .Add(c => c.EndpointFiltersUpdated, f => filters = f.ToList()));
+
+        Assert.Equal("6", cut.Find("h1").TextContent);
+        Assert.Equal(["2", "1", "1", "1", "1"], cut.FindAll(".chart-value").Select(v => v.TextContent));
+        Assert.Equal(cut.Instance.EndpointTypeToColor["Queue"], cut.Instance.EndpointTypeToColor["Stream"]);
+        cut.FindAll(".iris-chip")[1].Click();
+        Assert.Equal(["Topic"], filters);
+    }
+
+    [Fact]
+    public void Doughnut_slices_keep_their_labels_and_chip_colours_past_eight_connections()
+    {
+        var addresses = Enumerable.Range(0, 9).Select(i => "amqp://host" + i).Append("amqp://host0/").ToList();
+        var cut = Render<ConnectionDoughnut>(p => p.Add(c => c.Connections, addresses.Select(a => E(a, "q", "Queue")).ToList()));
+
+        var slices = cut.FindAll(".chart-slice");
+        var chips = cut.FindAll(".iris-chip");
+        Assert.Equal(10, slices.Count);
+        Assert.Equal(10, chips.Count);
+        for (var i = 0; i < 10; i++)
+        {
+            Assert.StartsWith(addresses[i].Replace("https:", "").Replace("/", "") + ":", slices[i].QuerySelector("title")!.TextContent);
+            var rgb = chips[i].GetAttribute("style")!.Split("color:rgb(")[1].Split(')')[0];
+            Assert.StartsWith("rgba(" + rgb + ",", slices[i].QuerySelector("circle")!.GetAttribute("stroke"));
+        }
+    }
+
+    [Fact]
+    public void Double_click_on_an_endpoint_row_goes_to_messaging_with_that_endpoint()
+    {
+        var cut = Render<ProviderEndpointCard>(p => p.Add(c => c.Endpoints, [E("amqp://a", "orders", "Queue")])
+            .Add(c => c.FilterToColorLookup, new Dictionary<string, string>()));
+
+        cut.Find("tbody tr").Click(new MouseEventArgs { Detail = 2 });
+
+        Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=orders", Services.GetRequiredService<NavigationManager>().Uri);
+    }
+}
