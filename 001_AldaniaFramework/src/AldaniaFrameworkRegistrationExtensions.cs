@@ -1,4 +1,5 @@
 using Aldania.Framework.Infrastructure.Initialization;
+using Aldania.Framework.Infrastructure.Keyboard;
 using Aldania.Framework.Infrastructure.MessageBus;
 using Aldania.Framework.Infrastructure.Settings;
 using Microsoft.Extensions.DependencyInjection;
@@ -15,6 +16,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         // Settings models of this assembly, kept in a JSON file; the start's initialization loads them
         services.AddSettingsProvider(typeof(SettingsBase).Assembly);
         services.AddInitializationStep(sp => sp.GetRequiredService<SettingsProvider>().LoadSettingsAsync());
+        // Key bindings (the user's chords are kept in KeyBindingSettings) and the platform detector
+        services.AddKeyBindings();
         return services;
     }
 }

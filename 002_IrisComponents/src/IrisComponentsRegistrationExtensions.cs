@@ -1,7 +1,11 @@
+using Aldania.Framework.Infrastructure.Keyboard;
 using Iris.Components.Breadcrumbs;
+using Iris.Components.CommandPalette;
+using Iris.Components.Navigation;
 using Iris.Components.Shared;
 using Iris.Components.Shared.Time;
 using Iris.Components.Theme;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.FluentUI.AspNetCore.Components;
 
@@ -21,6 +25,11 @@ public static class IrisComponentsRegistrationExtensions
         services.AddFluentUIComponents();
         // Packages
         services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
+        // Command palette (the framework's, with the navigation commands) and a key binding per page, Alt+1 to Alt+7 by default
+        services.AddCommandPalette();
+        foreach (var (page, i) in NavigationPaletteCommandProvider.Pages.Select((p, i) => (p, i)))
+            services.AddKeyBindingAction(new($"navigate{page.Path}", $"Go to {page.Title}", "Navigation", new(MudBlazor.Utilities.JsKey.Digit1 + i, false, false, true),
+                sp => { sp.GetRequiredService<NavigationManager>().NavigateTo(page.Path); return Task.CompletedTask; }));
         return services;
     }
 }

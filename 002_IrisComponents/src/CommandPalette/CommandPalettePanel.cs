@@ -1,3 +1,4 @@
+using Aldania.Framework.Components.CommandPalette;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
@@ -30,7 +31,20 @@ public class CommandPalettePanel : ComponentBase, IDisposable
         // ancestor elements.
         Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventStopPropagationAttribute(__builder, 3, "onkeydown", true);
         __builder.AddAttribute(4, "b-x24x2cqt3o");
-        __Blazor.Iris.Components.CommandPalette.CommandPalettePanel.TypeInference.CreateMudTextField_0(__builder, 5, 6, true, 7, "Type a command…", 8, Variant.Outlined, 9, Margin.Dense, 10, true, 11, Adornment.Start, 12, "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M15.5 14h-.79l-.28-.27C15.41 12.59 16 11.11 16 9.5 16 5.91 13.09 3 9.5 3S3 5.91 3 9.5 5.91 16 9.5 16c1.61 0 3.09-.59 4.23-1.57l.27.28v.79l5 4.99L20.49 19l-4.99-5zm-6 0C7.01 14 5 11.99 5 9.5S7.01 5 9.5 5 14 7.01 14 9.5 11.99 14 9.5 14z\"/>", 13, _inputAttributes, 14, _query, 15, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredBindSetter(new Func<string, Task>(__value => { _query = __value; return Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.InvokeAsynchronousDelegate(new Func<Task>(OnQueryChangedAsync)); }), _query), _query)), 16, ((MudTextField<string> __value) => _searchField = __value));
+        __builder.OpenComponent<MudTextField<string>>(5);
+        __builder.AddComponentParameter(6, "Immediate", true);
+        __builder.AddComponentParameter(7, "Placeholder", "Type a command…");
+        __builder.AddComponentParameter(8, "Variant", Variant.Outlined);
+        __builder.AddComponentParameter(9, "Margin", Margin.Dense);
+        __builder.AddComponentParameter(10, "Clearable", true);
+        __builder.AddComponentParameter(11, "Adornment", Adornment.Start);
+        __builder.AddComponentParameter(12, "AdornmentIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M15.5 14h-.79l-.28-.27C15.41 12.59 16 11.11 16 9.5 16 5.91 13.09 3 9.5 3S3 5.91 3 9.5 5.91 16 9.5 16c1.61 0 3.09-.59 4.23-1.57l.27.28v.79l5 4.99L20.49 19l-4.99-5zm-6 0C7.01 14 5 11.99 5 9.5S7.01 5 9.5 5 14 7.01 14 9.5 11.99 14 9.5 14z\"/>");
+        // MudTextField hands UserAttributes to its <input>.
+        __builder.AddComponentParameter(13, "UserAttributes", _inputAttributes);
+        __builder.AddComponentParameter(14, "Value", _query);
+        __builder.AddComponentParameter(15, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, (string __value) => { _query = __value; return OnQueryChangedAsync(); }));
+        __builder.AddComponentReferenceCapture(16, __value => _searchField = (MudTextField<string>)__value);
+        __builder.CloseComponent();
         if (_results.Count == 0)
         {
             __builder.OpenElement(17, "div");
@@ -173,7 +187,7 @@ public class CommandPalettePanel : ComponentBase, IDisposable
     private async Task LoadAsync()
     {
         var result = await Palette.GetCommandsAsync(_query, CancellationToken.None);
-        _results = result.Commands.ToList();
+        _results = result.Commands.Select(c => new PaletteCommand(c.Id, c.Title, c.Description, c.Icon, c.Keywords, c.InvokeAsync, c.Group)).ToList();
         _hasErrors = result.HasProviderErrors;
         // Every load, including one per keystroke in the search box, puts the selection back on
         // the first result. A value of -1 marks an empty list.

@@ -1,3 +1,5 @@
+using Aldania.Framework.Components.CommandPalette;
+using Iris.Components.Navigation;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Iris.Components.CommandPalette;
@@ -8,7 +10,8 @@ public static class CommandPaletteServiceCollectionExtensions
     {
         // Scoped: one instance per DI scope. Providers register under ICommandProvider so several
         // can be resolved together.
-        services.AddScoped<CommandPaletteService>();
+        // The framework's palette (its CommandPaletteService and platform detector) serves Iris's too.
+        CommandPaletteRegistrationExtensions.AddCommandPalette(services);
         
         // Register built-in command providers
         services.AddScoped<ICommandProvider, NavigationPaletteCommandProvider>();

@@ -1,4 +1,5 @@
 using System.Linq;
+using Aldania.Framework.Infrastructure.Keyboard;
 using Iris.Components.Theme;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -19,14 +20,18 @@ public class KeyboardShortcutsDialog : ComponentBase
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
 
     /// <summary>
+    /// The user's key bindings, listed after the fixed shortcuts with the chords they have now.
+    /// </summary>
+    [Inject] private IKeyBindingService Bindings { get; set; } = default!;
+
+    /// <summary>
     /// Static and shared by every instance, so the table is fixed at build time. Any entry added
     /// here shows up in the dialog without other changes.
     /// </summary>
     private static readonly ShortcutEntry[] _shortcuts =
     [
-        new("General", "Settings",            "Cmd/Ctrl + ,"),
-        new("General", "New Message",        "Cmd/Ctrl + N"),
-        new("General", "Command Palette",    "Cmd/Ctrl + K"),
+        new("General", "Command Palette",    "Cmd/Ctrl + P"),
+        new("General", "Command Palette",    "Cmd/Ctrl + ,"),
         new("General", "Keyboard Shortcuts", "Cmd/Ctrl + ?"),
     ];
 
@@ -75,7 +80,8 @@ public class KeyboardShortcutsDialog : ComponentBase
             // within a group in array order. A new category therefore appears after the ones
             // listed before it. An empty array renders no headings or tables, only the title and
             // footer.
-            foreach (var group in _shortcuts.GroupBy(s => s.Category))
+            foreach (var group in _shortcuts.Concat(Bindings.GetAll().Where(b => b.CurrentBinding is not null)
+                .Select(b => new ShortcutEntry(b.Category, b.DisplayName, string.Join(" + ", b.CurrentBinding!.ToTokens()).Replace("Cmd", "Cmd/Ctrl")))).GroupBy(s => s.Category))
             {
                 __builder2.OpenComponent<MudBlazor.MudText>(22);
                 __builder2.AddComponentParameter(23, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Typo>(MudBlazor.Typo.caption));

@@ -29,8 +29,8 @@ public class CommandPaletteHost : ComponentBase
     /// <summary>
     /// One modifier list per hotkey, so Ctrl+P and Meta+P are bound as two separate chords.
     /// </summary>
-    private static readonly IEnumerable<JsKeyModifier> _ctrlOnly = new[] { JsKeyModifier.Control };
-    private static readonly IEnumerable<JsKeyModifier> _metaOnly = new[] { JsKeyModifier.Meta };
+    private static readonly IEnumerable<JsKeyModifier> _ctrlOnly = new[] { JsKeyModifier.ControlLeft };
+    private static readonly IEnumerable<JsKeyModifier> _metaOnly = new[] { JsKeyModifier.MetaLeft };
 
     /// <summary>
     /// This is rebuilt on each access, so a changed BackgroundClass applies to the next open.
@@ -68,13 +68,13 @@ public class CommandPaletteHost : ComponentBase
         if (!DisableBuiltInHotkey)
         {
             __builder.OpenComponent<MudHotkey>(0);
-            __builder.AddComponentParameter(1, "Key", JsKey.P);
+            __builder.AddComponentParameter(1, "Key", JsKey.KeyP);
             __builder.AddComponentParameter(2, "KeyModifiers", _ctrlOnly);
             __builder.AddComponentParameter(3, "OnHotkeyPressed", EventCallback.Factory.Create<HotkeyEventArgs>(this, OpenPaletteAsync));
             __builder.CloseComponent();
             __builder.AddMarkupContent(4, "\n    ");
             __builder.OpenComponent<MudHotkey>(5);
-            __builder.AddComponentParameter(6, "Key", JsKey.P);
+            __builder.AddComponentParameter(6, "Key", JsKey.KeyP);
             __builder.AddComponentParameter(7, "KeyModifiers", _metaOnly);
             __builder.AddComponentParameter(8, "OnHotkeyPressed", EventCallback.Factory.Create<HotkeyEventArgs>(this, OpenPaletteAsync));
             __builder.CloseComponent();

@@ -37,7 +37,7 @@ public class CommandPalettePanel : ComponentBase, IDisposable
     private bool _skipNextRender;
     private bool _hasErrors;
 
-    // `_inputAttributes` feeds `MudTextField.InputAttributes` (combobox role,
+    // `_inputAttributes` feeds `MudTextField.UserAttributes`, which reach the <input> (combobox role,
     // aria-controls, aria-activedescendant for SR users).
     private Dictionary<string, object?> _inputAttributes = new();
 
@@ -241,7 +241,7 @@ public class CommandPalettePanel : ComponentBase, IDisposable
             __builder.AddComponentParameter(10, "Clearable", true);
             __builder.AddComponentParameter(11, "Adornment", Adornment.Start);
             __builder.AddComponentParameter(12, "AdornmentIcon", AldaniaFrameworkIcons.Search);
-            __builder.AddComponentParameter(13, "InputAttributes", _inputAttributes);
+            __builder.AddComponentParameter(13, "UserAttributes", _inputAttributes);
             __builder.AddComponentParameter(14, "Value", _query);
             __builder.AddComponentParameter(15, "ValueChanged", EventCallback.Factory.Create<string>(this, (string __value) =>
             {

@@ -27,11 +27,11 @@ public partial class MtKeyBindings : ComponentConsumer<SettingsModelChanged> {
 		// fires the action.
 		return PlatformDetector.IsMacOS
 			? [
-				new KeyValuePair<string, IEnumerable<JsKeyModifier>>( "meta", Modifiers( binding, JsKeyModifier.Meta ) ),
-				new KeyValuePair<string, IEnumerable<JsKeyModifier>>( "ctrl", Modifiers( binding, JsKeyModifier.Ctrl ) ),
+				new KeyValuePair<string, IEnumerable<JsKeyModifier>>( "meta", Modifiers( binding, JsKeyModifier.MetaLeft ) ),
+				new KeyValuePair<string, IEnumerable<JsKeyModifier>>( "ctrl", Modifiers( binding, JsKeyModifier.ControlLeft ) ),
 			]
 			: [
-				new KeyValuePair<string, IEnumerable<JsKeyModifier>>( "ctrl", Modifiers( binding, JsKeyModifier.Ctrl ) ),
+				new KeyValuePair<string, IEnumerable<JsKeyModifier>>( "ctrl", Modifiers( binding, JsKeyModifier.ControlLeft ) ),
 			];
 	}
 
@@ -46,11 +46,11 @@ public partial class MtKeyBindings : ComponentConsumer<SettingsModelChanged> {
 			}
 
 			if ( set.Shift ) {
-				modifiers.Add( JsKeyModifier.Shift );
+				modifiers.Add( JsKeyModifier.ShiftLeft );
 			}
 
 			if ( set.Alt ) {
-				modifiers.Add( JsKeyModifier.Alt );
+				modifiers.Add( JsKeyModifier.AltLeft );
 			}
 
 			// Order is accelerator, Shift, Alt; an empty array means no modifiers.
