@@ -1,5 +1,6 @@
 using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.Keyboard;
+using Aldania.Framework.Infrastructure.Mcp.Server;
 using Aldania.Framework.Infrastructure.MessageBus;
 using Aldania.Framework.Infrastructure.Settings;
 using Microsoft.Extensions.DependencyInjection;
@@ -18,6 +19,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         services.AddInitializationStep(sp => sp.GetRequiredService<SettingsProvider>().LoadSettingsAsync());
         // Key bindings (the user's chords are kept in KeyBindingSettings) and the platform detector
         services.AddKeyBindings();
+        // MCP server: state, options and the consumers that start and stop it
+        services.AddMcpServerFramework();
         return services;
     }
 }
