@@ -1,4 +1,5 @@
 using Aldania.Framework.Infrastructure.Initialization;
+using Aldania.Framework.Infrastructure.Keyboard;
 using Aldania.Framework.Infrastructure.Mcp.Server;
 using Aldania.Framework.Infrastructure.MessageBus;
 using Aldania.Framework.Infrastructure.Settings;
@@ -16,6 +17,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         // Settings models of this assembly, kept in a JSON file; the start's initialization loads them
         services.AddSettingsProvider(typeof(SettingsBase).Assembly);
         services.AddInitializationStep(sp => sp.GetRequiredService<SettingsProvider>().LoadSettingsAsync());
+        // Key bindings (the user's chords are kept in KeyBindingSettings) and the platform detector
+        services.AddKeyBindings();
         // MCP server: state, options and the consumers that start and stop it
         services.AddMcpServerFramework();
         return services;
