@@ -5,7 +5,10 @@ using Aldania.Framework.Infrastructure.Keyboard;
 
 namespace Aldania.Framework.Components.Kbd;
 
-public partial class MtKeyBindingRecorder : ComponentBase {
+public partial class MtKeyBindingRecorder : ComponentBase, IDisposable {
+    [Inject]
+    private IKeyBindingService Bindings { get; set; } = null!;
+
     [Parameter]
     public EventCallback<KeyBinding> BindingRecorded { get; set; }
 
@@ -14,6 +17,14 @@ public partial class MtKeyBindingRecorder : ComponentBase {
 
     private ElementReference _recorder;
     private string? _message;
+
+    /// <summary>
+    /// MudBlazor's hotkeys listen on the document, so the bound hotkeys stay quiet while this
+    /// recorder is shown.
+    /// </summary>
+    protected override void OnInitialized() => Bindings.IsRecording = true;
+
+    public void Dispose() => Bindings.IsRecording = false;
 
     /// <summary>
     /// Focus on first render so key presses go straight to the recorder without a click.

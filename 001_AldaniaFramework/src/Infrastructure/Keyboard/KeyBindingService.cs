@@ -7,6 +7,8 @@ namespace Aldania.Framework.Infrastructure.Keyboard;
 
 public interface IKeyBindingService
 {
+	/// <summary>True while a recorder is on screen: chords pressed then are being recorded, not run.</summary>
+	bool IsRecording { get; set; }
 	IEnumerable<ResolvedKeyBinding> GetAll();
 	IEnumerable<IGrouping<string, ResolvedKeyBinding>> GetByCategory();
 	Task InvokeAsync( string id );
@@ -33,7 +35,9 @@ public class KeyBindingService( IEnumerable<KeyBindingAction> actions, ISettings
 
 	public IEnumerable<IGrouping<string, ResolvedKeyBinding>> GetByCategory() => GetAll().GroupBy( b => b.Category );
 
-	public Task InvokeAsync( string id ) => actions.First( a => a.Id == id ).InvokeAsync( services );
+	public bool IsRecording { get; set; }
+
+	public Task InvokeAsync( string id ) => IsRecording ? Task.CompletedTask : actions.First( a => a.Id == id ).InvokeAsync( services );
 
 	/// <summary>A chord conflicts when another action holds the same one now.</summary>
 	public bool TryFindConflict( string id, KeyBinding binding, out string? conflictingId )
