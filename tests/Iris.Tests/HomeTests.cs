@@ -1,9 +1,11 @@
 using Bunit;
+using Iris.Components.Brokers;
 using Iris.Components.Home;
 using Iris.Contracts.Brokers.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
+using Iris.Stubs;
 
 namespace Iris.Tests;
 
@@ -44,14 +46,39 @@ public class HomeTests : AppTestContext
         }
     }
 
-    [Fact]
-    public void Double_click_on_an_endpoint_row_goes_to_messaging_with_that_endpoint()
+    private async Task<IRenderedComponent<Home>> RenderHomeWithConnectionsAsync(params string[] uris)
     {
-        var cut = Render<ProviderEndpointCard>(p => p.Add(c => c.Endpoints, [E("amqp://a", "orders", "Queue")])
-            .Add(c => c.FilterToColorLookup, new Dictionary<string, string>()));
+        foreach (var uri in uris)
+            await Services.GetRequiredService<IBrokerService>().CreateConnectionAsync(new ConnectionData { Provider = "RabbitMQ", Uri = uri });
+        // A server may list endpoints in another order than its connections.
+        Services.GetRequiredService<IrisServer>().Endpoints.Reverse();
+        var cut = Render<Home>();
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll(".chart-bar")));
+        return cut;
+    }
 
-        cut.Find("tbody tr").Click(new MouseEventArgs { Detail = 2 });
+    [Fact]
+    public async Task Home_chip_narrows_the_grid_and_a_double_click_on_a_row_goes_to_messaging()
+    {
+        var cut = await RenderHomeWithConnectionsAsync("amqp://a");
+        JSInterop.VerifyInvoke("irisSplash.hide");
 
-        Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=orders", Services.GetRequiredService<NavigationManager>().Uri);
+        cut.FindComponent<ProviderEndpointBarChart>().FindAll(".iris-chip").Single(c => c.TextContent == "Exchange").Click();
+        var rows = cut.FindAll("tbody tr");
+        Assert.Equal(2, rows.Count);
+
+        rows[0].Click(new MouseEventArgs { Detail = 2 });
+        Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=" + rows[0].QuerySelector("td")!.TextContent, Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task Home_carousel_moves_to_the_connection_chosen_in_the_doughnut()
+    {
+        var cut = await RenderHomeWithConnectionsAsync("amqp://a", "amqp://b", "amqp://c");
+
+        cut.FindComponent<ConnectionDoughnut>().FindAll(".iris-chip").Single(c => c.TextContent == "amqp:b").Click();
+
+        cut.WaitForAssertion(() => Assert.Equal(1, cut.FindComponent<ProviderCarousel>().Instance.Carousel.SelectedIndex));
+        Assert.Contains("amqp://b", cut.FindComponent<ProviderEndpointCard>().Find("h6").TextContent);
     }
 }
