@@ -29,6 +29,9 @@ public static class IrisComponentsRegistrationExtensions
         services.AddSingleton(new EndpointsViewRegistry { ["azureservicebus"] = typeof(AzureServiceBusEndpointsView), ["rabbitmq"] = typeof(RabbitMqEndpointsView) });
         services.AddSingleton<ReadViewRegistry>();
         services.AddSingleton<SendViewRegistry>();
+        // Messaging: the send options and the sending of them
+        services.AddScoped<Messaging.MessageState>();
+        services.AddScoped<Messaging.IMessageSendOrchestrator, Messaging.MessageSendOrchestrator>();
         // MCP server: served under the app's name
         services.Configure<Aldania.Framework.Infrastructure.Mcp.Server.McpServerOptions>(o => o.ServerName = "Iris");
         return services;

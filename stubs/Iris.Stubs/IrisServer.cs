@@ -1,8 +1,10 @@
 // Stands in for the Iris server's state: the broker kinds it supports (with the topology that endpoint discovery
-// finds for each, read from brokers.json), the connections that were added and their discovered endpoints.
+// finds for each, read from brokers.json), the connections that were added, their discovered endpoints and the
+// messages sent to each endpoint (kept until received).
 // One instance per process, like the server; lock it while reading or changing its lists.
 using System.Text.Json;
 using Iris.Contracts.Brokers.Models;
+using Iris.Contracts.Messaging.Models;
 
 namespace Iris.Stubs;
 
@@ -17,4 +19,7 @@ public class IrisServer
     public List<Provider> Connections { get; } = [];
 
     public List<EndpointDetails> Endpoints { get; } = [];
+
+    /// <summary>Messages waiting at an endpoint, oldest first; keyed by "address|endpoint" ("|$DeadLetterQueue" appended for its dead letters).</summary>
+    public Dictionary<string, List<ReceivedMessageDto>> Messages { get; } = new(StringComparer.OrdinalIgnoreCase);
 }

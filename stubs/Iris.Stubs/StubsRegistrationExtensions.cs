@@ -19,6 +19,8 @@ public static class StubsRegistrationExtensions
         // Iris server: brokers
         services.AddSingleton<IrisServer>();
         services.AddScoped<IBrokerService, StandInBrokerService>();
+        // Iris server: messages
+        services.AddScoped<Iris.Components.Messaging.IMessageService, StandInMessageService>();
         return services;
     }
 }

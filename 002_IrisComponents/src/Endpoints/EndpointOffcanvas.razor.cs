@@ -146,8 +146,8 @@ public class EndpointOffcanvas : ComponentBase
             }));
             content.CloseComponent();
 
-            content.OpenElement(47, "PrimaryDivider");
-            content.CloseElement();
+            content.OpenComponent<Shared.Dividers.PrimaryDivider>(47);
+            content.CloseComponent();
 
             // Properties: skeleton while loading, message when unavailable, list otherwise
             if (_propertiesLoading)
@@ -203,8 +203,8 @@ public class EndpointOffcanvas : ComponentBase
             content.OpenComponent<FlexSpacer>(67);
             content.CloseComponent();
 
-            content.OpenElement(69, "PrimaryDivider");
-            content.CloseElement();
+            content.OpenComponent<Shared.Dividers.PrimaryDivider>(69);
+            content.CloseComponent();
 
             // Actions: read and send
             content.OpenComponent<MudStack>(71);

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components;
 using MudBlazor;
 
 namespace Iris.Components.Messaging;
-public partial class MessageOptions : DynamicTabView
+public partial class MessageOptions : DynamicTabView, IDisposable
 {
     [Inject]
     public MessageState MessageState { get; set; }

@@ -1,4 +1,5 @@
 using System.Text.Json;
+using Aldania.Framework.Components.SimpleTabs;
 using Iris.Components.Shared.JsonTreeView;
 using Iris.Contracts.Brokers.Models;
 using Iris.Contracts.Messaging.Models;
@@ -23,6 +24,11 @@ public class MessageReaderDialog : ComponentBase
     [Parameter, EditorRequired] public EndpointDetails Endpoint { get; set; } = null!;
 
     [Parameter, EditorRequired] public ReaderCapabilitiesDto Capabilities { get; set; } = null!;
+
+    /// <summary>"Peek" or "Receive": run that read (on the dead-letter queue if DeadLetter) as soon as the dialog opens.</summary>
+    [Parameter] public string? StartWith { get; set; }
+
+    [Parameter] public bool DeadLetter { get; set; }
 
     [Inject] public IMessageService MessageService { get; set; } = null!;
     [Inject] public ISnackbar Snackbar { get; set; } = null!;
@@ -157,6 +163,14 @@ public class MessageReaderDialog : ComponentBase
         builder.CloseComponent();
     }
 
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (!firstRender || StartWith is null) return;
+        _dlq = DeadLetter;
+        await (StartWith == "Receive" ? ConfirmReceive() : DoPeek());
+        StateHasChanged();
+    }
+
     private void BuildToolbar(RenderTreeBuilder toolbar)
     {
         toolbar.OpenComponent<MudNumericField<int>>(29);
@@ -215,12 +229,15 @@ public class MessageReaderDialog : ComponentBase
         }
     }
 
-    private void BuildMessage(RenderTreeBuilder panel, ReceivedMessageDto msg)
+    private void BuildMessage(RenderTreeBuilder builder, ReceivedMessageDto msg)
     {
-        panel.OpenElement(69, "SimpleTabs");
-
-        panel.OpenElement(70, "Tab");
-        panel.AddAttribute(71, "Name", "Body");
+        builder.OpenComponent<SimpleTabs>(69);
+        builder.AddAttribute(70, "ChildContent", (RenderFragment)(tabs =>
+        {
+        tabs.OpenComponent<Tab>(70);
+        tabs.AddComponentParameter(71, "Name", "Body");
+        tabs.AddAttribute(81, "ChildContent", (RenderFragment)(panel =>
+        {
         if (IsJson(msg.Body))
         {
             panel.OpenComponent<JsonTreeView>(72);
@@ -238,10 +255,13 @@ public class MessageReaderDialog : ComponentBase
             panel.AddComponentParameter(80, "Variant", Variant.Outlined);
             panel.CloseComponent();
         }
-        panel.CloseElement();
+        }));
+        tabs.CloseComponent();
 
-        panel.OpenElement(82, "Tab");
-        panel.AddAttribute(83, "Name", "Headers");
+        tabs.OpenComponent<Tab>(82);
+        tabs.AddComponentParameter(83, "Name", "Headers");
+        tabs.AddAttribute(99, "ChildContent", (RenderFragment)(panel =>
+        {
         // Headers are checked for Count only, so an empty collection shows the "No headers." text
         // instead of an empty table.
         if (msg.Headers.Count == 0)
@@ -280,9 +300,10 @@ public class MessageReaderDialog : ComponentBase
             }));
             panel.CloseComponent();
         }
-        panel.CloseElement();
-
-        panel.CloseElement();
+        }));
+        tabs.CloseComponent();
+        }));
+        builder.CloseComponent();
     }
 
     private async Task DoPeek()

@@ -91,11 +91,10 @@ public class TypePickerDialog : ComponentBase
             {
                 foreach (var assembly in _assemblies)
                 {
-                    // Opened as a raw element, not a component, so the T and Label attributes are
-                    // written as plain HTML attributes.
-                    select.OpenElement(29, "MudSelectGroup");
-                    select.AddAttribute(30, "T", "TypeData");
-                    select.AddAttribute(31, "Label", assembly.Name + " (" + assembly.Version + ")");
+                    // MudBlazor has no select group: a list subheader names the assembly above its types.
+                    select.OpenComponent<MudListSubheader>(29);
+                    select.AddAttribute(31, "ChildContent", (RenderFragment)(label => label.AddContent(30, assembly.Name + " (" + assembly.Version + ")")));
+                    select.CloseComponent();
                     // Packages with a null type list yield an empty group instead of throwing.
                     foreach (var type in assembly.ExportedTypes ?? new List<TypeData>())
                     {
@@ -104,7 +103,6 @@ public class TypePickerDialog : ComponentBase
                         select.AddAttribute(34, "ChildContent", (RenderFragment)(item => item.AddContent(35, type.Name)));
                         select.CloseComponent();
                     }
-                    select.CloseElement();
                 }
             }));
             content.CloseComponent();

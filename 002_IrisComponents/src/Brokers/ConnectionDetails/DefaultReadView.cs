@@ -1,17 +1,30 @@
+using Iris.Components.Messaging;
 using Iris.Contracts.Brokers.Models;
 using Microsoft.AspNetCore.Components;
+using MudBlazor;
 
 namespace Iris.Components.Brokers.ConnectionDetails;
 
 /// <summary>
 /// Renders peek and receive buttons for a provider, showing each one only when the matching
-/// capability flag is set. The buttons have no click handlers, so they display options but trigger
-/// nothing.
+/// capability flag is set. A button opens the message reader on the chosen endpoint and runs its read there.
 /// </summary>
 public class DefaultReadView : ComponentBase, IConnectionReadView
 {
     [Parameter] public required Provider Provider { get; set; }
     [Parameter] public required ReaderCapabilitiesDto Capabilities { get; set; }
+
+    [Inject] private IBrokerService BrokerService { get; set; } = default!;
+    [Inject] private IDialogService DialogService { get; set; } = default!;
+
+    private List<EndpointDetails> _endpoints = new();
+    private EndpointDetails? _endpoint;
+
+    protected override async Task OnParametersSetAsync() => _endpoints = await BrokerService.GetEndpointsAsync();
+
+    private Task Read(string startWith, bool deadLetter) => DialogService.ShowAsync<MessageReaderDialog>($"Read {_endpoint!.Name}",
+        new DialogParameters { ["Endpoint"] = _endpoint, ["Capabilities"] = Capabilities, ["StartWith"] = startWith, ["DeadLetter"] = deadLetter },
+        new DialogOptions { MaxWidth = MaxWidth.Medium, FullWidth = true });
 
     /// <summary>
     /// Sequence numbers in this render tree are fixed literals per call site. Blazor's diffing
@@ -24,6 +37,12 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
         builder.AddComponentParameter(1, nameof(MudBlazor.MudStack.Spacing), 3);
         builder.AddAttribute(2, nameof(MudBlazor.MudStack.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder2) =>
         {
+            builder2.OpenComponent<EndpointSelector>(43);
+            builder2.AddComponentParameter(44, nameof(EndpointSelector.Endpoints), _endpoints);
+            builder2.AddComponentParameter(45, nameof(EndpointSelector.SelectedProviderAddress), Provider.Address);
+            builder2.AddComponentParameter(46, nameof(EndpointSelector.Value), _endpoint);
+            builder2.AddComponentParameter(47, nameof(EndpointSelector.ValueChanged), EventCallback.Factory.Create<EndpointDetails?>(this, e => _endpoint = e));
+            builder2.CloseComponent();
             builder2.OpenComponent<MudBlazor.MudStack>(3);
             builder2.AddComponentParameter(4, nameof(MudBlazor.MudStack.Row), true);
             builder2.AddComponentParameter(5, nameof(MudBlazor.MudStack.Spacing), 2);
@@ -38,6 +57,8 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                     // StartIcon takes raw SVG path markup. The peek and dead-letter peek buttons
                     // use the same path, so changing one icon means changing both.
                     builder3.AddComponentParameter(9, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M12 6c3.79 0 7.17 2.13 8.82 5.5C19.17 14.87 15.79 17 12 17s-7.17-2.13-8.82-5.5C4.83 8.13 8.21 6 12 6m0-2C7 4 2.73 7.11 1 11.5 2.73 15.89 7 19 12 19s9.27-3.11 11-7.5C21.27 7.11 17 4 12 4zm0 5c1.38 0 2.5 1.12 2.5 2.5S13.38 14 12 14s-2.5-1.12-2.5-2.5S10.62 9 12 9m0-2c-2.48 0-4.5 2.02-4.5 4.5S9.52 16 12 16s4.5-2.02 4.5-4.5S14.48 7 12 7z""/>");
+                    builder3.AddComponentParameter(140, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
+                    builder3.AddComponentParameter(141, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Peek", false)));
                     builder3.AddAttribute(10, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
                     {
                         builder4.AddMarkupContent(11, @"
@@ -51,6 +72,8 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                     builder3.OpenComponent<MudBlazor.MudButton>(12);
                     builder3.AddComponentParameter(13, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
                     builder3.AddComponentParameter(14, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M19 3H5c-1.1 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2V5c0-1.1-.9-2-2-2zm0 16H5v-3h3.56c.69 1.19 1.97 2 3.45 2s2.75-.81 3.45-2H19v3zm0-5h-4.99c0 1.1-.9 2-2 2s-2-.9-2-2H5V5h14v9z""/>");
+                    builder3.AddComponentParameter(190, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
+                    builder3.AddComponentParameter(191, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Receive", false)));
                     builder3.AddAttribute(15, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
                     {
                         builder4.AddMarkupContent(16, @"
@@ -89,6 +112,8 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                         builder3.OpenComponent<MudBlazor.MudButton>(28);
                         builder3.AddComponentParameter(29, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
                         builder3.AddComponentParameter(30, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M12 6c3.79 0 7.17 2.13 8.82 5.5C19.17 14.87 15.79 17 12 17s-7.17-2.13-8.82-5.5C4.83 8.13 8.21 6 12 6m0-2C7 4 2.73 7.11 1 11.5 2.73 15.89 7 19 12 19s9.27-3.11 11-7.5C21.27 7.11 17 4 12 4zm0 5c1.38 0 2.5 1.12 2.5 2.5S13.38 14 12 14s-2.5-1.12-2.5-2.5S10.62 9 12 9m0-2c-2.48 0-4.5 2.02-4.5 4.5S9.52 16 12 16s4.5-2.02 4.5-4.5S14.48 7 12 7z""/>");
+                        builder3.AddComponentParameter(350, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
+                        builder3.AddComponentParameter(351, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Peek", true)));
                         builder3.AddAttribute(31, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
                         {
                             builder4.AddMarkupContent(32, @"
@@ -102,6 +127,8 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                         builder3.OpenComponent<MudBlazor.MudButton>(33);
                         builder3.AddComponentParameter(34, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
                         builder3.AddComponentParameter(35, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M19 3H5c-1.1 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2V5c0-1.1-.9-2-2-2zm0 16H5v-3h3.56c.69 1.19 1.97 2 3.45 2s2.75-.81 3.45-2H19v3zm0-5h-4.99c0 1.1-.9 2-2 2s-2-.9-2-2H5V5h14v9z""/>");
+                        builder3.AddComponentParameter(400, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
+                        builder3.AddComponentParameter(401, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Receive", true)));
                         builder3.AddAttribute(36, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
                         {
                             builder4.AddMarkupContent(37, @"
@@ -121,7 +148,7 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
             builder2.AddAttribute(41, nameof(MudBlazor.MudText.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder3) =>
             {
                 builder3.AddMarkupContent(42, @"
-        Read results panel coming with the read-side wiring task.
+        Choose an endpoint; a button opens the reader with its messages.
     ");
             }));
             builder2.CloseComponent();

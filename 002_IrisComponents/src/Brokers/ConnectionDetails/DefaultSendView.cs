@@ -4,6 +4,7 @@ using Iris.Components.Shared.Snackbar;
 using Iris.Components.Theme;
 using Iris.Contracts.Brokers.Models;
 using Microsoft.AspNetCore.Components;
+using MudBlazor;
 
 namespace Iris.Components.Brokers.ConnectionDetails;
 
