@@ -1,6 +1,10 @@
+using Aldania.Framework.Infrastructure.Keyboard;
 using Iris.Components.Breadcrumbs;
+using Iris.Components.CommandPalette;
+using Iris.Components.Navigation;
 using Iris.Components.Shared;
 using Iris.Components.Theme;
+using Microsoft.AspNetCore.Components;
 using Iris.Components.Brokers;
 using Iris.Components.Brokers.ConnectionDetails;
 using Microsoft.Extensions.DependencyInjection;
@@ -23,9 +27,14 @@ public static class IrisComponentsRegistrationExtensions
         services.Configure<MudBlazor.SnackbarConfiguration>(c => c.SnackbarVariant = MudBlazor.Variant.Text);
         // Packages
         services.AddSingleton<Iris.Contracts.Assemblies.ISampleJsonGenerator, PackageManagement.SampleJsonGenerator>();
+        // Command palette (the framework's, with the navigation commands) and a key binding per page, Alt+1 to Alt+7 by default
+        services.AddCommandPalette();
+        foreach (var (page, i) in NavigationPaletteCommandProvider.Pages.Select((p, i) => (p, i)))
+            services.AddKeyBindingAction(new($"navigate{page.Path}", $"Go to {page.Title}", "Navigation", new(MudBlazor.Utilities.JsKey.Digit1 + i, false, false, true),
+                sp => { sp.GetRequiredService<NavigationManager>().NavigateTo(page.Path); return Task.CompletedTask; }));
         // Brokers: the connection form per broker kind (key: kind name without spaces, lower case), and the
         // views of a connection's details page per transport or kind (keys: letters and digits, lower case)
-        services.AddSingleton(new Dictionary<string, Type> { ["rabbitmq"] = typeof(RabbitMqConnectionData) });
+        services.AddSingleton(new Dictionary<string, Type> { ["rabbitmq"] = typeof(RabbitMqConnectionData), ["amazon"] = typeof(AmazonConnectionData) });
         services.AddSingleton(new EndpointsViewRegistry { ["azureservicebus"] = typeof(AzureServiceBusEndpointsView), ["rabbitmq"] = typeof(RabbitMqEndpointsView) });
         services.AddSingleton<ReadViewRegistry>();
         services.AddSingleton<SendViewRegistry>();
