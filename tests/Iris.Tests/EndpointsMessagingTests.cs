@@ -1,0 +1,127 @@
+using System.Diagnostics;
+using Bunit;
+using Iris.App.Components;
+using Iris.Components.Brokers;
+using Iris.Components.Endpoints;
+using Iris.Components.Endpoints.Pages;
+using Iris.Components.Messaging;
+using Iris.Contracts.Brokers.Models;
+using Iris.Contracts.Messaging.Models;
+using Iris.Contracts.Results;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+
+namespace Iris.Tests;
+
+public class EndpointsMessagingTests : AppTestContext
+{
+    private const string Address = "amqp://127.0.0.1:5672";
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    private class Collect<T> : List<T>, IProgress<T> { public void Report(T value) => Add(value); }
+
+    private IBrokerService Brokers => Services.GetRequiredService<IBrokerService>();
+    private IMessageService Messages => Services.GetRequiredService<IMessageService>();
+
+    private async Task<EndpointDetails> Orders()
+    {
+        await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "RabbitMQ", Uri = Address });
+        return (await Brokers.GetEndpointsAsync()).First(e => e.Name == "orders");
+    }
+
+    private async Task<IReadOnlyList<ReceivedMessageDto>> Peek() => (await Messages.PeekMessagesAsync(Address, "orders", 10)).Value!;
+
+    private Task Send(EndpointDetails endpoint) => Services.GetRequiredService<IMessageSendOrchestrator>()
+        .SendAsync(new SendContext { Json = "{\"id\":1}", Provider = new Provider { Address = Address }, Endpoint = endpoint }, new Collect<Result<bool>>());
+
+    private IRenderedComponent<MainLayout> RenderPage<T>() where T : IComponent =>
+        Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<T>(0); b.CloseComponent(); })));
+
+    private static void Click(IRenderedComponent<MainLayout> cut, string text) => cut.WaitForAssertion(() =>
+        cut.FindAll("button").Last(b => b.TextContent.Trim() == text).Click(), Wait);
+
+    [Fact]
+    public async Task Search_finds_an_endpoint_by_part_of_its_name_and_the_drawer_shows_its_properties()
+    {
+        await Orders();
+        var cut = RenderPage<Endpoints>();
+        cut.WaitForAssertion(() => Assert.Equal(5, cut.FindAll("tbody tr.mud-table-row").Count), Wait);
+
+        cut.Find("input[placeholder=Search]").Input("aymen");
+        cut.WaitForAssertion(() => Assert.Equal("payments", cut.Find("tbody tr.mud-table-row td:nth-child(4)").TextContent.Trim()), Wait);
+        cut.Find("tbody tr.mud-table-row").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("RabbitMQ", cut.FindComponent<EndpointOffcanvas>().Find(".endpoint-properties").TextContent), Wait);
+    }
+
+    [Fact]
+    public async Task Peek_keeps_the_messages_and_receive_removes_them()
+    {
+        var orders = await Orders();
+        await Send(orders);
+        await Send(orders);
+        var cut = RenderPage<Endpoints>();
+        cut.WaitForAssertion(() => cut.FindAll("tbody tr.mud-table-row")[0].Click(), Wait);
+        Click(cut, "Read");
+        Click(cut, "Peek");
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".mud-expand-panel").Count), Wait);
+        Assert.Equal(2, (await Peek()).Count);
+
+        cut.FindComponent<MudNumericField<int>>().Find("input").Change("1");
+        Click(cut, "Receive");
+        Click(cut, "Receive");
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".mud-expand-panel")), Wait);
+        Assert.Single(await Peek());
+    }
+
+    [Fact]
+    public async Task Orchestrator_repeats_after_the_delay_with_the_NServiceBus_envelope_in_the_headers()
+    {
+        var orders = await Orders();
+        var state = Services.GetRequiredService<MessageState>();
+        state.SetRepeat(1);
+        state.SetDelay(1);
+        state.SetFramework("NServiceBus");
+        var results = new Collect<Result<bool>>();
+        var clock = Stopwatch.StartNew();
+
+        await Services.GetRequiredService<IMessageSendOrchestrator>()
+            .SendAsync(new SendContext { Json = "{\"id\":1}", Provider = new Provider { Address = Address }, Endpoint = orders }, results);
+
+        Assert.True(clock.Elapsed >= TimeSpan.FromSeconds(1));
+        Assert.Equal(["Message 1 of 2 sent to orders", "Message 2 of 2 sent to orders"], results.Select(r => r.Message));
+        var read = await Peek();
+        Assert.All(read, m => Assert.Equal("orders", m.Headers["NServiceBus.EnclosedMessageTypes"]));
+        Assert.Equal(read.Select(m => m.Headers["NServiceBus.MessageId"]).Distinct(), read.Select(m => m.MessageId));
+        Assert.False(state.Sending);
+    }
+
+    [Fact]
+    public async Task MassTransit_envelope_wraps_the_body_and_the_additional_properties_become_headers()
+    {
+        var orders = await Orders();
+        var state = Services.GetRequiredService<MessageState>();
+        state.SetFramework("MassTransit");
+        state.AddAdditionalProperty(new DictionaryViewModel { Key = "tenant", Value = "eu" });
+
+        await Send(orders);
+
+        var message = Assert.Single(await Peek());
+        Assert.Contains("\"messageType\":[\"urn:message:orders\"],\"message\":{\"id\":1}", message.Body);
+        Assert.Equal("eu", message.Headers["tenant"]);
+        Assert.Equal("application/vnd.masstransit+json", message.Headers["Content-Type"]);
+    }
+
+    [Fact]
+    public async Task Send_without_an_endpoint_reports_a_failure_and_sends_nothing()
+    {
+        await Orders();
+        var results = new Collect<Result<bool>>();
+
+        await Services.GetRequiredService<IMessageSendOrchestrator>().SendAsync(new SendContext { Json = "{}", Provider = new Provider { Address = Address } }, results);
+
+        Assert.True(Assert.Single(results).Error);
+        Assert.Empty(await Peek());
+    }
+}
