@@ -31,6 +31,11 @@ public static class IrisComponentsRegistrationExtensions
         services.AddSingleton<SendViewRegistry>();
         // MCP server: served under the app's name
         services.Configure<Aldania.Framework.Infrastructure.Mcp.Server.McpServerOptions>(o => o.ServerName = "Iris");
+        // Templates (one state behind both names) and history
+        services.AddScoped<Templates.TemplatesState>();
+        services.AddScoped<Templates.ITemplatesState>(sp => sp.GetRequiredService<Templates.TemplatesState>());
+        services.AddSingleton<Templates.ITemplateResolver, Templates.TemplateResolver>();
+        services.AddScoped<History.HistoryState>();
         return services;
     }
 }

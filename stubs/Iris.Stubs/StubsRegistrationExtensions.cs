@@ -19,6 +19,9 @@ public static class StubsRegistrationExtensions
         // Iris server: brokers
         services.AddSingleton<IrisServer>();
         services.AddScoped<IBrokerService, StandInBrokerService>();
+        // Iris server: history of sends, templates
+        services.AddSingleton<Iris.Components.History.IHistoryService, StandInHistoryService>();
+        services.AddSingleton<Iris.Components.Templates.ITemplateService, StandInTemplateService>();
         return services;
     }
 }
