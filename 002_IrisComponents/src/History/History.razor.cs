@@ -211,7 +211,7 @@ public class HistoryDetailRecordCard : ComponentBase
         __builder.OpenComponent<IrisCard>(0);
         __builder.AddComponentParameter(1, "Title", "Details");
         __builder.AddAttribute(2, "ToolbarContent", 
-        delegate(RenderTreeBuilder __builder2)
+        (RenderFragment)delegate(RenderTreeBuilder __builder2)
         {
             __builder2.OpenComponent<MudToggleGroup<string>>(3);
             __builder2.AddComponentParameter(4, "Class", "border-primary");
@@ -222,7 +222,7 @@ public class HistoryDetailRecordCard : ComponentBase
             __builder2.AddComponentParameter(9, "ValueChanged", 
             EventCallback.Factory.Create<string>(this, __value => _displayFormat = __value));
             __builder2.AddAttribute(10, "ChildContent", 
-            delegate(RenderTreeBuilder __builder3)
+            (RenderFragment)delegate(RenderTreeBuilder __builder3)
             {
                 __builder3.OpenComponent<MudToggleItem<string>>(11);
                 __builder3.AddComponentParameter(12, "Value", "Pretty");
@@ -235,18 +235,18 @@ public class HistoryDetailRecordCard : ComponentBase
             __builder2.CloseComponent();
         });
         __builder.AddAttribute(18, "ChildContent", 
-        delegate(RenderTreeBuilder __builder2)
+        (RenderFragment)delegate(RenderTreeBuilder __builder2)
         {
             // With no details, a placeholder is shown and the toggle has no effect.
             if(Json == null)
             {
                 __builder2.OpenComponent<MudStack>(19);
                 __builder2.AddAttribute(20, "ChildContent", 
-                delegate(RenderTreeBuilder __builder4)
+                (RenderFragment)delegate(RenderTreeBuilder __builder4)
                 {
                     __builder4.OpenComponent<MudText>(21);
                     __builder4.AddAttribute(22, "ChildContent", 
-                    delegate(RenderTreeBuilder __builder5)
+                    (RenderFragment)delegate(RenderTreeBuilder __builder5)
                     {
                         __builder5.AddContent(23, "No Additional Details");
                         

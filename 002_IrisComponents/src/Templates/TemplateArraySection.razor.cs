@@ -1,3 +1,7 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using MudBlazor;
+
 namespace Iris.Components.Templates;
 
 public partial class TemplateArraySection
