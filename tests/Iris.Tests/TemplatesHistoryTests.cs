@@ -1,0 +1,150 @@
+using Bunit;
+using Iris.App.Components;
+using Iris.Components.History;
+using Iris.Components.Templates;
+using Iris.Contracts.Assemblies.Models;
+using Iris.Contracts.Templates.Models;
+using Iris.Stubs;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+
+namespace Iris.Tests;
+
+public class TemplatesHistoryTests : AppTestContext
+{
+    // The stand-in keeps templates in the user's application-data folder: take the test's templates out again.
+    private readonly List<Template> _created = [];
+
+    protected override void Dispose(bool disposing)
+    {
+        foreach (var t in _created) new StandInTemplateService().DeleteTemplateAsync(t.TemplateId).Wait();
+        base.Dispose(disposing);
+    }
+
+    private IRenderedComponent<MainLayout> Page<T>() where T : IComponent =>
+        Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<T>(0); b.CloseComponent(); })));
+
+    [Fact]
+    public async Task Resolver_replaces_expressions_and_keeps_numbers_numbers()
+    {
+        var json = await Services.GetRequiredService<ITemplateResolver>()
+            .ResolveAsync("""{"At":"{{now()}}","N":"{{randomInt(5, 6)}}","X":"{{nope()}}","S":"now()"}""");
+
+        var at = System.Text.Json.JsonDocument.Parse(json).RootElement.GetProperty("At").GetDateTimeOffset();
+        Assert.InRange(DateTimeOffset.Now - at, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+        Assert.EndsWith("\",\"N\":5,\"X\":\"{{nope()}}\",\"S\":\"now()\"}", json);
+    }
+
+    [Fact]
+    public void Field_model_round_trips_json()
+    {
+        const string json = """{"Id":"{{newGuid()}}","Name":"a","Count":3,"Price":1.5,"Ok":true,"Tags":["x","y"],"Ship":{"City":null},"Lines":[{"Sku":"s"}]}""";
+
+        var fields = TemplateFieldModel.FromJson(json);
+
+        Assert.Equal(json, System.Text.Json.Nodes.JsonNode.Parse(TemplateFieldModel.ToJson(fields))!.ToJsonString());
+        Assert.Equal(["string", "string", "int", "decimal", "bool", "string[]", "object", "object[]"], fields.Select(f => f.TypeName));
+        Assert.Equal("newGuid()", fields[0].Expression);
+    }
+
+    [Fact]
+    public void Field_model_from_a_package_type_takes_keyword_types_and_nested_fields()
+    {
+        var props = new List<PropertyData>
+        {
+            new() { Name = "Quantity", TypeName = "Int32" },
+            new() { Name = "Paid", TypeName = "Boolean" },
+            new() { Name = "Status", TypeName = "OrderStatus", Kind = TypeKind.Enum, EnumValues = ["Created", "Paid"] },
+            new() { Name = "Tags", TypeName = "List<String>", Kind = TypeKind.Array, GenericArguments = ["String"] },
+            new() { Name = "ShipTo", TypeName = "Address", Kind = TypeKind.Class, Children = [new() { Name = "Zip", TypeName = "Int32" }] },
+        };
+        var fields = props.Select(TemplateFieldModel.FromPropertyData).ToList();
+        fields[0].Value = 2.0;
+        fields[2].Value = "Paid";
+        fields[3].PrimitiveItems!.Add("t");
+
+        Assert.Equal("""{"Quantity":2,"Paid":false,"Status":"Paid","Tags":["t"],"ShipTo":{"Zip":0}}""",
+            System.Text.Json.Nodes.JsonNode.Parse(TemplateFieldModel.ToJson(fields))!.ToJsonString());
+        Assert.Equal(["int", "bool"], fields.Take(2).Select(f => f.TypeName));
+    }
+
+    [Fact]
+    public async Task Loading_templates_raises_no_change_but_saving_does()
+    {
+        var state = Services.GetRequiredService<TemplatesState>();
+        var changes = 0;
+        state.TemplateStateChanged += () => changes++;
+        var template = new Template { Name = "t1", Json = "{}" };
+        _created.Add(template);
+
+        await state.CreateTemplateAsync(template);
+        await state.GetTemplatesAsync();
+        await state.UpdateTemplateAsync(template, false);
+
+        Assert.Equal(1, changes);
+        Assert.Same(state, Services.GetRequiredService<ITemplatesState>());
+    }
+
+    [Fact]
+    public async Task Templates_page_searches_and_duplicates()
+    {
+        var state = Services.GetRequiredService<TemplatesState>();
+        foreach (var name in new[] { "Orders-test", "Invoices-test" })
+        {
+            var t = new Template { Name = name, Json = "{}" };
+            _created.Add(t);
+            await state.CreateTemplateAsync(t);
+        }
+        var cut = Page<Templates>();
+
+        cut.WaitForAssertion(() => Assert.Contains("Invoices-test", cut.Markup));
+        cut.Find(".mud-toolbar input").Input("orders-t");
+        Assert.DoesNotContain("Invoices-test", cut.Markup);
+        cut.FindAll(".mud-grid .mud-paper button")[1].Click(); // Preview, Duplicate, Rename, ...
+
+        cut.WaitForAssertion(() => Assert.Contains("Orders-test (Copy)", cut.Markup));
+        _created.AddRange(state.Templates!.Where(t => t.Name == "Orders-test (Copy)"));
+    }
+
+    [Fact]
+    public void AddFieldDialog_adds_only_with_a_name()
+    {
+        var cut = Render<MudDialogProvider>();
+        cut.InvokeAsync(() => Services.GetRequiredService<IDialogService>().ShowAsync<AddFieldDialog>("Add Field"));
+        var add = () => cut.FindAll("button").Single(b => b.TextContent.Contains("Add Field"));
+
+        Assert.True(add().HasAttribute("disabled"));
+        cut.Find("input").Input("Customer");
+        Assert.False(add().HasAttribute("disabled"));
+    }
+
+    private IRenderedComponent<MainLayout> HistoryAfterTwoSends()
+    {
+        var server = Services.GetRequiredService<IrisServer>();
+        server.RecordSent("RabbitMQ", "amqp://localhost", "orders:created", """{"id":1}""", [], []);
+        server.RecordSent("RabbitMQ", "amqp://localhost", "invoices:paid", """{"id":2}""", [], []);
+        return Page<Iris.Components.History.History>();
+    }
+
+    [Fact]
+    public void History_shows_sends_newest_first_and_searches()
+    {
+        var cut = HistoryAfterTwoSends();
+
+        cut.WaitForAssertion(() => Assert.Equal(["invoices:paid", "orders:created"],
+            cut.FindAll("tbody tr").Select(r => r.Children[3].TextContent)));
+        cut.Find(".mud-table-toolbar input").Input("orders");
+        Assert.Single(cut.FindAll("tbody tr"));
+    }
+
+    [Fact]
+    public void History_row_expands_to_its_json()
+    {
+        var cut = HistoryAfterTwoSends();
+
+        cut.WaitForElement("tbody tr button").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("amqp://localhost", cut.Find(".mud-table-body").TextContent));
+    }
+}
