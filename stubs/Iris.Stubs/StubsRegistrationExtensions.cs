@@ -21,6 +21,9 @@ public static class StubsRegistrationExtensions
         services.AddScoped<IBrokerService, StandInBrokerService>();
         // Iris server: messages
         services.AddScoped<Iris.Components.Messaging.IMessageService, StandInMessageService>();
+        // Iris server: history of sends, templates
+        services.AddSingleton<Iris.Components.History.IHistoryService, StandInHistoryService>();
+        services.AddSingleton<Iris.Components.Templates.ITemplateService, StandInTemplateService>();
         return services;
     }
 }
