@@ -1,6 +1,7 @@
 using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.Mcp.Server;
 using Aldania.Framework.Infrastructure.MessageBus;
+using Aldania.Framework.Infrastructure.Plugins;
 using Aldania.Framework.Infrastructure.Settings;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -18,6 +19,14 @@ public static class AldaniaFrameworkRegistrationExtensions
         services.AddInitializationStep(sp => sp.GetRequiredService<SettingsProvider>().LoadSettingsAsync());
         // MCP server: state, options and the consumers that start and stop it
         services.AddMcpServerFramework();
+        // Plugins: loaded from the plugins folder at start (after the settings); disabled ones get no messages
+        services.AddSingleton<PluginLoader>();
+        services.AddSingleton<PluginState>();
+        services.AddScoped<PluginContext>();
+        services.AddHttpClient();
+        services.AddScoped<IPluginRegistryService, PluginRegistryService>();
+        services.AddSingleton<IConsumerFilter, DisabledPluginConsumerFilter>();
+        services.AddInitializationStep(sp => sp.GetRequiredService<PluginState>().LoadAsync());
         return services;
     }
 }

@@ -1,5 +1,6 @@
 using Iris.App;
 using Iris.App.Components;
+using Iris.Stubs;
 
 var builder = WebApplication.CreateBuilder(args);
 // Serves the libraries' wwwroot (_content/...) from the build output in any environment, not only Development.
@@ -18,6 +19,7 @@ if (!app.Environment.IsDevelopment())
 
 app.UseAntiforgery();
 app.MapStaticAssets();
+app.MapPluginRegistryStandIn();
 app.MapRazorComponents<App>()
     .AddInteractiveServerRenderMode()
     .AddAdditionalAssemblies(typeof(Iris.Components.Shared.FlexRow).Assembly, typeof(Aldania.Framework.Utilities.Css).Assembly);

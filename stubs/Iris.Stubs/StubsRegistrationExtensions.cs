@@ -19,6 +19,8 @@ public static class StubsRegistrationExtensions
         // Iris server: brokers
         services.AddSingleton<IrisServer>();
         services.AddScoped<IBrokerService, StandInBrokerService>();
+        // Desktop shell: showing a folder (the plugins folder)
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IShowFileService, DesktopShowFileService>();
         return services;
     }
 }

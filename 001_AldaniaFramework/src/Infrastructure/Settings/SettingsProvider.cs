@@ -21,7 +21,7 @@ public class SettingsRegistrationOptions
 	public IList<Type> DiscoveredSettingsTypes { get; } = new List<Type>();
 
 	/// <summary>The JSON file the settings are kept in, in the user's application-data folder.</summary>
-	public string FilePath { get; set; } = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData ),
+	public string FilePath { get; set; } = Path.Combine( System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData ),
 		Assembly.GetEntryAssembly()?.GetName().Name ?? "Aldania", "settings.json" );
 }
 
@@ -35,7 +35,7 @@ public class SettingsProvider( IServiceProvider services, IOptions<SettingsRegis
 	private readonly string _path = options.Value.FilePath;
 
 	/// <summary>A smoke run (started with --smoke) counts the first-run dialogs as seen.</summary>
-	public bool IsSmokeRun { get; } = Environment.GetCommandLineArgs().Contains( "--smoke" );
+	public bool IsSmokeRun { get; } = System.Environment.GetCommandLineArgs().Contains( "--smoke" );
 
 	public T? GetSettings<T>() where T : SettingsBase => _settings.OfType<T>().FirstOrDefault();
 

@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.IO.Compression;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
-using Aldania.Framework.Infrastructure.Components;
 using Aldania.Framework.Infrastructure.Environment;
 using MudBlazor;
 
