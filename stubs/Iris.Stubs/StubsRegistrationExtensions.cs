@@ -24,6 +24,8 @@ public static class StubsRegistrationExtensions
         // Iris server: history of sends, templates
         services.AddSingleton<Iris.Components.History.IHistoryService, StandInHistoryService>();
         services.AddSingleton<Iris.Components.Templates.ITemplateService, StandInTemplateService>();
+        // Desktop shell: showing a folder (the plugins folder)
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IShowFileService, DesktopShowFileService>();
         return services;
     }
 }
