@@ -1,3 +1,4 @@
+using Aldania.Framework.Infrastructure.FeatureFlags;
 using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.Keyboard;
 using Aldania.Framework.Infrastructure.Mcp.Server;
@@ -21,6 +22,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         services.AddKeyBindings();
         // MCP server: state, options and the consumers that start and stop it
         services.AddMcpServerFramework();
+        // Feature flags: the flag service and the state provider behind CascadingFeatureFlagState
+        services.AddFeatureFlags();
         return services;
     }
 }

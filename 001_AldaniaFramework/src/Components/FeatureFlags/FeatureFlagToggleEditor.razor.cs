@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Components;
 using Aldania.Framework.Infrastructure.FeatureFlags;
 
 namespace Aldania.Framework.Components.FeatureFlags;

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Components;
 namespace Aldania.Framework.Components.FeatureFlags;
 public class FeatureFlagView : FeatureFlagCore
 {
