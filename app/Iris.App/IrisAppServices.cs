@@ -1,4 +1,5 @@
 using Aldania.Framework;
+using Aldania.Framework.Infrastructure.Secrets;
 using Iris.Components;
 using Iris.Stubs;
 using MudBlazor.Services;
@@ -13,6 +14,8 @@ public static class IrisAppServices
     public static IServiceCollection AddIrisApp(this IServiceCollection services)
     {
         services.AddMudServices();
+        // Secrets: the stand-in store, before the settings (Program.cs hands it to the state with UseSecretManager)
+        services.AddSecretManager<LocalSecretStore>();
         services.AddAldaniaFramework();
         services.AddIrisComponents();
         services.AddIrisStubs();

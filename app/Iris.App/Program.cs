@@ -1,3 +1,4 @@
+using Aldania.Framework.Infrastructure.Secrets;
 using Iris.App;
 using Iris.App.Components;
 
@@ -10,6 +11,8 @@ builder.Services.AddRazorComponents()
 builder.Services.AddIrisApp();
 
 var app = builder.Build();
+// The secret managers go to the state before the start's initialization loads the settings.
+app.Services.UseSecretManager();
 
 if (!app.Environment.IsDevelopment())
 {

@@ -5,11 +5,7 @@ using Aldania.Framework.Components.Input;
 using MudBlazor;
 using Aldania.Framework.Components.Buttons;
 using Aldania.Framework.Components.Badge;
-using Aldania.Framework.Components.Cards;
-using Aldania.Framework.Components.Collections;
-using Aldania.Framework.Components.Common;
 using Aldania.Framework.Enums;
-using Aldania.Framework.Infrastructure.EventHistory;
 using Aldania.Framework.Infrastructure.Secrets;
 
 namespace Aldania.Framework.Components.Secrets;
