@@ -1,3 +1,4 @@
+using Aldania.Framework.Infrastructure.FeatureFlags;
 using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.Keyboard;
 using Aldania.Framework.Infrastructure.Mcp.Server;
@@ -30,6 +31,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         services.AddScoped<IPluginRegistryService, PluginRegistryService>();
         services.AddSingleton<IConsumerFilter, DisabledPluginConsumerFilter>();
         services.AddInitializationStep(sp => sp.GetRequiredService<PluginState>().LoadAsync());
+        // Feature flags: the flag service and the state provider behind CascadingFeatureFlagState
+        services.AddFeatureFlags();
         return services;
     }
 }
