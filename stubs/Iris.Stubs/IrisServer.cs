@@ -1,7 +1,6 @@
 // Stands in for the Iris server's state: the broker kinds it supports (with the topology that endpoint discovery
 // finds for each, read from brokers.json), the connections that were added, their discovered endpoints and the
 // messages sent to each endpoint (kept until received).
-// finds for each, read from brokers.json), the connections that were added and their discovered endpoints.
 // It also keeps the history of what was sent (RecordSent), newest first.
 // One instance per process, like the server; lock it while reading or changing its lists.
 using System.Text.Json;
