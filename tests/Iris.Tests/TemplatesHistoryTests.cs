@@ -121,9 +121,11 @@ public class TemplatesHistoryTests : AppTestContext
 
     private IRenderedComponent<MainLayout> HistoryAfterTwoSends()
     {
-        var server = Services.GetRequiredService<IrisServer>();
-        server.RecordSent("RabbitMQ", "amqp://localhost", "orders:created", """{"id":1}""", [], []);
-        server.RecordSent("RabbitMQ", "amqp://localhost", "invoices:paid", """{"id":2}""", [], []);
+        Services.GetRequiredService<Iris.Components.Brokers.IBrokerService>()
+            .CreateConnectionAsync(new() { Provider = "RabbitMQ", Uri = "amqp://localhost" }).Wait();
+        foreach (var endpoint in new[] { "orders", "payments" })
+            Services.GetRequiredService<Iris.Components.Messaging.IMessageService>()
+                .SendMessageAsync(new() { Address = "amqp://localhost", MessageType = endpoint, Data = """{"id":1}""" }).Wait();
         return Page<Iris.Components.History.History>();
     }
 
@@ -132,9 +134,9 @@ public class TemplatesHistoryTests : AppTestContext
     {
         var cut = HistoryAfterTwoSends();
 
-        cut.WaitForAssertion(() => Assert.Equal(["invoices:paid", "orders:created"],
+        cut.WaitForAssertion(() => Assert.Equal(["payments", "orders"],
             cut.FindAll("tbody tr").Select(r => r.Children[3].TextContent)));
-        cut.Find(".mud-table-toolbar input").Input("orders");
+        cut.Find(".mud-table-toolbar input").Input("ord");
         Assert.Single(cut.FindAll("tbody tr"));
     }
 
