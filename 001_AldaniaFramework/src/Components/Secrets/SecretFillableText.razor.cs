@@ -15,7 +15,8 @@ public partial class SecretFillableText : MudComponentBase, IDisposable
 
     [Parameter] public string? Value { get; set; }
     [Parameter] public EventCallback<string> ValueChanged { get; set; }
-    [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object>? AdditionalAttributes { get; set; }
+    // MudComponentBase already captures the unmatched attributes (UserAttributes); a second capture throws.
+    private Dictionary<string, object?>? AdditionalAttributes => UserAttributes;
 
     private string? _value;
     private Secret? _selectedSecret;
