@@ -1,9 +1,11 @@
 using Aldania.Framework.Infrastructure.Initialization;
+using Bunit;
 using Aldania.Framework.Infrastructure.MessageBus;
 using Aldania.Framework.Infrastructure.Settings;
 using Aldania.Framework.Infrastructure.Settings.Events;
 using Iris.App;
 using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
 
 namespace Iris.Tests;
 
@@ -48,5 +50,47 @@ public class SettingsTests
         var loaded = second.GetRequiredService<ISettingsProvider>().GetSettings<DemoSettings>()!;
         Assert.Equal((7, Tone.Loud, "prod", 1d), (loaded.Retries, loaded.Tone, loaded.Name, loaded.Zoom));
         Assert.Contains("DemoSettings", seen);
+    }
+}
+
+public class SettingsDialogTests : AppTestContext
+{
+    private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "/settings.json");
+
+    public SettingsDialogTests()
+    {
+        Services.AddSettingsProvider(typeof(DemoSettings).Assembly);
+        Services.Configure<SettingsRegistrationOptions>(o => o.FilePath = _file);
+    }
+
+    private IRenderedComponent<MudDialogProvider> OpenFromTheNavLink()
+    {
+        var cut = Render<MudDialogProvider>();
+        Render<Iris.Components.Settings.SettingsRoute>();
+        cut.WaitForElement(".mf-settings-dialog");
+        return cut;
+    }
+
+    [Fact]
+    public void Settings_dialog_searches_Cancel_reverts_and_Done_saves()
+    {
+        var demo = Services.GetRequiredService<ISettingsProvider>().GetSettings<DemoSettings>()!;
+        var cut = OpenFromTheNavLink();
+        Assert.Equal(5, cut.FindAll("#section-DemoSettings .mf-setting-item").Count);
+
+        cut.Find(".mf-settings-search input").Input("shown in the title");
+        cut.WaitForAssertion(() => Assert.Equal("1", cut.Find(".mf-match-count").TextContent.Trim()), TimeSpan.FromSeconds(2));
+
+        cut.Find("#section-DemoSettings input[type=checkbox]").Change(true);
+        cut.WaitForAssertion(() => Assert.True(demo.Dark));
+        cut.FindAll(".mf-settings-dialog button").Single(b => b.TextContent == "Cancel").Click();
+        Assert.False(demo.Dark);
+        Assert.False(File.Exists(_file));
+
+        cut = OpenFromTheNavLink();
+        cut.Find("#section-DemoSettings input[type=checkbox]").Change(true);
+        cut.WaitForAssertion(() => Assert.True(demo.Dark));
+        cut.FindAll(".mf-settings-dialog button").Single(b => b.TextContent == "Done").Click();
+        cut.WaitForAssertion(() => Assert.Contains("\"Dark\":true", File.ReadAllText(_file)));
     }
 }

@@ -1,0 +1,25 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.JSInterop;
+using MudBlazor;
+
+namespace Iris.Components.Settings;
+
+/// <summary>
+/// Serves the nav menu's "Settings" link: opens the settings dialog and, once it closes, goes back
+/// to the page the user came from.
+/// </summary>
+[Route("/Settings")]
+public class SettingsRoute : ComponentBase
+{
+    [Inject] private IDialogService DialogService { get; set; } = null!;
+    [Inject] private IJSRuntime JS { get; set; } = null!;
+
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (!firstRender) return;
+        // No backdrop close: only Done and Cancel end the dialog, so edits are always kept or reverted.
+        var dialog = await DialogService.ShowAsync<SettingsDialog>("Settings", new DialogOptions { MaxWidth = MaxWidth.Large, FullWidth = true, BackdropClick = false });
+        await dialog.Result;
+        await JS.InvokeVoidAsync("history.back");
+    }
+}
