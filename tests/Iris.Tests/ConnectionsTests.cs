@@ -1,6 +1,7 @@
 using Bunit;
 using Iris.App.Components;
 using Iris.Components.Brokers;
+using Iris.Components.Brokers.ConnectionDetails;
 using Iris.Contracts.Brokers.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -67,5 +68,17 @@ public class ConnectionsTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Contains("1 active connection", cut.Markup), Wait);
         Assert.Contains("sb://iris.servicebus.windows.net/", cut.Markup);
         Assert.Equal("5", cut.FindComponent<MudChip<string>>().Find(".mud-chip-content").TextContent.Trim());
+    }
+
+    [Fact]
+    public async Task Details_page_shows_the_connection_endpoints_through_its_broker_view()
+    {
+        await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "RabbitMQ", Uri = "amqp://127.0.0.1:5672" });
+        var id = (await Brokers.GetProvidersAsync())[0].Id;
+        var cut = Render<ConnectionDetailsPage>(p => p.Add(d => d.Id, id));
+
+        var view = cut.WaitForComponent<RabbitMqEndpointsView>(Wait);
+        cut.WaitForAssertion(() => Assert.Contains("orders.events", view.Markup), Wait);
+        Assert.Contains("Peek", cut.Markup);
     }
 }
