@@ -30,7 +30,7 @@ public class DefaultPluginUrlLoadDialog : ComponentBase
     private IServiceProvider ServiceProvider { get; set; } = default!;
 
     /// <summary>
-    /// The directory where plugins are stored. Defaults to AppContext.BaseDirectory + "plugins".
+    /// The directory where plugins are stored. Defaults to PluginState.PluginDirectory, else AppContext.BaseDirectory + "plugins".
     /// </summary>
     [Parameter]
     public string? PluginsDirectory { get; set; }
@@ -144,6 +144,10 @@ public class DefaultPluginUrlLoadDialog : ComponentBase
     {
         if (!string.IsNullOrEmpty(PluginsDirectory))
             return PluginsDirectory;
+
+        // The plugins folder the other entries use, where the start loads plugins from.
+        if (!string.IsNullOrEmpty(PluginState.PluginDirectory))
+            return PluginState.PluginDirectory;
 
         return Path.Combine(AppContext.BaseDirectory, "plugins");
     }

@@ -329,11 +329,11 @@ public class StandardPluginMenu : ComponentBase, IDisposable
         foreach (var file in files)
         {
             // A file for which the loader returns null is skipped, and the remaining selected
-            // files are still registered.
+            // files are still registered. Importing an installed plugin again replaces it.
             var plugin = PluginLoader.LoadPlugin(file);
             if (plugin != null)
             {
-                await PluginState.RegisterPluginAsync(plugin);
+                await PluginState.RegisterOrUpgradePluginAsync(plugin);
             }
         }
     }
