@@ -1,4 +1,6 @@
+using Aldania.Framework.Infrastructure.FeatureFlags;
 using Aldania.Framework.Infrastructure.Initialization;
+using Aldania.Framework.Infrastructure.Keyboard;
 using Aldania.Framework.Infrastructure.Mcp.Server;
 using Aldania.Framework.Infrastructure.MessageBus;
 using Aldania.Framework.Infrastructure.Plugins;
@@ -17,6 +19,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         // Settings models of this assembly, kept in a JSON file; the start's initialization loads them
         services.AddSettingsProvider(typeof(SettingsBase).Assembly);
         services.AddInitializationStep(sp => sp.GetRequiredService<SettingsProvider>().LoadSettingsAsync());
+        // Key bindings (the user's chords are kept in KeyBindingSettings) and the platform detector
+        services.AddKeyBindings();
         // MCP server: state, options and the consumers that start and stop it
         services.AddMcpServerFramework();
         // Plugins: loaded from the plugins folder at start (after the settings); disabled ones get no messages
@@ -27,6 +31,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         services.AddScoped<IPluginRegistryService, PluginRegistryService>();
         services.AddSingleton<IConsumerFilter, DisabledPluginConsumerFilter>();
         services.AddInitializationStep(sp => sp.GetRequiredService<PluginState>().LoadAsync());
+        // Feature flags: the flag service and the state provider behind CascadingFeatureFlagState
+        services.AddFeatureFlags();
         return services;
     }
 }

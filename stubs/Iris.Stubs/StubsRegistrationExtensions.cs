@@ -19,6 +19,11 @@ public static class StubsRegistrationExtensions
         // Iris server: brokers
         services.AddSingleton<IrisServer>();
         services.AddScoped<IBrokerService, StandInBrokerService>();
+        // Iris server: messages
+        services.AddScoped<Iris.Components.Messaging.IMessageService, StandInMessageService>();
+        // Iris server: history of sends, templates
+        services.AddSingleton<Iris.Components.History.IHistoryService, StandInHistoryService>();
+        services.AddSingleton<Iris.Components.Templates.ITemplateService, StandInTemplateService>();
         // Desktop shell: showing a folder (the plugins folder)
         services.AddScoped<Aldania.Framework.Infrastructure.Files.IShowFileService, DesktopShowFileService>();
         return services;
