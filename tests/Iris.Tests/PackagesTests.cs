@@ -13,13 +13,6 @@ public class PackagesTests : AppTestContext
 {
     private static readonly string SampleDll = Path.Combine(AppContext.BaseDirectory, "SamplePackage.dll");
 
-    // The stand-in keeps uploads in the user's application-data folder: take the test's upload out again.
-    protected override void Dispose(bool disposing)
-    {
-        File.Delete(Path.Combine(PackageServiceStub.Folder, "SamplePackage.dll"));
-        base.Dispose(disposing);
-    }
-
     [Fact]
     public async Task Uploaded_package_is_kept_and_its_type_gives_sample_json()
     {
