@@ -13,15 +13,6 @@ namespace Iris.Tests;
 
 public class TemplatesHistoryTests : AppTestContext
 {
-    // The stand-in keeps templates in the user's application-data folder: take the test's templates out again.
-    private readonly List<Template> _created = [];
-
-    protected override void Dispose(bool disposing)
-    {
-        foreach (var t in _created) new StandInTemplateService().DeleteTemplateAsync(t.TemplateId).Wait();
-        base.Dispose(disposing);
-    }
-
     private IRenderedComponent<MainLayout> Page<T>() where T : IComponent =>
         Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<T>(0); b.CloseComponent(); })));
 
@@ -76,7 +67,6 @@ public class TemplatesHistoryTests : AppTestContext
         var changes = 0;
         state.TemplateStateChanged += () => changes++;
         var template = new Template { Name = "t1", Json = "{}" };
-        _created.Add(template);
 
         await state.CreateTemplateAsync(template);
         await state.GetTemplatesAsync();
@@ -91,11 +81,7 @@ public class TemplatesHistoryTests : AppTestContext
     {
         var state = Services.GetRequiredService<TemplatesState>();
         foreach (var name in new[] { "Orders-test", "Invoices-test" })
-        {
-            var t = new Template { Name = name, Json = "{}" };
-            _created.Add(t);
-            await state.CreateTemplateAsync(t);
-        }
+            await state.CreateTemplateAsync(new Template { Name = name, Json = "{}" });
         var cut = Page<Templates>();
 
         cut.WaitForAssertion(() => Assert.Contains("Invoices-test", cut.Markup));
@@ -104,7 +90,6 @@ public class TemplatesHistoryTests : AppTestContext
         cut.FindAll(".mud-grid .mud-paper button")[1].Click(); // Preview, Duplicate, Rename, ...
 
         cut.WaitForAssertion(() => Assert.Contains("Orders-test (Copy)", cut.Markup));
-        _created.AddRange(state.Templates!.Where(t => t.Name == "Orders-test (Copy)"));
     }
 
     [Fact]
