@@ -106,12 +106,30 @@ public class TemplatesHistoryTests : AppTestContext
 
     private IRenderedComponent<MainLayout> HistoryAfterTwoSends()
     {
+        TwoSends();
+        return Page<Iris.Components.History.History>();
+    }
+
+    private void TwoSends()
+    {
         Services.GetRequiredService<Iris.Components.Brokers.IBrokerService>()
             .CreateConnectionAsync(new() { Provider = "RabbitMQ", Uri = "amqp://localhost" }).Wait();
         foreach (var endpoint in new[] { "orders", "payments" })
             Services.GetRequiredService<Iris.Components.Messaging.IMessageService>()
                 .SendMessageAsync(new() { Address = "amqp://localhost", MessageType = endpoint, Data = """{"id":1}""" }).Wait();
-        return Page<Iris.Components.History.History>();
+    }
+
+    [Fact]
+    public async Task Side_panels_list_the_templates_and_the_sends()
+    {
+        TwoSends();
+        await Services.GetRequiredService<TemplatesState>().CreateTemplateAsync(new Template { Name = "Panel-test", Json = "{}" });
+
+        var history = Render<HistoryPanel>();
+        var templates = Render<TemplatesPanel>();
+
+        history.WaitForAssertion(() => Assert.Equal(["payments", "orders"], history.FindAll(".text-truncate").Select(e => e.TextContent)));
+        templates.WaitForAssertion(() => Assert.Contains("Panel-test", templates.Markup));
     }
 
     [Fact]
