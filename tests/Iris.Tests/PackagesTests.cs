@@ -13,6 +13,14 @@ public class PackagesTests : AppTestContext
 {
     private static readonly string SampleDll = Path.Combine(AppContext.BaseDirectory, "SamplePackage.dll");
 
+    // The page lists what the folder holds: take the test's upload out again.
+    protected override void Dispose(bool disposing)
+    {
+        var upload = Path.Combine(PackageServiceStub.Folder, "SamplePackage.dll");
+        if (File.Exists(upload)) File.Delete(upload);
+        base.Dispose(disposing);
+    }
+
     [Fact]
     public async Task Uploaded_package_is_kept_and_its_type_gives_sample_json()
     {
