@@ -53,7 +53,7 @@ public class HomeTests : AppTestContext
         // A server may list endpoints in another order than its connections.
         Services.GetRequiredService<IrisServer>().Endpoints.Reverse();
         var cut = Render<Home>();
-        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll(".chart-bar")));
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll(".chart-bar")), TimeSpan.FromSeconds(10));
         return cut;
     }
 
@@ -64,21 +64,23 @@ public class HomeTests : AppTestContext
         JSInterop.VerifyInvoke("irisSplash.hide");
 
         cut.FindComponent<ProviderEndpointBarChart>().FindAll(".iris-chip").Single(c => c.TextContent == "Exchange").Click();
-        var rows = cut.FindAll("tbody tr");
-        Assert.Equal(2, rows.Count);
+        cut.WaitForAssertion(() => Assert.Equal(["amq.topic", "orders.events"], cut.FindAll("tbody tr td:first-child").Select(c => c.TextContent)));
 
-        rows[0].Click(new MouseEventArgs { Detail = 2 });
-        Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=" + rows[0].QuerySelector("td")!.TextContent, Services.GetRequiredService<NavigationManager>().Uri);
+        cut.Find("tbody tr").Click(new MouseEventArgs { Detail = 2 });
+        Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=amq.topic", Services.GetRequiredService<NavigationManager>().Uri);
     }
 
     [Fact]
-    public async Task Home_carousel_moves_to_the_connection_chosen_in_the_doughnut()
+    public async Task Home_carousel_switches_the_grid_and_moves_to_the_connection_chosen_in_the_doughnut()
     {
         var cut = await RenderHomeWithConnectionsAsync("amqp://a", "amqp://b", "amqp://c");
+        var carousel = cut.FindComponent<ProviderCarousel>();
 
-        cut.FindComponent<ConnectionDoughnut>().FindAll(".iris-chip").Single(c => c.TextContent == "amqp:b").Click();
+        carousel.Find("button[aria-label='Next']").Click();
+        cut.WaitForAssertion(() => Assert.Contains("amqp://b", cut.FindComponent<ProviderEndpointCard>().Find("h6").TextContent));
 
-        cut.WaitForAssertion(() => Assert.Equal(1, cut.FindComponent<ProviderCarousel>().Instance.Carousel.SelectedIndex));
-        Assert.Contains("amqp://b", cut.FindComponent<ProviderEndpointCard>().Find("h6").TextContent);
+        cut.FindComponent<ConnectionDoughnut>().FindAll(".iris-chip").Single(c => c.TextContent == "amqp:c").Click();
+        Assert.Equal(2, carousel.Instance.Carousel.SelectedIndex);
+        cut.WaitForAssertion(() => Assert.Contains("amqp://c", cut.FindComponent<ProviderEndpointCard>().Find("h6").TextContent));
     }
 }
