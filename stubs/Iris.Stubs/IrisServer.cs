@@ -24,6 +24,7 @@ public class IrisServer
 
     /// <summary>Messages waiting at an endpoint, oldest first; keyed by "address|endpoint" ("|$DeadLetterQueue" appended for its dead letters).</summary>
     public Dictionary<string, List<ReceivedMessageDto>> Messages { get; } = new(StringComparer.OrdinalIgnoreCase);
+
     public List<AuditRecord> History { get; } = [];
 
     /// <summary>Records a send as "Messaging.Sent"; Details hold the send's values as strings (headers and properties as JSON).</summary>

@@ -1,6 +1,7 @@
 // Stands in for the Iris server's message API behind IMessageService: a message sent to an endpoint is kept in
 // IrisServer as the broker would hold it (headers and properties as its headers); peek returns the oldest without
 // taking them, receive takes them. Dead-letter queues are read where the broker kind's capabilities allow.
+// Each send is recorded in the server's history as "Messaging.Sent".
 using Iris.Components.Messaging;
 using Iris.Contracts.Brokers.Models;
 using Iris.Contracts.Messaging.Models;
@@ -27,9 +28,10 @@ public class StandInMessageService(IrisServer server) : IMessageService
 
     public Task<Result<bool>> SendMessageAsync(Message message)
     {
+        EndpointDetails? endpoint;
         lock (server)
         {
-            if (Find(message.Address, message.MessageType) is null)
+            if ((endpoint = Find(message.Address, message.MessageType)) is null)
                 return Task.FromResult<Result<bool>>(new Failure<bool>($"No endpoint {message.MessageType} at {message.Address}."));
             var headers = new Dictionary<string, string>(message.Properties);
             foreach (var (key, value) in message.Headers) headers[key] = value;
@@ -42,8 +44,7 @@ public class StandInMessageService(IrisServer server) : IMessageService
             Queue(message.Address, message.MessageType, false).Add(new ReceivedMessageDto
                 { MessageId = id, Body = message.Data, SizeInBytes = System.Text.Encoding.UTF8.GetByteCount(message.Data), Headers = headers });
         }
-        // TODO(issue-18/19 history store): record this send as "Messaging.Sent" with EventParameters
-        // Provider, Address, Endpoint, Message, Headers (JSON text), Properties (JSON text).
+        server.RecordSent(endpoint.Provider, message.Address, message.MessageType, message.Data, message.Headers, message.Properties);
         return Task.FromResult<Result<bool>>(new Success<bool>(true, $"Sent to {message.MessageType}"));
     }
 

@@ -124,4 +124,28 @@ public class EndpointsMessagingTests : AppTestContext
         Assert.True(Assert.Single(results).Error);
         Assert.Empty(await Peek());
     }
+
+    [Fact]
+    public async Task Send_with_no_connection_chosen_is_stopped_by_the_form_validation()
+    {
+        await Orders();
+        var cut = RenderPage<Messaging>();
+        cut.WaitForComponent<MessageEditor>(Wait);
+        Click(cut, "Send");
+
+        cut.WaitForAssertion(() => Assert.Contains("Required", cut.FindComponent<ProviderSelector>().Markup), Wait);
+        Assert.Empty(await Peek());
+    }
+
+    [Fact]
+    public async Task Recent_history_lists_the_send_and_re_sends_it()
+    {
+        await Send(await Orders());
+        var list = RenderPage<RecentHistoryTabList>().FindComponent<RecentHistoryTabList>();
+        list.WaitForAssertion(() => Assert.Contains("orders", list.Markup), Wait);
+        list.Find("button").Click();
+
+        list.WaitForAssertion(() => Assert.Equal(2, list.FindAll("button").Count), Wait);
+        Assert.Equal(2, (await Peek()).Count);
+    }
 }

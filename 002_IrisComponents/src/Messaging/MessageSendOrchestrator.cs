@@ -20,9 +20,9 @@ public interface IMessageSendOrchestrator
 
 /// <summary>
 /// Sends through IMessageService with the options of MessageState: repeat and delay, the framework envelope
-/// (none, MassTransit or NServiceBus), the additional properties and the Iris headers.
+/// (none, MassTransit or NServiceBus), the additional properties and the Iris headers; then refreshes the history.
 /// </summary>
-public class MessageSendOrchestrator(IMessageService messageService, MessageState state) : IMessageSendOrchestrator
+public class MessageSendOrchestrator(IMessageService messageService, MessageState state, History.HistoryState history) : IMessageSendOrchestrator
 {
     public async Task SendAsync(SendContext context, IProgress<Result<bool>> progress)
     {
@@ -54,6 +54,8 @@ public class MessageSendOrchestrator(IMessageService messageService, MessageStat
         {
             state.SetSending(false);
         }
+        // The sends are now in the user's history: refresh it for the recent-history tab.
+        await history.GetUserHistoryAsync(1, 100);
     }
 
     /// <summary>One message with a new id; the framework's envelope goes into its headers (and, for MassTransit, around the body).</summary>

@@ -202,6 +202,8 @@ namespace Iris.Components.Messaging
             };
 
             await MessageService.SendMessageAsync(message);
+            // The re-send is a send of its own: show it in the list.
+            await HistoryState.GetUserHistoryAsync(1, 100);
         }
     }
 
