@@ -1,4 +1,5 @@
 using Aldania.Framework.Infrastructure.FeatureFlags;
+using Aldania.Framework.Infrastructure.Guards;
 using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.Keyboard;
 using Aldania.Framework.Infrastructure.Mcp.Server;
@@ -33,6 +34,8 @@ public static class AldaniaFrameworkRegistrationExtensions
         services.AddInitializationStep(sp => sp.GetRequiredService<PluginState>().LoadAsync());
         // Feature flags: the flag service and the state provider behind CascadingFeatureFlagState
         services.AddFeatureFlags();
+        // JS guards: which named JS dependencies have loaded
+        services.AddJsGuards();
         return services;
     }
 }

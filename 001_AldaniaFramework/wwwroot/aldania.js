@@ -114,3 +114,13 @@ export function unsubscribeFromScroll(id) {
 	if (subscription) subscription.element.removeEventListener('scroll', subscription.onScroll);
 	scrollSubscriptions.delete(id);
 }
+
+// JS guards (JsGuard): resolves true once a page script has added the name to window.aldaniaReady (a Set), false after the timeout.
+export function waitForJsDependency(name, timeoutMs) {
+	const end = Date.now() + timeoutMs;
+	return new Promise(resolve => (function poll() {
+		if (window.aldaniaReady?.has(name)) resolve(true);
+		else if (Date.now() > end) resolve(false);
+		else setTimeout(poll, 50);
+	})());
+}

@@ -19,6 +19,9 @@ public static class IrisAppServices
         services.AddAldaniaFramework();
         services.AddIrisComponents();
         services.AddIrisStubs();
+        // Native menu: the program's items, shown by the desktop shell, and the commands their ids stand for
+        services.AddScoped<Iris.Components.NativeMenu.INativeMenuService>(_ => new DesktopNativeMenu(IrisNativeMenu.Menus(), IrisNativeMenu.ConnectionItem));
+        services.AddScoped<Iris.Components.NativeMenu.INativeMenuCommandDispatcher, IrisNativeMenu>();
         return services;
     }
 }

@@ -26,6 +26,9 @@ public static class StubsRegistrationExtensions
         services.AddSingleton<Iris.Components.Templates.ITemplateService, StandInTemplateService>();
         // Desktop shell: showing a folder (the plugins folder)
         services.AddScoped<Aldania.Framework.Infrastructure.Files.IShowFileService, DesktopShowFileService>();
+        // Desktop shell: the desktop runtime and the save-file dialog (the native menu is registered by the start, with its items)
+        services.AddSingleton<Aldania.Framework.Infrastructure.Environment.IRuntimeEnvironment, DesktopShellRuntime>();
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileSaveService, FileSaveServiceStub>();
         return services;
     }
 }

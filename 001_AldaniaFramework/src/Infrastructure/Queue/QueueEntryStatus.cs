@@ -1,0 +1,3 @@
+namespace Aldania.Framework.Infrastructure.Queue;
+
+public enum QueueEntryStatus { Pending, Processing, Completed, Failed }

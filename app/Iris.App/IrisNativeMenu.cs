@@ -1,0 +1,37 @@
+using Aldania.Framework.Infrastructure.MessageBus;
+using Iris.Components.Account;
+using Iris.Components.Help;
+using Iris.Components.NativeMenu;
+using Iris.Components.NativeMenu.Commands;
+using Iris.Components.Navigation;
+using Iris.Contracts.Brokers.Models;
+using Iris.Stubs;
+
+namespace Iris.App;
+
+/// <summary>
+/// The program's native menu: the items the desktop shell shows, and the command each item's id stands for,
+/// published on the bus for the consumers in the layout. An id "go:PATH" navigates to PATH.
+/// </summary>
+public class IrisNativeMenu(IMessageBus bus) : INativeMenuCommandDispatcher
+{
+    public static List<NativeMenuItem> Menus() =>
+    [
+        new("File", Items: [new("Upload Package…", "upload-package"), new("Export History as JSON…", "export-history")]),
+        new("Go", Items: [.. NavigationPaletteCommandProvider.Pages.Select(p => new NativeMenuItem(p.Title, "go:" + p.Path))]),
+        new("Connections", Items: []),
+        new("Help", Items: [new("Keyboard Shortcuts", "keyboard-shortcuts"), new("Report a Bug…", "report-bug")]),
+    ];
+
+    public static NativeMenuItem ConnectionItem(Provider provider) => new(provider.Name, $"go:/connections/{provider.Id}");
+
+    public Task HandleMenuItemClickAsync(string menuItemId) => menuItemId switch
+    {
+        "upload-package" => bus.PublishAsync(new TriggerPackageUpload()),
+        "export-history" => bus.PublishAsync(new ExportHistoryAsJson()),
+        "keyboard-shortcuts" => bus.PublishAsync(new ShowDialog(typeof(KeyboardShortcutsDialog), "Keyboard Shortcuts")),
+        "report-bug" => bus.PublishAsync(new ShowDialog(typeof(BugReportDialog), "Report a bug")),
+        _ when menuItemId.StartsWith("go:") => bus.PublishAsync(new NavigateTo(menuItemId[3..])),
+        _ => Task.CompletedTask
+    };
+}
