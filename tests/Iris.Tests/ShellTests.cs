@@ -28,7 +28,7 @@ public class ShellTests : AppTestContext
         Assert.Equal("Messaging", cut.Find(".nav-item a.active").TextContent.Trim());
         Assert.Equal(7, cut.FindAll(".nav-item .nav-text").Count);
 
-        cut.FindAll(".mud-drawer button").Last().Click();
+        cut.Find(".mud-drawer").QuerySelectorAll("button").Last().Click();
 
         Assert.Empty(cut.FindAll(".nav-item .nav-text"));
         Assert.Contains("width:86px", cut.Find(".mud-layout > div > div").GetAttribute("style"));

@@ -1,0 +1,116 @@
+using Aldania.Framework.Components.AppContextDrawer.Commands;
+using Aldania.Framework.Infrastructure.Guards;
+using Aldania.Framework.Infrastructure.MessageBus;
+using Aldania.Framework.Infrastructure.Privacy;
+using Aldania.Framework.Infrastructure.Settings;
+using Bunit;
+using Iris.App;
+using Iris.App.Components;
+using Iris.Components.NativeMenu.Commands;
+using Iris.Contracts.Audit.Models;
+using Iris.Stubs;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Iris.Tests;
+
+public class ContextDrawerTests : AppTestContext
+{
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+    public ContextDrawerTests() =>
+        Services.Configure<SettingsRegistrationOptions>(o => o.FilePath = Path.Combine(_folder, "settings.json"));
+
+    private IRenderedComponent<MainLayout> Layout() => Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(_ => { })));
+
+    private static string? PanelTitle(IRenderedComponent<MainLayout> cut) =>
+        cut.FindAll(".app-context-content:not(.app-context-content-hidden) h6").FirstOrDefault()?.TextContent;
+
+    [Fact]
+    public void Drawer_click_opens_switches_and_closes_a_panel_and_a_double_click_navigates()
+    {
+        var cut = Layout();
+        void Click(string title) => cut.Find($"button[aria-label={title}]").Click();
+
+        Click("Connections");
+        Assert.Equal("Connections", PanelTitle(cut));
+        Click("History");
+        Assert.Equal("History", PanelTitle(cut));
+        Click("History");
+        Assert.Null(PanelTitle(cut));
+
+        cut.Find("button[aria-label=Packages]").DoubleClick();
+        Assert.EndsWith("/Packages", Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task ActivatePanel_message_opens_that_panel()
+    {
+        var cut = Layout();
+        await Services.GetRequiredService<IMessageBus>().PublishAsync(new ActivatePanel("templates"));
+        cut.WaitForAssertion(() => Assert.Equal("Templates", PanelTitle(cut)));
+    }
+
+    [Fact]
+    public void JsGuard_waits_for_its_dependency_and_retries_after_a_timeout()
+    {
+        var wait = JSInterop.SetupModule("./_content/Aldania.Framework/aldania.js").Setup<bool>("waitForJsDependency", i => (string)i.Arguments[0]! == "editor");
+        var cut = Render<JsGuard>(p => p.Add(g => g.Name, "editor").AddChildContent("<p id=\"editor\">editor</p>"));
+        Assert.Empty(cut.Markup.Trim());
+
+        wait.SetResult(false);
+        cut.WaitForAssertion(() => Assert.Contains("Error loading component", cut.Markup));
+        wait.SetResult(true);
+        cut.Find(".js-guard-error-retry").Click();
+        cut.WaitForAssertion(() => cut.Find("#editor"));
+    }
+
+    [Fact]
+    public void Native_menu_items_run_their_commands()
+    {
+        var cut = Layout();
+        void Click(string menu, string item)
+        {
+            cut.FindAll(".native-menu-bar button").Single(b => b.TextContent.Trim() == menu).Click();
+            cut.WaitForAssertion(() => cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Trim() == item).Click());
+        }
+
+        Click("Go", "History");
+        cut.WaitForAssertion(() => Assert.EndsWith("/History", Services.GetRequiredService<NavigationManager>().Uri));
+        Click("Help", "Keyboard Shortcuts");
+        cut.WaitForAssertion(() => Assert.Contains("Keyboard Shortcuts", cut.Find(".mud-dialog").TextContent));
+    }
+
+    [Fact]
+    public async Task History_export_writes_indented_json_or_says_there_is_none()
+    {
+        var cut = Layout();
+        var bus = Services.GetRequiredService<IMessageBus>();
+        await cut.InvokeAsync(() => bus.PublishAsync(new ExportHistoryAsJson()));
+        cut.WaitForAssertion(() => Assert.Contains("No history records to export", cut.Markup));
+
+        Services.GetRequiredService<IrisServer>().History.Add(new AuditRecord { Action = "Sent", Target = "orders" });
+        var file = Path.Combine(Directory.CreateDirectory(_folder).FullName, "export.json");
+        _ = cut.InvokeAsync(() => bus.PublishAsync(new ExportHistoryAsJson()));
+        cut.WaitForElement(".mud-dialog input").Input(file);
+        cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("History exported successfully", cut.Markup));
+        Assert.Contains("\n    \"Target\": \"orders\"", File.ReadAllText(file));
+    }
+
+    [Fact]
+    public async Task Privacy_choice_sets_both_reports_and_is_kept_after_a_restart()
+    {
+        var cut = Layout();
+        cut.WaitForAssertion(() => cut.FindAll(".mf-privacy-dialog button").Single(b => b.TextContent == "Enable Reporting").Click());
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mf-privacy-dialog")));
+
+        var restarted = new ServiceCollection().AddIrisApp()
+            .Configure<SettingsRegistrationOptions>(o => o.FilePath = Path.Combine(_folder, "settings.json")).BuildServiceProvider();
+        await restarted.GetRequiredService<SettingsProvider>().LoadSettingsAsync();
+        var settings = restarted.GetRequiredService<SettingsProvider>().GetSettings<PrivacySettings>()!;
+        Assert.True(settings is { HasSeenPrivacyDialog: true, CrashReportingEnabled: true, ErrorReportingEnabled: true });
+    }
+}
