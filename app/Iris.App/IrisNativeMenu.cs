@@ -4,8 +4,10 @@ using Iris.Components.Help;
 using Iris.Components.NativeMenu;
 using Iris.Components.NativeMenu.Commands;
 using Iris.Components.Navigation;
+using Iris.Components.Settings;
 using Iris.Contracts.Brokers.Models;
 using Iris.Stubs;
+using MudBlazor;
 
 namespace Iris.App;
 
@@ -17,7 +19,7 @@ public class IrisNativeMenu(IMessageBus bus) : INativeMenuCommandDispatcher
 {
     public static List<NativeMenuItem> Menus() =>
     [
-        new("File", Items: [new("Upload Package…", "upload-package"), new("Export History as JSON…", "export-history")]),
+        new("File", Items: [new("Upload Package…", "upload-package"), new("Export History as JSON…", "export-history"), new("Settings…", "settings")]),
         new("Go", Items: [.. NavigationPaletteCommandProvider.Pages.Select(p => new NativeMenuItem(p.Title, "go:" + p.Path))]),
         new("Connections", Items: []),
         new("Help", Items: [new("Keyboard Shortcuts", "keyboard-shortcuts"), new("Report a Bug…", "report-bug")]),
@@ -29,6 +31,7 @@ public class IrisNativeMenu(IMessageBus bus) : INativeMenuCommandDispatcher
     {
         "upload-package" => bus.PublishAsync(new TriggerPackageUpload()),
         "export-history" => bus.PublishAsync(new ExportHistoryAsJson()),
+        "settings" => bus.PublishAsync(new ShowDialog(typeof(SettingsDialog), "Settings", new() { MaxWidth = MaxWidth.Large, FullWidth = true, BackdropClick = false })),
         "keyboard-shortcuts" => bus.PublishAsync(new ShowDialog(typeof(KeyboardShortcutsDialog), "Keyboard Shortcuts")),
         "report-bug" => bus.PublishAsync(new ShowDialog(typeof(BugReportDialog), "Report a bug")),
         _ when menuItemId.StartsWith("go:") => bus.PublishAsync(new NavigateTo(menuItemId[3..])),
