@@ -1,4 +1,5 @@
 using Bunit;
+using Iris.App.Components;
 using Iris.Components.Brokers;
 using Iris.Components.Home;
 using Iris.Contracts.Brokers.Models;
@@ -6,6 +7,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Iris.Stubs;
+using MudBlazor;
 
 namespace Iris.Tests;
 
@@ -82,5 +84,19 @@ public class HomeTests : AppTestContext
         cut.FindComponent<ConnectionDoughnut>().FindAll(".iris-chip").Single(c => c.TextContent == "amqp:c").Click();
         Assert.Equal(2, carousel.Instance.Carousel.SelectedIndex);
         cut.WaitForAssertion(() => Assert.Contains("amqp://c", cut.FindComponent<ProviderEndpointCard>().Find("h6").TextContent));
+    }
+
+    [Fact]
+    public async Task Home_adds_a_first_connection_through_the_dialog_and_shows_it()
+    {
+        var cut = Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<Home>(0); b.CloseComponent(); })));
+        cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Contains("Add Connection")).Click(), TimeSpan.FromSeconds(10));
+        var select = cut.WaitForComponent<MudSelect<SupportedProvider>>();
+        await cut.InvokeAsync(() => select.Instance.SelectOption(cut.FindComponent<AddConnectionDialog>().Instance.SupportedProviders!.First(p => p.Name == "RabbitMQ")));
+        cut.FindComponent<RabbitMqConnectionData>().Find("input").Change("amqp://a");
+        cut.FindAll("button").First(b => b.TextContent.Trim() == "Connect").Click();
+
+        cut.WaitForAssertion(() => Assert.Equal(5, cut.FindAll("tbody tr").Count));
+        Assert.Contains("amqp://a", cut.FindComponent<ProviderCarousel>().Markup);
     }
 }

@@ -383,10 +383,11 @@ namespace Iris.Components.Home
                 }
             }
 
-            // Stays -1 when no endpoint matches, and then the carousel is left where it is.
+            // Stays -1 when no endpoint matches, and then the carousel is left where it is; a first
+            // connection has no carousel yet (it starts at that connection).
             if (index > -1)
             {
-                _providerCarousel.Carousel.MoveTo(index);
+                _providerCarousel?.Carousel.MoveTo(index);
             }
         }
         
