@@ -1,7 +1,10 @@
+using Aldania.Framework.Infrastructure.FeatureFlags;
+using Aldania.Framework.Infrastructure.Guards;
 using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.Keyboard;
 using Aldania.Framework.Infrastructure.Mcp.Server;
 using Aldania.Framework.Infrastructure.MessageBus;
+using Aldania.Framework.Infrastructure.Plugins;
 using Aldania.Framework.Infrastructure.Settings;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -21,6 +24,18 @@ public static class AldaniaFrameworkRegistrationExtensions
         services.AddKeyBindings();
         // MCP server: state, options and the consumers that start and stop it
         services.AddMcpServerFramework();
+        // Plugins: loaded from the plugins folder at start (after the settings); disabled ones get no messages
+        services.AddSingleton<PluginLoader>();
+        services.AddSingleton<PluginState>();
+        services.AddScoped<PluginContext>();
+        services.AddHttpClient();
+        services.AddScoped<IPluginRegistryService, PluginRegistryService>();
+        services.AddSingleton<IConsumerFilter, DisabledPluginConsumerFilter>();
+        services.AddInitializationStep(sp => sp.GetRequiredService<PluginState>().LoadAsync());
+        // Feature flags: the flag service and the state provider behind CascadingFeatureFlagState
+        services.AddFeatureFlags();
+        // JS guards: which named JS dependencies have loaded
+        services.AddJsGuards();
         return services;
     }
 }

@@ -38,8 +38,16 @@ public static class IrisComponentsRegistrationExtensions
         services.AddSingleton(new EndpointsViewRegistry { ["azureservicebus"] = typeof(AzureServiceBusEndpointsView), ["rabbitmq"] = typeof(RabbitMqEndpointsView) });
         services.AddSingleton<ReadViewRegistry>();
         services.AddSingleton<SendViewRegistry>();
+        // Messaging: the send options and the sending of them
+        services.AddScoped<Messaging.MessageState>();
+        services.AddScoped<Messaging.IMessageSendOrchestrator, Messaging.MessageSendOrchestrator>();
         // MCP server: served under the app's name
         services.Configure<Aldania.Framework.Infrastructure.Mcp.Server.McpServerOptions>(o => o.ServerName = "Iris");
+        // Templates (one state behind both names) and history
+        services.AddScoped<Templates.TemplatesState>();
+        services.AddScoped<Templates.ITemplatesState>(sp => sp.GetRequiredService<Templates.TemplatesState>());
+        services.AddSingleton<Templates.ITemplateResolver, Templates.TemplateResolver>();
+        services.AddScoped<History.HistoryState>();
         return services;
     }
 }

@@ -1,5 +1,7 @@
+using Aldania.Framework.Infrastructure.Secrets;
 using Iris.App;
 using Iris.App.Components;
+using Iris.Stubs;
 
 var builder = WebApplication.CreateBuilder(args);
 // Serves the libraries' wwwroot (_content/...) from the build output in any environment, not only Development.
@@ -10,6 +12,8 @@ builder.Services.AddRazorComponents()
 builder.Services.AddIrisApp();
 
 var app = builder.Build();
+// The secret managers go to the state before the start's initialization loads the settings.
+app.Services.UseSecretManager();
 
 if (!app.Environment.IsDevelopment())
 {
@@ -18,6 +22,7 @@ if (!app.Environment.IsDevelopment())
 
 app.UseAntiforgery();
 app.MapStaticAssets();
+app.MapPluginRegistryStandIn();
 app.MapRazorComponents<App>()
     .AddInteractiveServerRenderMode()
     .AddAdditionalAssemblies(typeof(Iris.Components.Shared.FlexRow).Assembly, typeof(Aldania.Framework.Utilities.Css).Assembly);

@@ -19,6 +19,16 @@ public static class StubsRegistrationExtensions
         // Iris server: brokers
         services.AddSingleton<IrisServer>();
         services.AddScoped<IBrokerService, StandInBrokerService>();
+        // Iris server: messages
+        services.AddScoped<Iris.Components.Messaging.IMessageService, StandInMessageService>();
+        // Iris server: history of sends, templates
+        services.AddSingleton<Iris.Components.History.IHistoryService, StandInHistoryService>();
+        services.AddSingleton<Iris.Components.Templates.ITemplateService, StandInTemplateService>();
+        // Desktop shell: showing a folder (the plugins folder)
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IShowFileService, DesktopShowFileService>();
+        // Desktop shell: the desktop runtime and the save-file dialog (the native menu is registered by the start, with its items)
+        services.AddSingleton<Aldania.Framework.Infrastructure.Environment.IRuntimeEnvironment, DesktopShellRuntime>();
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileSaveService, FileSaveServiceStub>();
         return services;
     }
 }

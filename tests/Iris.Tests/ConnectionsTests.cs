@@ -1,6 +1,7 @@
 using Bunit;
 using Iris.App.Components;
 using Iris.Components.Brokers;
+using Iris.Components.Brokers.ConnectionDetails;
 using Iris.Contracts.Brokers.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -56,5 +57,28 @@ public class ConnectionsTests : AppTestContext
 
         cut.WaitForAssertion(() => Assert.Contains("No Connections", cut.Markup), Wait);
         Assert.Empty(await Brokers.GetEndpointsAsync());
+    }
+
+    [Fact]
+    public async Task Connections_panel_lists_the_connections_with_their_endpoint_counts()
+    {
+        await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "Azure Service Bus", ConnectionString = "Endpoint=sb://iris.servicebus.windows.net/;SharedAccessKey=k" });
+        var cut = Render<ConnectionsPanel>();
+
+        cut.WaitForAssertion(() => Assert.Contains("1 active connection", cut.Markup), Wait);
+        Assert.Contains("sb://iris.servicebus.windows.net/", cut.Markup);
+        Assert.Equal("5", cut.FindComponent<MudChip<string>>().Find(".mud-chip-content").TextContent.Trim());
+    }
+
+    [Fact]
+    public async Task Details_page_shows_the_connection_endpoints_through_its_broker_view()
+    {
+        await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "RabbitMQ", Uri = "amqp://127.0.0.1:5672" });
+        var id = (await Brokers.GetProvidersAsync())[0].Id;
+        var cut = Render<ConnectionDetailsPage>(p => p.Add(d => d.Id, id));
+
+        var view = cut.WaitForComponent<RabbitMqEndpointsView>(Wait);
+        cut.WaitForAssertion(() => Assert.Contains("orders.events", view.Markup), Wait);
+        Assert.Contains("Peek", cut.Markup);
     }
 }
