@@ -24,6 +24,7 @@ public class TemplatesHistoryTests : AppTestContext
 
         var at = System.Text.Json.JsonDocument.Parse(json).RootElement.GetProperty("At").GetDateTimeOffset();
         Assert.InRange(DateTimeOffset.Now - at, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+        Assert.DoesNotContain("\\u", json); // "+01:00" as it is, not escaped
         Assert.EndsWith("\",\"N\":5,\"X\":\"{{nope()}}\",\"S\":\"now()\"}", json);
     }
 

@@ -33,7 +33,7 @@ public class TemplateFieldModel
     };
 
     public static string ToJson(List<TemplateFieldModel> fields) =>
-        ToObject(fields).ToJsonString(new JsonSerializerOptions { WriteIndented = true });
+        ToObject(fields).ToJsonString(new JsonSerializerOptions { WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
 
     /// <summary>Names, kinds and types are read from the JSON: objects become Class fields, arrays Array fields.</summary>
     public static List<TemplateFieldModel> FromJson(string json) => JsonNode.Parse(json) is JsonObject o ? FromObject(o) : [];

@@ -41,6 +41,7 @@ public partial class TemplateResolver : ITemplateResolver
         if (!TemplateFunctions.All.TryGetValue(m.Groups[1].Value, out var function)) return m.Value;
         var args = m.Groups[2].Value.Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries);
         var result = function.Invoke(args);
-        return double.TryParse(result, System.Globalization.CultureInfo.InvariantCulture, out _) ? result : JsonSerializer.Serialize(result);
+        return double.TryParse(result, System.Globalization.CultureInfo.InvariantCulture, out _) ? result
+            : JsonSerializer.Serialize(result, new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
     }));
 }
