@@ -1,3 +1,4 @@
+using Aldania.Framework.Infrastructure.Settings;
 using Aldania.Framework.Infrastructure.Keyboard;
 using Iris.Components.Breadcrumbs;
 using Iris.Components.CommandPalette;
@@ -41,6 +42,8 @@ public static class IrisComponentsRegistrationExtensions
         // Messaging: the send options and the sending of them
         services.AddScoped<Messaging.MessageState>();
         services.AddScoped<Messaging.IMessageSendOrchestrator, Messaging.MessageSendOrchestrator>();
+        // Layout: its settings section (reset of the Messaging tab layout)
+        services.AddSettingsProvider(typeof(Layouts.LayoutSettings).Assembly);
         // MCP server: served under the app's name
         services.Configure<Aldania.Framework.Infrastructure.Mcp.Server.McpServerOptions>(o => o.ServerName = "Iris");
         // Templates (one state behind both names) and history

@@ -4,7 +4,9 @@ using Iris.App.Components;
 using Iris.Components.Brokers;
 using Iris.Components.Endpoints;
 using Iris.Components.Endpoints.Pages;
+using Iris.Components.Layouts;
 using Iris.Components.Messaging;
+using Iris.Components.Shared;
 using Iris.Contracts.Brokers.Models;
 using Iris.Contracts.Messaging.Models;
 using Iris.Contracts.Results;
@@ -147,5 +149,20 @@ public class EndpointsMessagingTests : AppTestContext
 
         list.WaitForAssertion(() => Assert.Equal(2, list.FindAll("button").Count), Wait);
         Assert.Equal(2, (await Peek()).Count);
+    }
+
+    [Fact]
+    public async Task Reset_in_the_layout_settings_brings_a_moved_tab_back_to_its_default_zone()
+    {
+        LayoutState.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "/layout.json");
+        var layout = Services.GetRequiredService<LayoutState>();
+        var tabs = await layout.GetLayoutAsync();
+        tabs.First(t => t is RecentHistoryTabList).AreaIdentifier = "top-dropzone";
+        await layout.SaveLayoutAsync(tabs);
+
+        var cut = Render<DynamicComponent>(p => p.Add(d => d.Type, Services.GetRequiredService<LayoutSettings>().BeginningContent));
+        cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Trim() == "Reset").Click(), Wait);
+
+        Assert.Equal("bottom-dropzone", (await new LayoutState().GetLayoutAsync()).First(t => t is RecentHistoryTabList).AreaIdentifier);
     }
 }

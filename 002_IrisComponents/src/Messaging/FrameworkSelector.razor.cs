@@ -60,6 +60,8 @@ public partial class FrameworkSelector : DynamicTabView
                 stack.AddComponentParameter(19, "Items", (IEnumerable<DictionaryViewModel>)MessageState.AdditionalProperties);
                 stack.AddComponentParameter(20, "ReadOnly", false);
                 stack.AddComponentParameter(21, "EditMode", (DataGridEditMode?)DataGridEditMode.Form);
+                // A row click opens its form, so the key and value of a property can be edited.
+                stack.AddComponentParameter(50, "EditTrigger", DataGridEditTrigger.OnRowClick);
                 stack.AddComponentParameter(22, "ColumnResizeMode", ResizeMode.Column);
                 stack.AddAttribute(23, "ToolBarContent", (RenderFragment)(toolbar =>
                 {
