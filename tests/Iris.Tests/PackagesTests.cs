@@ -13,10 +13,11 @@ public class PackagesTests : AppTestContext
 {
     private static readonly string SampleDll = Path.Combine(AppContext.BaseDirectory, "SamplePackage.dll");
 
-    // The stand-in keeps uploads in the user's application-data folder: take the test's upload out again.
+    // The page lists what the folder holds: take the test's upload out again.
     protected override void Dispose(bool disposing)
     {
-        File.Delete(Path.Combine(PackageServiceStub.Folder, "SamplePackage.dll"));
+        var upload = Path.Combine(PackageServiceStub.Folder, "SamplePackage.dll");
+        if (File.Exists(upload)) File.Delete(upload);
         base.Dispose(disposing);
     }
 
