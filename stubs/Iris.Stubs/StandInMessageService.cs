@@ -43,8 +43,6 @@ public class StandInMessageService(IrisServer server) : IMessageService
             var id = headers.GetValueOrDefault("NServiceBus.MessageId") ?? headers.GetValueOrDefault("MessageId") ?? Guid.NewGuid().ToString();
             Queue(message.Address, message.MessageType, false).Add(new ReceivedMessageDto
                 { MessageId = id, Body = message.Data, SizeInBytes = System.Text.Encoding.UTF8.GetByteCount(message.Data), Headers = headers });
-            server.RecordSent(Find(message.Address, message.MessageType)!.Provider, message.Address, message.MessageType, message.Data,
-                message.Headers, message.Properties);
         }
         server.RecordSent(endpoint.Provider, message.Address, message.MessageType, message.Data, message.Headers, message.Properties);
         return Task.FromResult<Result<bool>>(new Success<bool>(true, $"Sent to {message.MessageType}"));

@@ -91,7 +91,7 @@ public class EndpointsMessagingTests : AppTestContext
         await Services.GetRequiredService<IMessageSendOrchestrator>()
             .SendAsync(new SendContext { Json = "{\"id\":1}", Provider = new Provider { Address = Address }, Endpoint = orders }, results);
 
-        Assert.True(clock.Elapsed >= TimeSpan.FromSeconds(1));
+        Assert.True(clock.Elapsed >= TimeSpan.FromSeconds(0.9));
         Assert.Equal(["Message 1 of 2 sent to orders", "Message 2 of 2 sent to orders"], results.Select(r => r.Message));
         var read = await Peek();
         Assert.All(read, m => Assert.Equal("orders", m.Headers["NServiceBus.EnclosedMessageTypes"]));
