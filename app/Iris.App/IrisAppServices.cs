@@ -22,6 +22,7 @@ public static class IrisAppServices
         // Native menu: the program's items, shown by the desktop shell, and the commands their ids stand for
         services.AddScoped<Iris.Components.NativeMenu.INativeMenuService>(_ => new DesktopNativeMenu(IrisNativeMenu.Menus(), IrisNativeMenu.ConnectionItem));
         services.AddScoped<Iris.Components.NativeMenu.INativeMenuCommandDispatcher, IrisNativeMenu>();
+        services.AddSingleton<Aldania.Framework.Infrastructure.MessageBus.IConsumerFilter, IrisNativeMenu.WindowFilter>();
         return services;
     }
 }

@@ -7,6 +7,7 @@ using Iris.Components.Navigation;
 using Iris.Components.Settings;
 using Iris.Contracts.Brokers.Models;
 using Iris.Stubs;
+using Microsoft.AspNetCore.Components;
 using MudBlazor;
 
 namespace Iris.App;
@@ -17,6 +18,9 @@ namespace Iris.App;
 /// </summary>
 public class IrisNativeMenu(IMessageBus bus) : INativeMenuCommandDispatcher
 {
+    /// <summary>The command consumers that this window's layout shows; a command goes to them only (see WindowFilter).</summary>
+    public HashSet<ComponentBase> Consumers { get; } = [];
+
     public static List<NativeMenuItem> Menus() =>
     [
         new("File", Items: [new("Upload Package…", "upload-package"), new("Export History as JSON…", "export-history"), new("Settings…", "settings")]),
@@ -27,7 +31,13 @@ public class IrisNativeMenu(IMessageBus bus) : INativeMenuCommandDispatcher
 
     public static NativeMenuItem ConnectionItem(Provider provider) => new(provider.Name, $"go:/connections/{provider.Id}");
 
-    public Task HandleMenuItemClickAsync(string menuItemId) => menuItemId switch
+    public async Task HandleMenuItemClickAsync(string menuItemId)
+    {
+        WindowFilter.Window.Value = Consumers;
+        await Command(menuItemId);
+    }
+
+    private Task Command(string menuItemId) => menuItemId switch
     {
         "upload-package" => bus.PublishAsync(new TriggerPackageUpload()),
         "export-history" => bus.PublishAsync(new ExportHistoryAsJson()),
@@ -37,4 +47,17 @@ public class IrisNativeMenu(IMessageBus bus) : INativeMenuCommandDispatcher
         _ when menuItemId.StartsWith("go:") => bus.PublishAsync(new NavigateTo(menuItemId[3..])),
         _ => Task.CompletedTask
     };
+
+    /// <summary>
+    /// The bus is shared by every window (circuit): without this filter a menu command would also run in the other open
+    /// windows, and a dialog opened in a window that was left would hold the bus for good. A command published by a
+    /// window's menu reaches only that window's component consumers.
+    /// </summary>
+    public class WindowFilter : IConsumerFilter
+    {
+        internal static readonly AsyncLocal<HashSet<ComponentBase>?> Window = new();
+
+        public bool ShouldInvoke<TMessage>(IConsumer<TMessage> consumer, TMessage message) where TMessage : class =>
+            Window.Value is not { } window || consumer is not IComponentConsumerAdapter adapter || window.Contains(adapter.Component);
+    }
 }

@@ -15,6 +15,13 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Iris.Tests;
 
+/// <summary>A navigation consumer on another window (circuit) of the app.</summary>
+public class OtherWindowNavigation : ComponentConsumer<NavigateTo>
+{
+    public readonly List<string> Paths = [];
+    protected override Task Consume(NavigateTo message, CancellationToken cancellationToken) { Paths.Add(message.Path); return Task.CompletedTask; }
+}
+
 public class ContextDrawerTests : AppTestContext
 {
     private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
@@ -67,8 +74,9 @@ public class ContextDrawerTests : AppTestContext
     }
 
     [Fact]
-    public void Native_menu_items_run_their_commands()
+    public void Native_menu_items_run_their_commands_in_their_own_window_only()
     {
+        var otherWindow = Render<OtherWindowNavigation>().Instance;
         var cut = Layout();
         void Click(string menu, string item)
         {
@@ -78,6 +86,7 @@ public class ContextDrawerTests : AppTestContext
 
         Click("Go", "History");
         cut.WaitForAssertion(() => Assert.EndsWith("/History", Services.GetRequiredService<NavigationManager>().Uri));
+        Assert.Empty(otherWindow.Paths);
         Click("Help", "Keyboard Shortcuts");
         cut.WaitForAssertion(() => Assert.Contains("Keyboard Shortcuts", cut.Find(".mud-dialog").TextContent));
     }
