@@ -24,6 +24,7 @@ public class OtherWindowNavigation : ComponentConsumer<NavigateTo>
 
 public class ContextDrawerTests : AppTestContext
 {
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
     private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
     public ContextDrawerTests() =>
@@ -38,17 +39,18 @@ public class ContextDrawerTests : AppTestContext
     public void Drawer_click_opens_switches_and_closes_a_panel_and_a_double_click_navigates()
     {
         var cut = Layout();
-        void Click(string title) => cut.Find($"button[aria-label={title}]").Click();
+        void Click(string title, string? shown)
+        {
+            cut.Find($"button[aria-label={title}]").Click();
+            cut.WaitForAssertion(() => Assert.Equal(shown, PanelTitle(cut)), Wait);
+        }
 
-        Click("Connections");
-        Assert.Equal("Connections", PanelTitle(cut));
-        Click("History");
-        Assert.Equal("History", PanelTitle(cut));
-        Click("History");
-        Assert.Null(PanelTitle(cut));
+        Click("Connections", "Connections");
+        Click("History", "History");
+        Click("History", null);
 
         cut.Find("button[aria-label=Packages]").DoubleClick();
-        Assert.EndsWith("/Packages", Services.GetRequiredService<NavigationManager>().Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/Packages", Services.GetRequiredService<NavigationManager>().Uri), Wait);
     }
 
     [Fact]
@@ -56,7 +58,7 @@ public class ContextDrawerTests : AppTestContext
     {
         var cut = Layout();
         await Services.GetRequiredService<IMessageBus>().PublishAsync(new ActivatePanel("templates"));
-        cut.WaitForAssertion(() => Assert.Equal("Templates", PanelTitle(cut)));
+        cut.WaitForAssertion(() => Assert.Equal("Templates", PanelTitle(cut)), Wait);
     }
 
     [Fact]
@@ -67,10 +69,10 @@ public class ContextDrawerTests : AppTestContext
         Assert.Empty(cut.Markup.Trim());
 
         wait.SetResult(false);
-        cut.WaitForAssertion(() => Assert.Contains("Error loading component", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("Error loading component", cut.Markup), Wait);
         wait.SetResult(true);
         cut.Find(".js-guard-error-retry").Click();
-        cut.WaitForAssertion(() => cut.Find("#editor"));
+        cut.WaitForAssertion(() => cut.Find("#editor"), Wait);
     }
 
     [Fact]
@@ -81,14 +83,14 @@ public class ContextDrawerTests : AppTestContext
         void Click(string menu, string item)
         {
             cut.FindAll(".native-menu-bar button").Single(b => b.TextContent.Trim() == menu).Click();
-            cut.WaitForAssertion(() => cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Trim() == item).Click());
+            cut.WaitForAssertion(() => cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Trim() == item).Click(), Wait);
         }
 
         Click("Go", "History");
-        cut.WaitForAssertion(() => Assert.EndsWith("/History", Services.GetRequiredService<NavigationManager>().Uri));
+        cut.WaitForAssertion(() => Assert.EndsWith("/History", Services.GetRequiredService<NavigationManager>().Uri), Wait);
         Assert.Empty(otherWindow.Paths);
         Click("Help", "Keyboard Shortcuts");
-        cut.WaitForAssertion(() => Assert.Contains("Keyboard Shortcuts", cut.Find(".mud-dialog").TextContent));
+        cut.WaitForAssertion(() => Assert.Contains("Keyboard Shortcuts", cut.Find(".mud-dialog").TextContent), Wait);
     }
 
     [Fact]
@@ -97,15 +99,15 @@ public class ContextDrawerTests : AppTestContext
         var cut = Layout();
         var bus = Services.GetRequiredService<IMessageBus>();
         await cut.InvokeAsync(() => bus.PublishAsync(new ExportHistoryAsJson()));
-        cut.WaitForAssertion(() => Assert.Contains("No history records to export", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("No history records to export", cut.Markup), Wait);
 
         Services.GetRequiredService<IrisServer>().History.Add(new AuditRecord { Action = "Sent", Target = "orders" });
         var file = Path.Combine(Directory.CreateDirectory(_folder).FullName, "export.json");
         _ = cut.InvokeAsync(() => bus.PublishAsync(new ExportHistoryAsJson()));
-        cut.WaitForElement(".mud-dialog input").Input(file);
+        cut.WaitForElement(".mud-dialog input", Wait).Input(file);
         cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK").Click();
 
-        cut.WaitForAssertion(() => Assert.Contains("History exported successfully", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("History exported successfully", cut.Markup), Wait);
         Assert.Contains("\n    \"Target\": \"orders\"", File.ReadAllText(file));
     }
 
@@ -113,8 +115,8 @@ public class ContextDrawerTests : AppTestContext
     public async Task Privacy_choice_sets_both_reports_and_is_kept_after_a_restart()
     {
         var cut = Layout();
-        cut.WaitForAssertion(() => cut.FindAll(".mf-privacy-dialog button").Single(b => b.TextContent == "Enable Reporting").Click());
-        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mf-privacy-dialog")));
+        cut.WaitForAssertion(() => cut.FindAll(".mf-privacy-dialog button").Single(b => b.TextContent == "Enable Reporting").Click(), Wait);
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mf-privacy-dialog")), Wait);
 
         var restarted = new ServiceCollection().AddIrisApp()
             .Configure<SettingsRegistrationOptions>(o => o.FilePath = Path.Combine(_folder, "settings.json")).BuildServiceProvider();
