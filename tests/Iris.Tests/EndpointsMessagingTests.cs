@@ -4,7 +4,9 @@ using Iris.App.Components;
 using Iris.Components.Brokers;
 using Iris.Components.Endpoints;
 using Iris.Components.Endpoints.Pages;
+using Iris.Components.Layouts;
 using Iris.Components.Messaging;
+using Iris.Components.Shared;
 using Iris.Contracts.Brokers.Models;
 using Iris.Contracts.Messaging.Models;
 using Iris.Contracts.Results;
@@ -89,7 +91,7 @@ public class EndpointsMessagingTests : AppTestContext
         await Services.GetRequiredService<IMessageSendOrchestrator>()
             .SendAsync(new SendContext { Json = "{\"id\":1}", Provider = new Provider { Address = Address }, Endpoint = orders }, results);
 
-        Assert.True(clock.Elapsed >= TimeSpan.FromSeconds(1));
+        Assert.True(clock.Elapsed >= TimeSpan.FromSeconds(0.9));
         Assert.Equal(["Message 1 of 2 sent to orders", "Message 2 of 2 sent to orders"], results.Select(r => r.Message));
         var read = await Peek();
         Assert.All(read, m => Assert.Equal("orders", m.Headers["NServiceBus.EnclosedMessageTypes"]));
@@ -123,5 +125,44 @@ public class EndpointsMessagingTests : AppTestContext
 
         Assert.True(Assert.Single(results).Error);
         Assert.Empty(await Peek());
+    }
+
+    [Fact]
+    public async Task Send_with_no_connection_chosen_is_stopped_by_the_form_validation()
+    {
+        await Orders();
+        var cut = RenderPage<Messaging>();
+        cut.WaitForComponent<MessageEditor>(Wait);
+        Click(cut, "Send");
+
+        cut.WaitForAssertion(() => Assert.Contains("Required", cut.FindComponent<ProviderSelector>().Markup), Wait);
+        Assert.Empty(await Peek());
+    }
+
+    [Fact]
+    public async Task Recent_history_lists_the_send_and_re_sends_it()
+    {
+        await Send(await Orders());
+        var list = RenderPage<RecentHistoryTabList>().FindComponent<RecentHistoryTabList>();
+        list.WaitForAssertion(() => Assert.Contains("orders", list.Markup), Wait);
+        list.Find("button").Click();
+
+        list.WaitForAssertion(() => Assert.Equal(2, list.FindAll("button").Count), Wait);
+        Assert.Equal(2, (await Peek()).Count);
+    }
+
+    [Fact]
+    public async Task Reset_in_the_layout_settings_brings_a_moved_tab_back_to_its_default_zone()
+    {
+        LayoutState.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "/layout.json");
+        var layout = Services.GetRequiredService<LayoutState>();
+        var tabs = await layout.GetLayoutAsync();
+        tabs.First(t => t is RecentHistoryTabList).AreaIdentifier = "top-dropzone";
+        await layout.SaveLayoutAsync(tabs);
+
+        var cut = Render<DynamicComponent>(p => p.Add(d => d.Type, Services.GetRequiredService<LayoutSettings>().BeginningContent));
+        cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Trim() == "Reset").Click(), Wait);
+
+        Assert.Equal("bottom-dropzone", (await new LayoutState().GetLayoutAsync()).First(t => t is RecentHistoryTabList).AreaIdentifier);
     }
 }

@@ -13,15 +13,6 @@ namespace Iris.Tests;
 
 public class TemplatesHistoryTests : AppTestContext
 {
-    // The stand-in keeps templates in the user's application-data folder: take the test's templates out again.
-    private readonly List<Template> _created = [];
-
-    protected override void Dispose(bool disposing)
-    {
-        foreach (var t in _created) new StandInTemplateService().DeleteTemplateAsync(t.TemplateId).Wait();
-        base.Dispose(disposing);
-    }
-
     private IRenderedComponent<MainLayout> Page<T>() where T : IComponent =>
         Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<T>(0); b.CloseComponent(); })));
 
@@ -76,7 +67,6 @@ public class TemplatesHistoryTests : AppTestContext
         var changes = 0;
         state.TemplateStateChanged += () => changes++;
         var template = new Template { Name = "t1", Json = "{}" };
-        _created.Add(template);
 
         await state.CreateTemplateAsync(template);
         await state.GetTemplatesAsync();
@@ -91,11 +81,7 @@ public class TemplatesHistoryTests : AppTestContext
     {
         var state = Services.GetRequiredService<TemplatesState>();
         foreach (var name in new[] { "Orders-test", "Invoices-test" })
-        {
-            var t = new Template { Name = name, Json = "{}" };
-            _created.Add(t);
-            await state.CreateTemplateAsync(t);
-        }
+            await state.CreateTemplateAsync(new Template { Name = name, Json = "{}" });
         var cut = Page<Templates>();
 
         cut.WaitForAssertion(() => Assert.Contains("Invoices-test", cut.Markup));
@@ -104,7 +90,6 @@ public class TemplatesHistoryTests : AppTestContext
         cut.FindAll(".mud-grid .mud-paper button")[1].Click(); // Preview, Duplicate, Rename, ...
 
         cut.WaitForAssertion(() => Assert.Contains("Orders-test (Copy)", cut.Markup));
-        _created.AddRange(state.Templates!.Where(t => t.Name == "Orders-test (Copy)"));
     }
 
     [Fact]
@@ -121,10 +106,30 @@ public class TemplatesHistoryTests : AppTestContext
 
     private IRenderedComponent<MainLayout> HistoryAfterTwoSends()
     {
-        var server = Services.GetRequiredService<IrisServer>();
-        server.RecordSent("RabbitMQ", "amqp://localhost", "orders:created", """{"id":1}""", [], []);
-        server.RecordSent("RabbitMQ", "amqp://localhost", "invoices:paid", """{"id":2}""", [], []);
+        TwoSends();
         return Page<Iris.Components.History.History>();
+    }
+
+    private void TwoSends()
+    {
+        Services.GetRequiredService<Iris.Components.Brokers.IBrokerService>()
+            .CreateConnectionAsync(new() { Provider = "RabbitMQ", Uri = "amqp://localhost" }).Wait();
+        foreach (var endpoint in new[] { "orders", "payments" })
+            Services.GetRequiredService<Iris.Components.Messaging.IMessageService>()
+                .SendMessageAsync(new() { Address = "amqp://localhost", MessageType = endpoint, Data = """{"id":1}""" }).Wait();
+    }
+
+    [Fact]
+    public async Task Side_panels_list_the_templates_and_the_sends()
+    {
+        TwoSends();
+        await Services.GetRequiredService<TemplatesState>().CreateTemplateAsync(new Template { Name = "Panel-test", Json = "{}" });
+
+        var history = Render<HistoryPanel>();
+        var templates = Render<TemplatesPanel>();
+
+        history.WaitForAssertion(() => Assert.Equal(["payments", "orders"], history.FindAll(".text-truncate").Select(e => e.TextContent)));
+        templates.WaitForAssertion(() => Assert.Contains("Panel-test", templates.Markup));
     }
 
     [Fact]
@@ -132,9 +137,9 @@ public class TemplatesHistoryTests : AppTestContext
     {
         var cut = HistoryAfterTwoSends();
 
-        cut.WaitForAssertion(() => Assert.Equal(["invoices:paid", "orders:created"],
+        cut.WaitForAssertion(() => Assert.Equal(["payments", "orders"],
             cut.FindAll("tbody tr").Select(r => r.Children[3].TextContent)));
-        cut.Find(".mud-table-toolbar input").Input("orders");
+        cut.Find(".mud-table-toolbar input").Input("ord");
         Assert.Single(cut.FindAll("tbody tr"));
     }
 
