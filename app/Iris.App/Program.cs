@@ -15,11 +15,6 @@ var app = builder.Build();
 // The secret managers go to the state before the start's initialization loads the settings.
 app.Services.UseSecretManager();
 
-if (!app.Environment.IsDevelopment())
-{
-    app.UseExceptionHandler("/Error", createScopeForErrors: true);
-}
-
 app.UseAntiforgery();
 app.MapStaticAssets();
 app.MapPluginRegistryStandIn();
