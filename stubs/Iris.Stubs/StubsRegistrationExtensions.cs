@@ -8,8 +8,10 @@ public static class StubsRegistrationExtensions
 {
     public static IServiceCollection AddIrisStubs(this IServiceCollection services)
     {
-        // Desktop shell: link opening
-        services.AddScoped<Aldania.Framework.Infrastructure.ILinkOpenService, DesktopLinkOpenService>();
+        // Desktop shell: opening a link, showing a folder (the plugins folder)
+        services.AddScoped<DesktopShellReports>();
+        services.AddScoped<Aldania.Framework.Infrastructure.ILinkOpenService>(sp => sp.GetRequiredService<DesktopShellReports>());
+        services.AddScoped<Aldania.Framework.Infrastructure.Files.IShowFileService>(sp => sp.GetRequiredService<DesktopShellReports>());
         // Iris server: bug reports.
         services.AddSingleton<AdminServiceStandIn>();
         services.AddSingleton<Iris.Components.Admin.IAdminService>(sp => sp.GetRequiredService<AdminServiceStandIn>());
@@ -24,8 +26,6 @@ public static class StubsRegistrationExtensions
         // Iris server: history of sends, templates
         services.AddSingleton<Iris.Components.History.IHistoryService, StandInHistoryService>();
         services.AddSingleton<Iris.Components.Templates.ITemplateService, StandInTemplateService>();
-        // Desktop shell: showing a folder (the plugins folder)
-        services.AddScoped<Aldania.Framework.Infrastructure.Files.IShowFileService, DesktopShowFileService>();
         // Desktop shell: the desktop runtime and the save-file dialog (the native menu is registered by the start, with its items)
         services.AddSingleton<Aldania.Framework.Infrastructure.Environment.IRuntimeEnvironment, DesktopShellRuntime>();
         services.AddScoped<Aldania.Framework.Infrastructure.Files.IFileSaveService, FileSaveServiceStub>();
