@@ -48,7 +48,7 @@ public class FileSaveServiceStub(IDialogService dialogs) : IFileSaveService
     public async Task<string?> PromptFileSaveAsync(string defaultName, string extension)
     {
         var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), $"{defaultName}.{extension}");
-        var dialog = await dialogs.ShowAsync<PathDialog>("Save File", new DialogParameters { ["Path"] = path, ["Hint"] = $"A .{extension} file" });
+        var dialog = await dialogs.ShowAsync<PathDialog>("Save File", new DialogParameters { ["Path"] = path, ["Hint"] = $"A .{extension} file", ["Save"] = true });
         return await dialog.Result is { Canceled: false, Data: string chosen } ? chosen : null;
     }
 

@@ -8,7 +8,7 @@ namespace Iris.Stubs;
 public class LocalSecretStore(string? filePath = null) : ISecretManager, ISecretSearcher, ISecretWriter
 {
     private readonly string _path = filePath ??
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Iris", "secrets.json");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Iris", "secrets.json");
 
     public string Name => "Local Secret Store";
 

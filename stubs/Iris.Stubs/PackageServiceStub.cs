@@ -11,7 +11,7 @@ namespace Iris.Stubs;
 public class PackageServiceStub : IPackageService
 {
     public static readonly string Folder =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Iris", "Packages");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Iris", "Packages");
 
     public Task<List<AssemblyData>> GetLoadedAssembliesAsync() => Task.FromResult(
         Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.dll").Order().Select(Read).ToList() : new List<AssemblyData>());

@@ -13,15 +13,15 @@ public class StandInBrokerService(IrisServer server) : IBrokerService
     private T Locked<T>(Func<T> read) { lock (server) return read(); }
 
     public Task<List<SupportedProvider>> GetSupportedProvidersAsync() =>
-        Task.FromResult(server.Kinds.Select(k => new SupportedProvider { Name = k.Name, Icon = k.Icon, Product = k.Product }).ToList());
+        Later(server.Kinds.Select(k => new SupportedProvider { Name = k.Name, Icon = k.Icon, Product = k.Product }).ToList());
 
-    public Task<List<Provider>> GetProvidersAsync() => Task.FromResult(Locked(() => server.Connections.ToList()));
+    public Task<List<Provider>> GetProvidersAsync() => Later(Locked(() => server.Connections.ToList()));
 
-    public Task<Provider?> GetConnectionByIdAsync(Guid id) => Task.FromResult(Locked(() => server.Connections.FirstOrDefault(c => c.Id == id)));
+    public Task<Provider?> GetConnectionByIdAsync(Guid id) => Later(Locked(() => server.Connections.FirstOrDefault(c => c.Id == id)));
 
-    public Task<List<EndpointDetails>> GetEndpointsAsync() => Task.FromResult(Locked(() => server.Endpoints.ToList()));
+    public Task<List<EndpointDetails>> GetEndpointsAsync() => Later(Locked(() => server.Endpoints.ToList()));
 
-    public Task RefreshDataAsync() => Task.CompletedTask;
+    public async Task RefreshDataAsync() => await Task.Yield();
 
     public Task<Result<CreateConnectionResponse>> CreateConnectionAsync(ConnectionData data)
     {
@@ -44,7 +44,7 @@ public class StandInBrokerService(IrisServer server) : IBrokerService
             server.Connections.Add(new Provider { Id = Guid.NewGuid(), Address = address, Name = kind.Name, Endpoints = endpoints.Count, Transport = kind.Transport, TransportDisplay = kind.TransportDisplay });
             server.Endpoints.AddRange(endpoints);
         }
-        return Task.FromResult<Result<CreateConnectionResponse>>(new Success<CreateConnectionResponse>(new CreateConnectionResponse { Address = address, Endpoints = endpoints }, $"Connected to {address}"));
+        return Later<Result<CreateConnectionResponse>>(new Success<CreateConnectionResponse>(new CreateConnectionResponse { Address = address, Endpoints = endpoints }, $"Connected to {address}"));
     }
 
     public Task<Result<DeleteConnectionResponse>> DeleteConnectionAsync(string address)
@@ -55,16 +55,19 @@ public class StandInBrokerService(IrisServer server) : IBrokerService
                 return Fail<DeleteConnectionResponse>($"No connection to {address}.");
             server.Endpoints.RemoveAll(e => string.Equals(e.Address, address, StringComparison.OrdinalIgnoreCase));
         }
-        return Task.FromResult<Result<DeleteConnectionResponse>>(new Success<DeleteConnectionResponse>(new DeleteConnectionResponse(), $"Deleted {address}"));
+        return Later<Result<DeleteConnectionResponse>>(new Success<DeleteConnectionResponse>(new DeleteConnectionResponse(), $"Deleted {address}"));
     }
 
-    public Task<ReaderCapabilitiesDto?> GetReaderCapabilitiesAsync(string address) => Task.FromResult(Locked(() =>
+    public Task<ReaderCapabilitiesDto?> GetReaderCapabilitiesAsync(string address) => Later(Locked(() =>
         server.Kinds.FirstOrDefault(k => k.Name == server.Connections.FirstOrDefault(c => string.Equals(c.Address, address, StringComparison.OrdinalIgnoreCase))?.Name)?.Capabilities));
 
-    public Task<EndpointPropertiesDto?> GetEndpointPropertiesAsync(string address, string endpointName, string? type) => Task.FromResult(Locked(() =>
+    public Task<EndpointPropertiesDto?> GetEndpointPropertiesAsync(string address, string endpointName, string? type) => Later(Locked(() =>
         server.Endpoints.FirstOrDefault(e => string.Equals(e.Address, address, StringComparison.OrdinalIgnoreCase) && e.Name == endpointName && (type == null || e.Type == type)) is { } e
             ? new EndpointPropertiesDto { Properties = [new("Name", e.Name), new("Type", e.Type), new("Broker", e.Provider), new("Address", e.Address)] }
             : null));
 
-    private static Task<Result<T>> Fail<T>(string message) => Task.FromResult<Result<T>>(new Failure<T>(message));
+    private static Task<Result<T>> Fail<T>(string message) => Later<Result<T>>(new Failure<T>(message));
+
+    // The server answers over the network: no call completes before its caller has gone on.
+    private static async Task<T> Later<T>(T value) { await Task.Yield(); return value; }
 }

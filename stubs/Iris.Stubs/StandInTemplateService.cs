@@ -9,7 +9,7 @@ namespace Iris.Stubs;
 public class StandInTemplateService : ITemplateService
 {
     public static readonly string FilePath =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Iris", "templates.json");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Iris", "templates.json");
 
     public Task<List<Template>> GetTemplatesAsync()
     {

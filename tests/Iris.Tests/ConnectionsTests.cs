@@ -25,6 +25,8 @@ public class ConnectionsTests : AppTestContext
     public async Task Added_connection_is_listed_with_its_discovered_endpoints()
     {
         var cut = RenderConnections();
+        // The page renders again once it has loaded the brokers that its add dialog offers.
+        cut.WaitForAssertion(() => Assert.True(cut.FindComponent<Connections>().RenderCount > 1), Wait);
         Click(cut, "Add Connection");
         var select = cut.WaitForComponent<MudSelect<SupportedProvider>>(Wait);
         await cut.InvokeAsync(() => select.Instance.SelectOption(cut.FindComponent<AddConnectionDialog>().Instance.SupportedProviders!.First(p => p.Name == "RabbitMQ")));
@@ -51,7 +53,7 @@ public class ConnectionsTests : AppTestContext
     {
         await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "RabbitMQ", Uri = "amqp://127.0.0.1:5672" });
         var cut = RenderConnections();
-        cut.FindComponent<ConnectionCard>().Find("button.icon-btn-danger").Click();
+        cut.WaitForAssertion(() => cut.FindComponent<ConnectionCard>().Find("button.icon-btn-danger").Click(), Wait);
         Assert.Contains("Are you sure", cut.FindComponent<DeleteConnectionModal>().Markup);
         Click(cut, "Delete");
 

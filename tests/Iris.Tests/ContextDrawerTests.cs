@@ -82,7 +82,7 @@ public class ContextDrawerTests : AppTestContext
         var cut = Layout();
         void Click(string menu, string item)
         {
-            cut.FindAll(".native-menu-bar button").Single(b => b.TextContent.Trim() == menu).Click();
+            cut.WaitForAssertion(() => cut.FindAll(".native-menu-bar button").Single(b => b.TextContent.Trim() == menu).Click(), Wait);
             cut.WaitForAssertion(() => cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Trim() == item).Click(), Wait);
         }
 

@@ -10,6 +10,7 @@ using Iris.Components.Shared;
 using Iris.Contracts.Brokers.Models;
 using Iris.Contracts.Messaging.Models;
 using Iris.Contracts.Results;
+using Iris.Stubs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
@@ -164,5 +165,27 @@ public class EndpointsMessagingTests : AppTestContext
         cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Trim() == "Reset").Click(), Wait);
 
         Assert.Equal("bottom-dropzone", (await new LayoutState().GetLayoutAsync()).First(t => t is RecentHistoryTabList).AreaIdentifier);
+    }
+
+    [Fact]
+    public async Task Dead_letter_peek_shows_and_receive_takes_the_dead_letters_only()
+    {
+        const string bus = "sb://bus.servicebus.windows.net/";
+        await Brokers.CreateConnectionAsync(new ConnectionData { Provider = "Azure Service Bus", ConnectionString = $"Endpoint={bus};SharedAccessKey=k" });
+        var server = Services.GetRequiredService<IrisServer>();
+        server.Messages[$"{bus}|orders|$DeadLetterQueue"] = [new ReceivedMessageDto { MessageId = "dead-1", Body = "{}" }];
+        server.Messages[$"{bus}|orders"] = [new ReceivedMessageDto { MessageId = "live-1", Body = "{}" }];
+        var cut = RenderPage<Endpoints>();
+        cut.WaitForAssertion(() => cut.FindAll("tbody tr.mud-table-row").First(r => r.TextContent.Contains("orders")).Click(), Wait);
+        Click(cut, "Read");
+        cut.WaitForComponent<MudSwitch<bool>>(Wait).Find("input").Change(true);
+
+        Click(cut, "Peek");
+        cut.WaitForAssertion(() => Assert.Contains("dead-1", Assert.Single(cut.FindAll(".mud-expand-panel")).TextContent), Wait);
+        Click(cut, "Receive");
+        Click(cut, "Receive");
+
+        cut.WaitForAssertion(() => Assert.Empty(server.Messages[$"{bus}|orders|$DeadLetterQueue"]), Wait);
+        Assert.Equal("live-1", Assert.Single((await Messages.PeekMessagesAsync(bus, "orders", 10)).Value!).MessageId);
     }
 }

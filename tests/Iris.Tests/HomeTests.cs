@@ -2,6 +2,7 @@ using Bunit;
 using Iris.App.Components;
 using Iris.Components.Brokers;
 using Iris.Components.Home;
+using Iris.Components.Shared;
 using Iris.Contracts.Brokers.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -69,7 +70,7 @@ public class HomeTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Equal(["amq.topic", "orders.events"], cut.FindAll("tbody tr td:first-child").Select(c => c.TextContent)));
 
         cut.Find("tbody tr").Click(new MouseEventArgs { Detail = 2 });
-        Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=amq.topic", Services.GetRequiredService<NavigationManager>().Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=amq.topic", Services.GetRequiredService<NavigationManager>().Uri));
     }
 
     [Fact]
@@ -82,7 +83,7 @@ public class HomeTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Contains("amqp://b", cut.FindComponent<ProviderEndpointCard>().Find("h6").TextContent));
 
         cut.FindComponent<ConnectionDoughnut>().FindAll(".iris-chip").Single(c => c.TextContent == "amqp:c").Click();
-        Assert.Equal(2, carousel.Instance.Carousel.SelectedIndex);
+        cut.WaitForAssertion(() => Assert.Equal(2, carousel.Instance.Carousel.SelectedIndex));
         cut.WaitForAssertion(() => Assert.Contains("amqp://c", cut.FindComponent<ProviderEndpointCard>().Find("h6").TextContent));
     }
 
@@ -92,11 +93,24 @@ public class HomeTests : AppTestContext
         var cut = Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<Home>(0); b.CloseComponent(); })));
         cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Contains("Add Connection")).Click(), TimeSpan.FromSeconds(10));
         var select = cut.WaitForComponent<MudSelect<SupportedProvider>>();
+        cut.WaitForAssertion(() => Assert.NotNull(cut.FindComponent<AddConnectionDialog>().Instance.SupportedProviders));
         await cut.InvokeAsync(() => select.Instance.SelectOption(cut.FindComponent<AddConnectionDialog>().Instance.SupportedProviders!.First(p => p.Name == "RabbitMQ")));
         cut.FindComponent<RabbitMqConnectionData>().Find("input").Change("amqp://a");
         cut.FindAll("button").First(b => b.TextContent.Trim() == "Connect").Click();
 
         cut.WaitForAssertion(() => Assert.Equal(5, cut.FindAll("tbody tr").Count));
         Assert.Contains("amqp://a", cut.FindComponent<ProviderCarousel>().Markup);
+    }
+
+    [Fact]
+    public async Task Home_charts_follow_refresh_endpoints_after_a_connection_is_added_elsewhere()
+    {
+        var cut = await RenderHomeWithConnectionsAsync("amqp://a");
+        await Services.GetRequiredService<IBrokerService>().CreateConnectionAsync(new ConnectionData { Provider = "RabbitMQ", Uri = "amqp://b" });
+
+        cut.FindComponents<RefreshButton>().Single(b => b.Instance.Title == "Refresh Endpoints").Find("button").Click();
+
+        cut.WaitForAssertion(() => Assert.Equal("10", cut.FindComponent<ProviderEndpointBarChart>().Find("h1").TextContent), TimeSpan.FromSeconds(10));
+        Assert.Equal(2, cut.FindComponent<ConnectionDoughnut>().FindAll(".chart-slice").Count);
     }
 }

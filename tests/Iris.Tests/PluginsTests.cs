@@ -53,13 +53,13 @@ public class PluginsTests : AppTestContext
         var cut = Layout();
         void OpenMenu() => cut.Find("div:has(> .text-transform-none)").TriggerEvent("onpointerenter", new PointerEventArgs());
         OpenMenu();
-        cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Contains("Import Plugin")).Click();
+        cut.WaitForAssertion(() => cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Contains("Import Plugin")).Click());
         cut.WaitForElement(".mud-dialog input").Input(SampleDll);
-        cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK").Click();
+        cut.WaitForAssertion(() => cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK" && !b.HasAttribute("disabled")).Click());
 
         cut.WaitForAssertion(() => Assert.Single(State.Plugins));
         OpenMenu();
-        Assert.Contains(cut.FindAll(".mud-menu-item"), i => i.TextContent.Contains("Sample Plugin"));
+        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".mud-menu-item"), i => i.TextContent.Contains("Sample Plugin")));
         Assert.True(File.Exists(Path.Combine(_folder, "plugins", "SamplePlugin", "SamplePlugin.dll")));
     }
 

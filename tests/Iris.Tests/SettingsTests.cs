@@ -84,7 +84,7 @@ public class SettingsDialogTests : AppTestContext
         cut.Find("#section-DemoSettings input[type=checkbox]").Change(true);
         cut.WaitForAssertion(() => Assert.True(demo.Dark));
         cut.FindAll(".mf-settings-dialog button").Single(b => b.TextContent == "Cancel").Click();
-        Assert.False(demo.Dark);
+        cut.WaitForAssertion(() => Assert.False(demo.Dark));
         Assert.False(File.Exists(_file));
 
         cut = OpenFromTheNavLink();

@@ -30,7 +30,7 @@ public class ShellTests : AppTestContext
 
         cut.Find(".mud-drawer").QuerySelectorAll("button").Last().Click();
 
-        Assert.Empty(cut.FindAll(".nav-item .nav-text"));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".nav-item .nav-text")));
         Assert.Contains("width:86px", cut.Find(".mud-layout > div > div").GetAttribute("style"));
     }
 
@@ -51,9 +51,9 @@ public class ShellTests : AppTestContext
         var state = Services.GetRequiredService<IrisAppState>();
 
         cut.Find("button[aria-label=theme]").Click();
-        Assert.Equal((ThemeMode.Light, false), (state.ThemeMode, state.IsDarkMode));
+        cut.WaitForAssertion(() => Assert.Equal((ThemeMode.Light, false), (state.ThemeMode, state.IsDarkMode)));
         cut.Find("button[aria-label=theme]").Click();
-        Assert.Equal((ThemeMode.Dark, true), (state.ThemeMode, state.IsDarkMode));
+        cut.WaitForAssertion(() => Assert.Equal((ThemeMode.Dark, true), (state.ThemeMode, state.IsDarkMode)));
     }
 
     [Fact]
@@ -89,4 +89,17 @@ public class ShellTests : AppTestContext
         Assert.Contains("12345678901", cut.Markup);
         Assert.Contains((123456.789).ToString(), cut.Markup);
     }
+
+    [Fact]
+    public void Json_tree_gives_an_array_one_row_with_a_child_row_per_element_and_shows_a_root_array()
+    {
+        var cut = Render<JsonTreeView>(p => p.Add(t => t.Json, """{"a":[1,"x",{"b":true}],"e":[]}"""));
+        var root = Render<JsonTreeView>(p => p.Add(t => t.Json, "[1,2]"));
+
+        Assert.Equal(["aArray3", "01", "1x", "2Object1", "btrue", "eArray0"], Rows(cut));
+        Assert.Equal(["01", "12"], Rows(root));
+    }
+
+    private static IEnumerable<string> Rows(IRenderedComponent<JsonTreeView> tree) =>
+        tree.FindAll(".mud-treeview-item-content").Select(r => string.Concat(r.TextContent.Where(c => !char.IsWhiteSpace(c))));
 }

@@ -1,5 +1,8 @@
 using System.Runtime.CompilerServices;
 
+// The test classes share that folder (settings, plugins), so they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Iris.Tests;
 
 internal static class TestAppData

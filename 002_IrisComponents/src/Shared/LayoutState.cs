@@ -8,7 +8,7 @@ namespace Iris.Components.Shared;
 /// </summary>
 public class LayoutState
 {
-    public static string FilePath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Iris", "layout.json");
+    public static string FilePath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Iris", "layout.json");
 
     public List<DynamicTabView> Layout { get; private set; } = new();
     public event Action? LayoutStateChanged;

@@ -13,7 +13,7 @@ public class PluginSettings : SettingsBase
 	public bool PluginsActive { get; set; } = true;
 
 	[Setting( "Plugins folder" )]
-	public string PluginDirectory { get; set; } = Path.Combine( System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData ),
+	public string PluginDirectory { get; set; } = Path.Combine( System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.Create ),
 		System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name ?? "Aldania", "plugins" );
 
 	[Setting( "Plugin registry", Description = "Address of the registry's index; a relative one is taken from the app's own address" )]

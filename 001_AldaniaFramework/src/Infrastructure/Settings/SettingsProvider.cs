@@ -21,7 +21,7 @@ public class SettingsRegistrationOptions
 	public IList<Type> DiscoveredSettingsTypes { get; } = new List<Type>();
 
 	/// <summary>The JSON file the settings are kept in, in the user's application-data folder.</summary>
-	public string FilePath { get; set; } = Path.Combine( System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData ),
+	public string FilePath { get; set; } = Path.Combine( System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.Create ),
 		Assembly.GetEntryAssembly()?.GetName().Name ?? "Aldania", "settings.json" );
 }
 

@@ -30,7 +30,7 @@ public class JsonTreeView : ComponentBase
         __builder.AddAttribute(4, "ChildContent", (RenderFragment)((__builder3) =>
         {
             // The whole document is handed to a single node component, which renders only when the
-            // root is a JSON object.
+            // root is a JSON object or array.
             __builder3.OpenComponent<JsonTreeViewNode>(5);
             __builder3.AddComponentParameter(6, "Node", Root);
             __builder3.AddComponentParameter(7, "Sorted", Sorted);

@@ -6,8 +6,8 @@ using System.Text.Json.Nodes;
 namespace Iris.Components.Shared.JsonTreeView;
 
 /// <summary>
-/// Renders the members of one JSON object as tree rows, choosing icon and value text by the kind of
-/// each member. A node that is not an object renders nothing.
+/// Renders the members of one JSON object, or the elements of one JSON array keyed by their position,
+/// as tree rows, choosing icon and value text by the kind of each member. A plain value renders nothing.
 /// </summary>
 public class JsonTreeViewNode : ComponentBase
 {
@@ -16,17 +16,26 @@ public class JsonTreeViewNode : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
-        if (Node is JsonObject)
+        if (Node is JsonObject or JsonArray)
         {
             // With Sorted, keys are ordered by the default string comparer; otherwise the object's
             // own key order is kept. Copying into a dictionary relies on keys being unique, which
-            // JsonObject already enforces.
-            var child = Sorted ? Node.AsObject().OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value) : Node.AsObject().ToDictionary(x => x.Key, x => x.Value);
+            // JsonObject already enforces. An array's elements keep their order.
+            var child = Node is JsonArray ? Node.AsArray().Select((x, i) => KeyValuePair.Create($"{i}", x)).ToDictionary() : Sorted ? Node.AsObject().OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value) : Node.AsObject().ToDictionary(x => x.Key, x => x.Value);
 
             foreach (var item in child)
             {
+                // An array's values: strings as they are, other values as their JSON text
+                if (item.Value is JsonValue element && Node is JsonArray)
+                {
+                    __builder.OpenComponent<JsonTreeViewItem>(70);
+                    __builder.AddComponentParameter(71, "Key", item.Key);
+                    __builder.AddComponentParameter(72, "Value", element.GetValueKind() == JsonValueKind.String ? element.GetValue<string>() : element.ToJsonString());
+                    __builder.AddComponentParameter(73, "Icon", "bi-dash-lg");
+                    __builder.CloseComponent();
+                }
                 // Checks to see if the Child Node is a Value Type
-                if (item.Value is JsonValue value)
+                else if (item.Value is JsonValue value)
                 {
                     // The value is read as a JsonElement to learn its JSON kind; this covers
                     // values that came from parsing.
@@ -125,53 +134,20 @@ public class JsonTreeViewNode : ComponentBase
                 }
                 else if (item.Value is JsonArray)
                 {
-                    var count = 0;
-                    // One row is emitted per array element, each labelled with the array's name
-                    // and total count, so an array of three gives three sibling rows each holding
-                    // one element. An empty array gives no row at all.
-                    foreach (var arrayItem in item.Value.AsArray())
+                    // One row per array member; its elements are the child rows of a nested node.
+                    __builder.OpenComponent<JsonTreeViewItem>(40);
+                    __builder.AddComponentParameter(41, "Nested", true);
+                    __builder.AddComponentParameter(42, "Key", item.Key);
+                    __builder.AddComponentParameter(43, "Value", $"Array {item.Value.AsArray().Count}");
+                    __builder.AddComponentParameter(44, "Icon", "bi-stack");
+                    __builder.AddAttribute(45, "ChildContent", (RenderFragment)((__builder2) =>
                     {
-                        count++;
-                        // The counter is copied into a local so each child fragment keeps its own
-                        // index instead of the value at the end of the loop.
-                        var index = count;
-                        __builder.OpenComponent<JsonTreeViewItem>(40);
-                        __builder.AddComponentParameter(41, "Nested", true);
-                        __builder.AddComponentParameter(42, "Key", item.Value.GetPropertyName());
-                        __builder.AddComponentParameter(43, "Value", $"Array {item.Value.AsArray().Count}");
-                        __builder.AddComponentParameter(44, "Icon", "bi-stack");
-                        __builder.AddAttribute(45, "ChildContent", (RenderFragment)((__builder2) =>
-                        {
-                            // String array items are shown directly, objects and arrays are rendered as nested nodes
-                            if (arrayItem is JsonValue)
-                            {
-                                // Only string elements get a row here, keyed by their zero-based
-                                // position; numbers, booleans and nulls inside an array render
-                                // nothing.
-                                if (arrayItem.AsValue().GetValue<JsonElement>().ValueKind == JsonValueKind.String)
-                                {
-                                    var arrayCurrentValue = arrayItem.AsValue().GetValue<string>();
-                                    __builder2.OpenComponent<JsonTreeViewItem>(46);
-                                    __builder2.AddComponentParameter(47, "Key", $"{index - 1}");
-                                    __builder2.AddComponentParameter(48, "Value", arrayCurrentValue);
-                                    __builder2.AddComponentParameter(49, "Icon", "bi-dash-lg");
-                                    __builder2.CloseComponent();
-                                    return;
-                                }
-                            }
-                            else
-                            {
-                                // Nested objects and arrays go through another node component,
-                                // which renders only object members, so an array directly inside
-                                // an array shows no content.
-                                __builder2.OpenComponent<JsonTreeViewNode>(50);
-                                __builder2.AddComponentParameter(51, "Node", arrayItem);
-                                __builder2.AddComponentParameter(52, "Sorted", Sorted);
-                                __builder2.CloseComponent();
-                            }
-                        }));
-                        __builder.CloseComponent();
-                    }
+                        __builder2.OpenComponent<JsonTreeViewNode>(50);
+                        __builder2.AddComponentParameter(51, "Node", item.Value);
+                        __builder2.AddComponentParameter(52, "Sorted", Sorted);
+                        __builder2.CloseComponent();
+                    }));
+                    __builder.CloseComponent();
                 }
                 else if (item.Value is JsonObject)
                 {
