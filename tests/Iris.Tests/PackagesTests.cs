@@ -32,15 +32,17 @@ public class PackagesTests : AppTestContext
         var json = Services.GetRequiredService<ISampleJsonGenerator>().GenerateSample(type).ToJsonString();
 
         Assert.Equal("""{"OrderId":"string","Quantity":0,"Status":"Created","Tags":["string"],"ShipTo":{"City":"string","Zip":0}}""", json);
+        var panel = Render<PackagesPanel>();
+        panel.WaitForAssertion(() => Assert.Contains(">v1.2.0.0<", panel.Markup));
     }
 
     // The page in the layout; "Upload Package" opens the shell's path dialog, where the path is typed.
     private IRenderedComponent<MainLayout> Upload(string path)
     {
         var cut = Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<Packages>(0); b.CloseComponent(); })));
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Upload Package")).Click();
+        cut.WaitForAssertion(() => cut.FindAll("button").Single(b => b.TextContent.Contains("Upload Package")).Click());
         cut.WaitForElement(".mud-dialog input").Input(path);
-        cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK").Click();
+        cut.WaitForAssertion(() => cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK" && !b.HasAttribute("disabled")).Click());
         return cut;
     }
 

@@ -4,6 +4,7 @@ using Aldania.Framework.Infrastructure.MessageBus;
 using Aldania.Framework.Infrastructure.Settings;
 using Aldania.Framework.Infrastructure.Settings.Events;
 using Iris.App;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 
@@ -92,5 +93,20 @@ public class SettingsDialogTests : AppTestContext
         cut.WaitForAssertion(() => Assert.True(demo.Dark));
         cut.FindAll(".mf-settings-dialog button").Single(b => b.TextContent == "Done").Click();
         cut.WaitForAssertion(() => Assert.Contains("\"Dark\":true", File.ReadAllText(_file)));
+    }
+
+    [Fact]
+    public void Closing_goes_back_to_the_earlier_page_of_the_app_or_else_home()
+    {
+        var nav = Services.GetRequiredService<NavigationManager>();
+        nav.NavigateTo("/Settings");
+        var cut = OpenFromTheNavLink();
+        cut.FindAll(".mf-settings-dialog button").Single(b => b.TextContent == "Done").Click();
+        cut.WaitForAssertion(() => Assert.Equal(nav.BaseUri, nav.Uri));
+
+        JSInterop.Setup<bool>("irisHistory.hasEarlierPage").SetResult(true);
+        cut = OpenFromTheNavLink();
+        cut.FindAll(".mf-settings-dialog button").Single(b => b.TextContent == "Cancel").Click();
+        cut.WaitForAssertion(() => JSInterop.VerifyInvoke("history.back"));
     }
 }
