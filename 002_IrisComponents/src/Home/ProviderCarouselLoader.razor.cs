@@ -51,8 +51,8 @@ public class ProviderCarouselLoader : ComponentBase
         builder.CloseComponent();
         builder.AddMarkupContent(39, "\r\n    ");
 
-        builder.OpenElement(40, "PrimaryDivider");
-        builder.CloseElement();
+        builder.OpenComponent<Iris.Components.Shared.Dividers.PrimaryDivider>(40);
+        builder.CloseComponent();
         builder.AddMarkupContent(41, "\r\n    ");
 
         // Endpoint count

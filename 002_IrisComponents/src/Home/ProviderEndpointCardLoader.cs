@@ -99,10 +99,8 @@ public class ProviderEndpointCardLoader : ComponentBase
                     ));
                     __builder4.CloseComponent();
                     __builder4.AddMarkupContent(47, "\r\n            ");
-                    // This emits a literal element named PrimaryDivider rather than a component,
-                    // so the browser treats it as an unknown tag with no styling of its own.
-                    __builder4.OpenElement(48, "PrimaryDivider");
-                    __builder4.CloseElement();
+                    __builder4.OpenComponent<Iris.Components.Shared.Dividers.PrimaryDivider>(48);
+                    __builder4.CloseComponent();
                     // Six placeholder rows, each filling a 12-column line as 6 + 5 + 1. The
                     // sequence numbers inside the loop repeat on each pass, and Blazor diffs the
                     // rows by position. Adding a key or changing the count changes which rows are

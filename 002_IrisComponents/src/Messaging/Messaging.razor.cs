@@ -1,5 +1,6 @@
 using Iris.Components.Brokers;
 using Iris.Components.Shared;
+using Iris.Components.Shared.Snackbar;
 using Iris.Components.Theme;
 using Iris.Components.Templates;
 using Iris.Contracts.Brokers.Models;
@@ -355,8 +356,9 @@ public class Messaging : IrisPageBase, IDisposable
 
             await GenerateSampleForType(typeData);
         }
-        catch
+        catch (Exception ex)
         {
+            Snackbar.AddIrisNotification($"Could not create sample data: {ex.Message}", Severity.Error);
         }
     }
 

@@ -4,7 +4,7 @@ namespace Iris.Components.Theme;
 
 public static class Identifier
 {
-    private static readonly Random _rnd = new Random();
+    private static readonly Random _rnd = Random.Shared;
     
     /// <summary>
     /// Ids from this context are "f" plus the index padded to four digits, e.g. 0 gives "f0000" and
@@ -26,9 +26,10 @@ public static class Identifier
             if (length > 16)
                 throw new ArgumentOutOfRangeException(nameof(length), "length must be less than 16");
 
-            // Above 8, "f" plus 16 hex digits is cut to length, so 12 gives "f" and 11 digits.
+            // "f" plus 8 or 16 hex digits is cut to length, so 4 gives "f" and 3 digits and 12 gives
+            // "f" and 11 digits.
             return length <= 8 ? 
-                $"f{_rnd.Next():x}" 
+                $"f{_rnd.Next():x8}".Substring(0, length)
                 : $"f{_rnd.Next():x8}{_rnd.Next():x8}".Substring(0, length);
         }
         

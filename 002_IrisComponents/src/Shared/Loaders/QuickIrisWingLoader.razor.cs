@@ -45,7 +45,7 @@ public class QuickIrisWingLoader : ComponentBase, IDisposable
 
         builder.OpenComponent<MudText>(11);
         builder.AddComponentParameter(12, "Class", "text-muted");
-        builder.AddComponentParameter(13, "ChildContent", (RenderFragment)(text => text.AddContent(0, "Loading Iris...")));
+        builder.AddComponentParameter(13, "ChildContent", (RenderFragment)(text => text.AddContent(0, LoadingText ?? "Loading Iris...")));
         builder.CloseComponent();
     }
 

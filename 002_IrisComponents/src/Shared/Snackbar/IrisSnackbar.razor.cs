@@ -54,6 +54,7 @@ public class IrisSnackbar : ComponentBase
             Severity.Normal => Color.Primary,
             Severity.Info => Color.Info,
             Severity.Success => Color.Success,
+            Severity.Warning => Color.Warning,
             Severity.Error => Color.Error,
             _ => Color.Primary,
         };
