@@ -153,6 +153,20 @@ public class EndpointsMessagingTests : AppTestContext
     }
 
     [Fact]
+    public async Task Recent_history_re_sends_a_record_stored_without_headers_or_properties()
+    {
+        await Orders();
+        Services.GetRequiredService<IrisServer>().History.Add(new() { Action = Iris.Contracts.Audit.Actions.MessagingSent, Target = "orders",
+            Source = Address, When = DateTimeOffset.Now, Details = $$"""{"Address":"{{Address}}","Endpoint":"orders","Message":"{}"}""" });
+        var list = RenderPage<RecentHistoryTabList>().FindComponent<RecentHistoryTabList>();
+        list.WaitForAssertion(() => Assert.Contains("orders", list.Markup), Wait);
+        list.Find("button").Click();
+
+        list.WaitForAssertion(() => Assert.Equal(2, list.FindAll("button").Count), Wait);
+        Assert.Single(await Peek());
+    }
+
+    [Fact]
     public async Task Reset_in_the_layout_settings_brings_a_moved_tab_back_to_its_default_zone()
     {
         LayoutState.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "/layout.json");

@@ -181,9 +181,9 @@ namespace Iris.Components.Messaging
         }
 
         /// <summary>
-        /// Rebuilds a Message from the stored event parameters. The indexer throws
-        /// KeyNotFoundException if Address, Endpoint, Message, Headers or Properties is missing,
-        /// unlike the TryGetValue lookups used for display.
+        /// Rebuilds a Message from the stored event parameters. A missing Address, Endpoint or
+        /// Message becomes null and missing Headers or Properties an empty dictionary, as the
+        /// TryGetValue lookups used for display allow for.
         /// </summary>
         private async Task ResendMessage(HistoryRecord history)
         {
@@ -193,11 +193,11 @@ namespace Iris.Components.Messaging
             // send.
             Message message = new Message()
             {
-                Address = history.EventParameters[nameof(Message.Address)]?.ToString(),
-                MessageType = history.EventParameters["Endpoint"]?.ToString(),
-                Data = history.EventParameters["Message"]?.ToString(),
-                Headers = JsonSerializer.Deserialize<Dictionary<string, string>>(history.EventParameters[nameof(Message.Headers)].ToString()) ?? [],
-                Properties = JsonSerializer.Deserialize<Dictionary<string, string>>(history.EventParameters[nameof(Message.Properties)].ToString()) ?? [],
+                Address = history.EventParameters.GetValueOrDefault(nameof(Message.Address))?.ToString(),
+                MessageType = history.EventParameters.GetValueOrDefault("Endpoint")?.ToString(),
+                Data = history.EventParameters.GetValueOrDefault("Message")?.ToString(),
+                Headers = JsonSerializer.Deserialize<Dictionary<string, string>>(history.EventParameters.GetValueOrDefault(nameof(Message.Headers))?.ToString() ?? "null") ?? [],
+                Properties = JsonSerializer.Deserialize<Dictionary<string, string>>(history.EventParameters.GetValueOrDefault(nameof(Message.Properties))?.ToString() ?? "null") ?? [],
                 GenerateIrisHeaders = MessageState.SendIrisHeader
             };
 
