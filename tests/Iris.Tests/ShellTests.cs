@@ -84,10 +84,12 @@ public class ShellTests : AppTestContext
     [Fact]
     public void Json_tree_keeps_large_integers_and_fractions_exact()
     {
-        var cut = Render<JsonTreeView>(p => p.Add(t => t.Json, """{"id":12345678901,"price":123456.789}"""));
+        var cut = Render<JsonTreeView>(p => p.Add(t => t.Json, """{"id":12345678901,"price":123456.789,"rate":0.12345678901234567891,"big":123456789012345678901234}"""));
 
         Assert.Contains("12345678901", cut.Markup);
         Assert.Contains((123456.789).ToString(), cut.Markup);
+        Assert.Contains(0.12345678901234567891m.ToString(), cut.Markup);
+        Assert.Contains("123456789012345678901234", cut.Markup);
     }
 
     [Fact]

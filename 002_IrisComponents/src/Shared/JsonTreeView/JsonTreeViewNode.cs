@@ -80,7 +80,7 @@ public class JsonTreeViewNode : ComponentBase
                             }
                             break;
                         case JsonValueKind.Number:
-                            // If the Value Type is a number, switch number values (e.g. int | float | decimal)
+                            // If the Value Type is a number, switch number values (e.g. int | decimal | float)
                             if (value.AsValue().TryGetValue<long>(out var resultIntValue))  // Check if value is an int and handle
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(16);
@@ -89,19 +89,19 @@ public class JsonTreeViewNode : ComponentBase
                                 __builder.AddComponentParameter(19, "Icon", "bi-hash");
                                 __builder.CloseComponent();
                             }
-                            else if (value.AsValue().TryGetValue<double>(out var resultFloatValue))
+                            else if (value.AsValue().TryGetValue<decimal>(out var resultDecimalValue))
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(20);
                                 __builder.AddComponentParameter(21, "Key", item.Key);
-                                __builder.AddComponentParameter(22, "Value", resultFloatValue.ToString());
+                                __builder.AddComponentParameter(22, "Value", resultDecimalValue.ToString());
                                 __builder.AddComponentParameter(23, "Icon", "bi-hash");
                                 __builder.CloseComponent();
                             }
-                            else if (value.AsValue().TryGetValue<decimal>(out var resultDecimalValue))
+                            else if (value.AsValue().TryGetValue<double>(out var resultFloatValue))
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(24);
                                 __builder.AddComponentParameter(25, "Key", item.Key);
-                                __builder.AddComponentParameter(26, "Value", resultDecimalValue.ToString());
+                                __builder.AddComponentParameter(26, "Value", resultFloatValue.ToString());
                                 __builder.AddComponentParameter(27, "Icon", "bi-hash");
                                 __builder.CloseComponent();
                             }
