@@ -105,6 +105,32 @@ public class TemplatesHistoryTests : AppTestContext
         Assert.False(add().HasAttribute("disabled"));
     }
 
+    [Fact]
+    public void Template_card_rename_focuses_the_name_field_each_time()
+    {
+        var cut = Render<TemplateCard>(p => p.Add(c => c.Template, new Template { Name = "t" }).Add(c => c.FullMode, true));
+        foreach (var _ in new[] { 1, 2 })
+        {
+            cut.FindAll("button")[2].Click(); // Preview, Duplicate, Rename, ...
+            cut.WaitForAssertion(() => Assert.Equal(cut.Find("input").GetAttribute("blazor:elementReference"),
+                JSInterop.Invocations["Blazor._internal.domWrapper.focus"].Select(i => ((ElementReference)i.Arguments[0]!).Id).LastOrDefault()));
+            cut.Find("input").Blur();
+        }
+    }
+
+    [Fact]
+    public void Numeric_field_reads_a_stored_string_as_the_template_json_writes_it_in_a_comma_culture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new("de-DE");
+        try
+        {
+            var cut = Render<TemplateField>(p => p.Add(f => f.Field, new TemplateFieldModel { TypeName = "decimal", Value = "3.5" }));
+            Assert.Equal(3.5, cut.FindComponent<MudNumericField<double>>().Instance.Value);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
     private IRenderedComponent<MainLayout> HistoryAfterTwoSends()
     {
         TwoSends();

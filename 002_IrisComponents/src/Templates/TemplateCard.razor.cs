@@ -13,14 +13,15 @@ public class TemplateCard : ComponentBase
 	private MudTextField<string>? _nameField;
 
 	/// <summary>
-	/// The null check covers the case where the text field has not been rendered yet. _nameField is
-	/// set only by the reference capture when the editing branch renders, and StateHasChanged only
-	/// queues that render.
+	/// _nameField is set only by the reference capture when the editing branch renders, and
+	/// StateHasChanged only queues that render: the yield lets it run, so the field focused is the
+	/// one just rendered and not one from an earlier rename.
 	/// </summary>
 	private async Task StartRename()
 	{
 		_editing = true;
 		StateHasChanged();
+		await Task.Yield();
 		if (_nameField is not null)
 		{
 			await _nameField.FocusAsync();

@@ -70,8 +70,8 @@ public partial class TemplateField : ComponentBase
     }
 
     /// <summary>
-    /// Maps a stored value onto the numeric editor; unparsable strings and null show as 0.0, e.g.
-    /// "3.5" gives 3.5.
+    /// Maps a stored value onto the numeric editor; strings are read as the template JSON writes
+    /// them (invariant culture), unparsable strings and null show as 0.0, e.g. "3.5" gives 3.5.
     /// </summary>
     private static double ToDouble(object? value) => value switch
     {
@@ -80,7 +80,7 @@ public partial class TemplateField : ComponentBase
         decimal m => (double)m,
         int i => i,
         long l => l,
-        string s when double.TryParse(s, out var parsed) => parsed,
+        string s when double.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, out var parsed) => parsed,
         _ => 0.0
     };
 }
