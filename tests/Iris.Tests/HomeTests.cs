@@ -3,7 +3,9 @@ using Iris.App.Components;
 using Iris.Components.Brokers;
 using Iris.Components.Home;
 using Iris.Components.Shared;
+using Iris.Contracts.Brokers.Endpoints.CreateConnection;
 using Iris.Contracts.Brokers.Models;
+using Iris.Contracts.Results;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
@@ -70,7 +72,7 @@ public class HomeTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Equal(["amq.topic", "orders.events"], cut.FindAll("tbody tr td:first-child").Select(c => c.TextContent)));
 
         cut.Find("tbody tr").Click(new MouseEventArgs { Detail = 2 });
-        cut.WaitForAssertion(() => Assert.EndsWith("/Messaging?Provider=amqp://a&Endpoint=amq.topic", Services.GetRequiredService<NavigationManager>().Uri));
+        cut.WaitForAssertion(() => Assert.EndsWith("/Messaging?Provider=amqp%3A%2F%2Fa&Endpoint=amq.topic", Services.GetRequiredService<NavigationManager>().Uri));
     }
 
     [Fact]
@@ -112,5 +114,21 @@ public class HomeTests : AppTestContext
 
         cut.WaitForAssertion(() => Assert.Equal("10", cut.FindComponent<ProviderEndpointBarChart>().Find("h1").TextContent), TimeSpan.FromSeconds(10));
         Assert.Equal(2, cut.FindComponent<ConnectionDoughnut>().FindAll(".chart-slice").Count);
+    }
+
+    private class HomeBeforeEndpoints : Home
+    {
+        protected override Task OnAfterRenderAsync(bool firstRender) => Task.CompletedTask; // nothing has loaded yet
+        public Task Added(CreateConnectionResponse response) => HandleConnectionResultAsync(new Success<CreateConnectionResponse>(response, "ok"));
+    }
+
+    [Fact]
+    public async Task Home_takes_a_connection_added_before_the_endpoints_have_loaded()
+    {
+        var cut = Render<HomeBeforeEndpoints>();
+
+        await cut.InvokeAsync(() => cut.Instance.Added(new CreateConnectionResponse { Address = "amqp://a", Endpoints = [E("amqp://a", "q", "Queue")] }));
+
+        cut.FindComponent<ConnectionDoughnutLoader>();
     }
 }

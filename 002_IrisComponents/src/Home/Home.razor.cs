@@ -338,10 +338,12 @@ namespace Iris.Components.Home
             if (provider is null)
                 return;
 
-            _activeProvider = _activeProviders?.FirstOrDefault(x => x.Address.Equals(address));
+            var activeProvider = _activeProviders?.FirstOrDefault(x => x.Address.Equals(address));
 
-            if (_activeProvider is null && !newConnection)
+            if (activeProvider is null && !newConnection)
                 return;
+
+            _activeProvider = activeProvider;
 
             if (_activeProvider is null)
             {
@@ -383,7 +385,7 @@ namespace Iris.Components.Home
                 }
             }
 
-            // Stays -1 when no endpoint matches, and then the carousel is left where it is; a first
+            // Stays -1 when no connection matches, and then the carousel is left where it is; a first
             // connection has no carousel yet (it starts at that connection).
             if (index > -1)
             {
@@ -438,11 +440,11 @@ namespace Iris.Components.Home
                 await SwitchActiveConnection(result?.Value?.Address ?? "", true);
 
                 // Yields so a render can pass the updated data to the charts before they are
-                // refreshed.
+                // refreshed. Before the endpoints have first loaded the charts are not rendered yet.
                 await Task.Yield();
 
-                await connectionChart.Refresh();
-                await endpointChart.RefreshAsync();
+                await (connectionChart?.Refresh() ?? Task.CompletedTask);
+                await (endpointChart?.RefreshAsync() ?? Task.CompletedTask);
             }
             
 

@@ -188,10 +188,10 @@ public class ProviderEndpointCard : ComponentBase
     
     private void HandleSendClicked(EndpointDetails endpoint)
     {
-        // Name and Address go into the query string unescaped, so the Messaging page reads them
-        // back exactly as written here. Note that the endpoint's Address, not the provider's name,
+        // Name and Address are escaped into the query string, so the Messaging page reads them
+        // back exactly as they are. Note that the endpoint's Address, not the provider's name,
         // fills the Provider key.
-        NavigationManager.NavigateTo($"/Messaging?Provider={endpoint.Address}&Endpoint={endpoint.Name}");
+        NavigationManager.NavigateTo($"/Messaging?Provider={Uri.EscapeDataString(endpoint.Address)}&Endpoint={Uri.EscapeDataString(endpoint.Name)}");
     }
 
     private List<EndpointDetails> FilterEndpoints(List<EndpointDetails> e)
