@@ -119,7 +119,7 @@ public partial class Endpoints : IrisPageBase
 
     private void HandleSendClicked(EndpointDetails endpoint)
     {
-        NavigationManager.NavigateTo($"/Messaging?Provider={endpoint.Address}&Endpoint={endpoint.Name}", false, false);
+        NavigationManager.NavigateTo($"/Messaging?Provider={Uri.EscapeDataString(endpoint.Address)}&Endpoint={Uri.EscapeDataString(endpoint.Name)}", false, false);
     }
 
     /// <summary>
