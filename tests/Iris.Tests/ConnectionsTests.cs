@@ -83,4 +83,14 @@ public class ConnectionsTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Contains("orders.events", view.Markup), Wait);
         Assert.Contains("Peek", cut.Markup);
     }
+
+    [Fact]
+    public void Amazon_form_keeps_and_shows_the_region_a_connection_already_has()
+    {
+        var data = new ConnectionData { Region = "eu-west-1" };
+        var cut = Render<AmazonConnectionData>(p => p.Add(c => c.Data, data));
+
+        Assert.Equal("eu-west-1", data.Region);
+        Assert.Equal("Europe (Ireland)", cut.Find("input").GetAttribute("value"));
+    }
 }

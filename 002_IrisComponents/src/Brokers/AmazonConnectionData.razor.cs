@@ -20,8 +20,8 @@ public class AmazonConnectionData : ComponentBase, IConnectionDataProvider
     public ConnectionData Payload => Data;
 
     /// <summary>
-    /// Starts from a default endpoint. OnInitialized copies its SystemName into Data, so Data has a
-    /// region before the user picks one.
+    /// Starts from a default endpoint. OnInitialized shows the region Data already holds, or copies
+    /// the default's SystemName into Data, so Data has a region before the user picks one.
     /// </summary>
     private RegionEndpoint _regionEndpoint { get; set; } = new RegionEndpoint();
 
@@ -75,9 +75,13 @@ public class AmazonConnectionData : ComponentBase, IConnectionDataProvider
 
     protected override void OnInitialized()
     {
-        if (Data != null)
+        if (Data != null && string.IsNullOrEmpty(Data.Region))
         {
             Data.Region = _regionEndpoint.SystemName;
+        }
+        else if (Data != null && RegionEndpoint.Regions.TryGetValue(Data.Region, out var stored))
+        {
+            _regionEndpoint = stored;
         }
     }
 
