@@ -58,6 +58,47 @@ public class EndpointsMessagingTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Contains("RabbitMQ", cut.FindComponent<EndpointOffcanvas>().Find(".endpoint-properties").TextContent), Wait);
     }
 
+    private class HeldPropertiesBroker(IrisServer server) : StandInBrokerService(server), IBrokerService
+    {
+        public readonly Dictionary<string, TaskCompletionSource<EndpointPropertiesDto?>> Pending = [];
+
+        public new Task<EndpointPropertiesDto?> GetEndpointPropertiesAsync(string address, string endpointName, string? type) =>
+            (Pending[endpointName] = new()).Task;
+    }
+
+    [Fact]
+    public async Task Drawer_keeps_the_selected_endpoint_properties_when_an_earlier_fetch_finishes_last()
+    {
+        var broker = new HeldPropertiesBroker(new IrisServer());
+        Services.AddSingleton<IBrokerService>(broker);
+        var cut = Render<EndpointOffcanvas>(p => p.Add(o => o.Endpoint, new EndpointDetails { Address = Address, Name = "orders" }));
+        cut.Render(p => p.Add(o => o.Endpoint, new EndpointDetails { Address = Address, Name = "payments" }));
+
+        await cut.InvokeAsync(() => broker.Pending["payments"].SetResult(new() { Properties = [new("Name", "payments")] }));
+        await cut.InvokeAsync(() => broker.Pending["orders"].SetResult(new() { Properties = [new("Name", "orders")] }));
+
+        Assert.Contains("payments", cut.Find(".endpoint-properties").TextContent);
+        Assert.DoesNotContain("orders", cut.Find(".endpoint-properties").TextContent);
+    }
+
+    private class BasePathNavigationManager : NavigationManager
+    {
+        public BasePathNavigationManager() => Initialize("http://localhost/iris/", "http://localhost/iris/");
+        protected override void NavigateToCore(string uri, NavigationOptions options) => Uri = ToAbsoluteUri(uri).ToString();
+    }
+
+    [Fact]
+    public void Messaging_panel_opens_the_messaging_page_under_the_app_base_path()
+    {
+        var navigation = new BasePathNavigationManager();
+        Services.AddSingleton<NavigationManager>(navigation);
+        var cut = Render<MessagingPanel>();
+
+        cut.FindAll("button").Last().Click();
+
+        Assert.Equal("http://localhost/iris/Messaging", navigation.Uri);
+    }
+
     [Fact]
     public async Task Peek_keeps_the_messages_and_receive_removes_them()
     {

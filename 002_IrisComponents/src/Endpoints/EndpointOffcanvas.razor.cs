@@ -248,10 +248,11 @@ public class EndpointOffcanvas : ComponentBase
                     EventCallback.Factory.Create<MouseEventArgs>(this, () =>
                     {
                         // The endpoint's address goes in the Provider query value and its name in
-                        // Endpoint. Both flags are false, so navigation stays client-side and does
-                        // not replace the history entry.
+                        // Endpoint, both escaped. The path is relative to the app base path. Both
+                        // flags are false, so navigation stays client-side and does not replace
+                        // the history entry.
                         NavigationManager.NavigateTo(
-                            "/Messaging?Provider=" + Endpoint!.Address + "&Endpoint=" + Endpoint.Name, false, false);
+                            "Messaging?Provider=" + Uri.EscapeDataString(Endpoint!.Address) + "&Endpoint=" + Uri.EscapeDataString(Endpoint.Name), false, false);
                     }));
                 actions.AddAttribute(98, "ChildContent", (RenderFragment)(button =>
                 {
@@ -297,6 +298,8 @@ public class EndpointOffcanvas : ComponentBase
         if (_propertiesCache.TryGetValue(key, out var cached))
         {
             _currentProperties = cached;
+            // A fetch still pending for an earlier endpoint no longer clears the flag, so clear it here.
+            _propertiesLoading = false;
             return;
         }
 
@@ -330,6 +333,8 @@ public class EndpointOffcanvas : ComponentBase
         // A null result is cached as well. The panel keeps showing "not available" for that
         // endpoint without asking the broker again until refresh is pressed.
         _propertiesCache[key] = result;
+        // Another endpoint was selected while this fetch was pending; the panel now shows that one's.
+        if (_loadedKey != key) return;
         _currentProperties = result;
         _propertiesLoading = false;
         // Called explicitly because this method also runs from the refresh click, after the first

@@ -95,9 +95,9 @@ namespace Iris.Components.Messaging
 
         private void OpenMessagingPage()
         {
-            // Navigation is relative to the app base path, so "/Messaging" resolves under whatever
+            // Navigation is relative to the app base path, so "Messaging" resolves under whatever
             // base the host sets.
-            NavigationManager.NavigateTo("/Messaging");
+            NavigationManager.NavigateTo("Messaging");
         }
     }
 }
