@@ -153,4 +153,18 @@ public class TemplatesHistoryTests : AppTestContext
 
         cut.WaitForAssertion(() => Assert.Contains("amqp://localhost", cut.Find(".mud-table-body").TextContent));
     }
+
+    [Fact]
+    public void History_searches_past_a_detail_without_a_value_and_a_record_without_details()
+    {
+        var history = Services.GetRequiredService<IrisServer>().History;
+        history.Add(new() { Action = "Messaging.Sent", Target = "orders", Details = """{"Note":null}""" });
+        history.Add(new() { Action = "Messaging.Sent", Target = "payments" });
+        var cut = Page<Iris.Components.History.History>();
+        cut.WaitForElements("tbody tr button")[1].Click();
+        Assert.Contains("No Additional Details", cut.Find(".mud-table-body").TextContent);
+
+        cut.Find(".mud-table-toolbar input").Input("zzz");
+        Assert.Contains("No History", cut.Find(".mud-table-body").TextContent);
+    }
 }

@@ -76,10 +76,10 @@ public partial class History : IrisPageBase, IDisposable
             return true;
         // Details is parsed again for every record each time the filter runs. The search matches
         // both keys and values.
-        var dict = JsonSerializer.Deserialize<Dictionary<string,string>>(x.Details);
+        var dict = x.Details == null ? null : JsonSerializer.Deserialize<Dictionary<string,string>>(x.Details);
         if (dict != null)
         {
-            if (dict.Any(c => c.Key.Contains(_searchString, StringComparison.OrdinalIgnoreCase) || c.Value.Contains(_searchString, StringComparison.OrdinalIgnoreCase)))
+            if (dict.Any(c => c.Key.Contains(_searchString, StringComparison.OrdinalIgnoreCase) || c.Value?.Contains(_searchString, StringComparison.OrdinalIgnoreCase) == true))
                 return true;
         }
         return false;
@@ -87,7 +87,8 @@ public partial class History : IrisPageBase, IDisposable
 
     private string ToJson(string compressed)
     {
-        return ToJson(JsonSerializer.Deserialize<Dictionary<string,string>>(compressed));
+        // No details give no JSON, so the details card shows its placeholder.
+        return compressed == null ? null : ToJson(JsonSerializer.Deserialize<Dictionary<string,string>>(compressed));
     }
 
     private string ToJson(Dictionary<string,string> d)
