@@ -49,6 +49,19 @@ public class HomeTests : AppTestContext
         }
     }
 
+    [Fact]
+    public void Chip_background_alpha_keeps_a_decimal_point_in_a_comma_culture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new("de-DE");
+        try
+        {
+            var cut = Render<IrisChip>(p => p.Add(c => c.Color, "33, 150, 243").Add(c => c.Text, "Queue"));
+            Assert.Contains("background-color:rgba(33, 150, 243, 0.3);", cut.Find(".iris-chip").GetAttribute("style"));
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
     private async Task<IRenderedComponent<Home>> RenderHomeWithConnectionsAsync(params string[] uris)
     {
         foreach (var uri in uris)

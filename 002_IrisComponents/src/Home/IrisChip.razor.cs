@@ -43,7 +43,7 @@ public class IrisChip : ComponentBase
         builder.AddComponentParameter(6, "Size", (Size?)Size.Medium);
         // Color is placed inside rgb() and rgba(), so it must be a comma list of three channels
         // such as "33, 150, 243"; opacity is applied only through the background alpha.
-        builder.AddComponentParameter(7, "Style", $"color:rgb({Color});background-color:rgba({Color}, {Opacity});--mud-ripple-color:rgb({Color});");
+        builder.AddComponentParameter(7, "Style", FormattableString.Invariant($"color:rgb({Color});background-color:rgba({Color}, {Opacity});--mud-ripple-color:rgb({Color});"));
         builder.AddComponentParameter(8, "Variant", (Variant?)Variant.Text);
         builder.AddComponentParameter(9, "Icon", Icon);
         builder.AddComponentParameter(10, "Color", (MudBlazor.Color?)MudBlazor.Color.Inherit);
