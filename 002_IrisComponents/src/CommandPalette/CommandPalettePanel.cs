@@ -186,7 +186,10 @@ public class CommandPalettePanel : ComponentBase, IDisposable
 
     private async Task LoadAsync()
     {
-        var result = await Palette.GetCommandsAsync(_query, CancellationToken.None);
+        var query = _query;
+        var result = await Palette.GetCommandsAsync(query, CancellationToken.None);
+        // A slower load for an earlier query must not replace the results of the current one.
+        if (query != _query) return;
         _results = result.Commands.Select(c => new PaletteCommand(c.Id, c.Title, c.Description, c.Icon, c.Keywords, c.InvokeAsync, c.Group)).ToList();
         _hasErrors = result.HasProviderErrors;
         // Every load, including one per keystroke in the search box, puts the selection back on
