@@ -4,6 +4,7 @@ using Aldania.Framework.Infrastructure.Mcp.Messages;
 using Aldania.Framework.Infrastructure.Mcp.Server;
 using Aldania.Framework.Infrastructure.MessageBus;
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using ModelContextProtocol.Client;
 using ModelContextProtocol.Protocol;
@@ -76,5 +77,29 @@ public class McpServerTests : AppTestContext
 
         Assert.Equal($"Added 'iris' to Claude Code at {State.HttpEndpoint}", Services.GetRequiredService<ISnackbar>().ShownSnackbars.Single().Message);
         await Publish(new DisableMcpServerMessage());
+    }
+
+    [Fact]
+    public async Task Hover_menu_stays_open_while_the_pointer_crosses_from_the_button_to_its_items()
+    {
+        var cut = Render(b => { b.OpenComponent<MudPopoverProvider>(0); b.CloseComponent(); b.OpenComponent<McpMenu>(1); b.CloseComponent(); });
+        // As in a browser, the event goes to each element entered or left that listens for it.
+        void Pointer(string name, params string[] elements)
+        {
+            foreach (var e in elements.Select(cut.Find).Where(e => e.HasAttribute("blazor:" + name)))
+                e.TriggerEvent(name, new PointerEventArgs());
+        }
+        bool IsOpen() => cut.Find(".mud-popover").ClassList.Contains("mud-popover-open");
+
+        Pointer("onpointerenter", ".mud-menu", ".mud-menu-activator > div");
+        cut.WaitForAssertion(() => Assert.True(IsOpen()), TimeSpan.FromSeconds(2));
+        Pointer("onpointerleave", ".mud-menu-activator > div", ".mud-menu");
+        Assert.True(IsOpen());
+        Pointer("onpointerenter", ".mud-menu-list-wrapper");
+        await Task.Delay(MudGlobal.MenuDefaults.HoverDelay * 2);
+        Assert.True(IsOpen());
+
+        Pointer("onpointerleave", ".mud-menu-list-wrapper");
+        cut.WaitForAssertion(() => Assert.False(IsOpen()), TimeSpan.FromSeconds(2));
     }
 }

@@ -51,15 +51,16 @@ public class PluginsTests : AppTestContext
     public void Plugin_imported_from_disk_is_kept_in_the_plugins_folder_and_listed_in_the_menu()
     {
         var cut = Layout();
-        void OpenMenu() => cut.Find("div:has(> .text-transform-none)").TriggerEvent("onpointerenter", new PointerEventArgs());
+        void OpenMenu() => cut.Find(".mud-menu:has(.text-transform-none)").TriggerEvent("onpointerenter", new PointerEventArgs());
         OpenMenu();
-        cut.WaitForAssertion(() => cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Contains("Import Plugin")).Click());
+        // The menu opens after its hover delay.
+        cut.WaitForAssertion(() => cut.FindAll(".mud-menu-item").Single(i => i.TextContent.Contains("Import Plugin")).Click(), TimeSpan.FromSeconds(2));
         cut.WaitForElement(".mud-dialog input").Input(SampleDll);
         cut.WaitForAssertion(() => cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "OK" && !b.HasAttribute("disabled")).Click());
 
         cut.WaitForAssertion(() => Assert.Single(State.Plugins));
         OpenMenu();
-        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".mud-menu-item"), i => i.TextContent.Contains("Sample Plugin")));
+        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".mud-menu-item"), i => i.TextContent.Contains("Sample Plugin")), TimeSpan.FromSeconds(2));
         Assert.True(File.Exists(Path.Combine(_folder, "plugins", "SamplePlugin", "SamplePlugin.dll")));
     }
 

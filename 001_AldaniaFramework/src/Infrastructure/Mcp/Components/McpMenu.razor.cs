@@ -72,10 +72,14 @@ public class McpMenu : ComponentBase, IDisposable
     private void BuildActivator(RenderTreeBuilder builder, MenuContext context)
     {
         builder.OpenElement(7, "div");
-        builder.AddAttribute(8, "onpointerenter", EventCallback.Factory.Create<PointerEventArgs>(this, new Func<PointerEventArgs, Task>(context.OpenAsync)));
-        // The pointer handlers on the wrapper div open the menu on hover and close it when the
-        // pointer leaves, independent of the menu's own activation event.
-        builder.AddAttribute(9, "onpointerleave", EventCallback.Factory.Create<PointerEventArgs>(this, new Func<Task>(context.CloseAsync)));
+        // With MouseOver the menu handles hover itself and stays open while the pointer crosses from
+        // the button to the items. For any other activation event the wrapper div opens the menu on
+        // hover and closes it when the pointer leaves.
+        if (ActivationEvent != MouseEvent.MouseOver)
+        {
+            builder.AddAttribute(8, "onpointerenter", EventCallback.Factory.Create<PointerEventArgs>(this, new Func<PointerEventArgs, Task>(context.OpenAsync)));
+            builder.AddAttribute(9, "onpointerleave", EventCallback.Factory.Create<PointerEventArgs>(this, new Func<Task>(context.CloseAsync)));
+        }
         builder.OpenComponent<MtButton>(10);
         builder.AddComponentParameter(11, "Size", ButtonSize);
         builder.AddComponentParameter(12, "Variant", ButtonVariant);

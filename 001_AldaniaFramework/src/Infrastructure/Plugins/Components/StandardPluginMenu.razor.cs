@@ -27,11 +27,15 @@ public class StandardPluginMenu : ComponentBase, IDisposable
         __builder.AddComponentParameter(5, "ListClass", ListClass);
         __builder.AddAttribute(6, "ActivatorContent", (Microsoft.AspNetCore.Components.RenderFragment<MudBlazor.MenuContext>)(context => __builder2 =>
         {
-            // Opens the menu when the pointer enters the button area and closes it when the
-            // pointer leaves.
+            // With MouseOver the menu handles hover itself and stays open while the pointer crosses
+            // from the button to the items. For any other activation event the wrapper opens the
+            // menu when the pointer enters the button area and closes it when the pointer leaves.
             __builder2.OpenElement(7, "div");
-            __builder2.AddAttribute(8, "onpointerenter", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<PointerEventArgs>(this, context.OpenAsync));
-            __builder2.AddAttribute(9, "onpointerleave", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<PointerEventArgs>(this, context.CloseAsync));
+            if (ActivationEvent != MouseEvent.MouseOver)
+            {
+                __builder2.AddAttribute(8, "onpointerenter", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<PointerEventArgs>(this, context.OpenAsync));
+                __builder2.AddAttribute(9, "onpointerleave", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<PointerEventArgs>(this, context.CloseAsync));
+            }
             __builder2.OpenComponent<MtButton>(10);
             __builder2.AddComponentParameter(11, "Size", ButtonSize);
             __builder2.AddComponentParameter(12, "Variant", ButtonVariant);
