@@ -16,6 +16,17 @@ public class FailingCommandProvider : ICommandProvider
     public Task<IEnumerable<PaletteCommand>> GetCommandsAsync(string query, CancellationToken cancellationToken) => throw new InvalidOperationException();
 }
 
+// Holds the load for the query "h" until Gate is set.
+public class GatedCommandProvider : ICommandProvider
+{
+    public readonly TaskCompletionSource Gate = new();
+    public async Task<IEnumerable<PaletteCommand>> GetCommandsAsync(string query, CancellationToken cancellationToken)
+    {
+        if (query == "h") await Gate.Task;
+        return [];
+    }
+}
+
 public class KeyboardTests : AppTestContext
 {
     private static readonly KeyBinding AltOne = new(JsKey.Digit1, false, false, true);
@@ -77,5 +88,19 @@ public class KeyboardTests : AppTestContext
         var result = await Services.GetRequiredService<CommandPaletteService>().GetCommandsAsync("", default);
         Assert.True(result.HasProviderErrors);
         Assert.Equal(7, result.Commands.Count);
+    }
+
+    [Fact]
+    public async Task Palette_shows_the_latest_query_results_when_an_earlier_load_finishes_last()
+    {
+        var gated = new GatedCommandProvider();
+        Services.AddScoped<ICommandProvider>(_ => gated);
+        var cut = Render<CommandPalettePanel>();
+        cut.Find("input").Input("h");
+        cut.Find("input").Input("hist");
+
+        await cut.InvokeAsync(gated.Gate.SetResult);
+
+        Assert.Equal(["History"], cut.FindAll(".mf-cmd-palette-row__title").Select(t => t.TextContent));
     }
 }

@@ -75,7 +75,11 @@ public class CommandPalettePanel : ComponentBase, IDisposable
 
     private async Task LoadAsync()
     {
-        var result = await Palette.GetCommandsAsync(_query, CancellationToken.None);
+        var query = _query;
+        var result = await Palette.GetCommandsAsync(query, CancellationToken.None);
+        // A load that finishes after the query has changed again is stale; the newer load fills the list.
+        if (query != _query)
+            return;
         _results = result.Commands.ToList();
         _hasErrors = result.HasProviderErrors;
         // Every reload resets the selection to the first result, or to -1 when nothing matched.
