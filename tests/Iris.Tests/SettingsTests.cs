@@ -1,3 +1,4 @@
+using Aldania.Framework.Components.Settings;
 using Aldania.Framework.Infrastructure.Initialization;
 using Bunit;
 using Aldania.Framework.Infrastructure.MessageBus;
@@ -108,5 +109,28 @@ public class SettingsDialogTests : AppTestContext
         cut = OpenFromTheNavLink();
         cut.FindAll(".mf-settings-dialog button").Single(b => b.TextContent == "Cancel").Click();
         cut.WaitForAssertion(() => JSInterop.VerifyInvoke("history.back"));
+    }
+
+    [Fact]
+    public async Task Panel_commits_again_and_reverts_edits_made_after_a_commit()
+    {
+        var demo = Services.GetRequiredService<ISettingsProvider>().GetSettings<DemoSettings>()!;
+        var cut = Render<SettingsPanel>();
+        demo.Dark = true;
+        await cut.InvokeAsync(cut.Instance.CommitChangesAsync);
+
+        demo.Retries = 5;
+        Assert.True(cut.Instance.HasAnyChanges());
+        cut.Instance.RevertChanges();
+        Assert.Equal((true, 3), (demo.Dark, demo.Retries));
+    }
+
+    [Fact]
+    public void Search_gives_a_section_without_matches_an_empty_match_set()
+    {
+        var cut = Render<SettingsPanel>();
+        cut.Find(".mf-settings-search input").Input("shown in the title");
+        cut.WaitForAssertion(() => Assert.Equal("1", cut.Find(".mf-match-count").TextContent.Trim()), TimeSpan.FromSeconds(2));
+        Assert.Empty(cut.Instance.GetMatchingProperties("PluginSettings")!);
     }
 }

@@ -272,15 +272,15 @@ public class SettingsPanel : ComponentBase, IAsyncDisposable
             if (HasChanges(settings))
             {
                 await SettingsProvider.NotifySettingsChangedAsync(settings);
+                // The committed values are the new baseline, so later edits are seen, committed and
+                // reverted against them.
+                _snapshots[settings.SettingsId] = settings.CreateSnapshot();
             }
         }
-        // After clearing, HasChanges returns false for every section until a new snapshot exists,
-        // so a second commit notifies nobody.
-        _snapshots.Clear();
     }
 
     /// <summary>
-    /// Reverts all changes to the snapshot taken when the panel opened
+    /// Reverts all changes to the snapshot taken when the panel opened or at the last commit
     /// </summary>
     public void RevertChanges()
     {
@@ -296,7 +296,7 @@ public class SettingsPanel : ComponentBase, IAsyncDisposable
     }
 
     /// <summary>
-    /// Checks if any settings have been modified since the panel opened
+    /// Checks if any settings have been modified since the panel opened or the last commit
     /// </summary>
     public bool HasAnyChanges()
     {
@@ -440,7 +440,7 @@ public class SettingsPanel : ComponentBase, IAsyncDisposable
 
         return _matchingPropertiesBySectionId.TryGetValue(sectionId, out var properties) 
             ? properties 
-            : null;
+            : new HashSet<string>();
     }
 
     /// <summary>
