@@ -1,3 +1,4 @@
+using System.Net;
 using Aldania.Framework.Infrastructure.Environment;
 using Aldania.Framework.Infrastructure.Initialization;
 using Aldania.Framework.Infrastructure.Plugins;
@@ -37,6 +38,13 @@ public class PluginsTests : AppTestContext
     }
 
     private PluginState State => Services.GetRequiredService<PluginState>();
+
+    // Answers every request with the sample plugin's bytes, or with an error status.
+    private class ServedPlugin(HttpStatusCode status, string mediaType) : HttpMessageHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+            Task.FromResult(new HttpResponseMessage(status) { Content = new ByteArrayContent(File.ReadAllBytes(SampleDll)) { Headers = { ContentType = new(mediaType) } } });
+    }
 
     private async Task<PluginInfo> RegisterSample()
     {
@@ -133,5 +141,49 @@ public class PluginsTests : AppTestContext
         Assert.Equal(2, rows.Count);
         Assert.Contains(rows, r => r.Contains("Sample New") && r.Contains("Upgrade"));
         Assert.Contains(rows, r => r.Contains("Other") && r.Contains("Install"));
+    }
+
+    private async Task<IRenderedComponent<MudDialogProvider>> ImportFromUrl(HttpStatusCode status, string mediaType)
+    {
+        Services.ConfigureHttpClientDefaults(b => b.ConfigurePrimaryHttpMessageHandler(() => new ServedPlugin(status, mediaType)));
+        var cut = Render<MudDialogProvider>();
+        await cut.InvokeAsync(() => Services.GetRequiredService<IDialogService>().ShowAsync<DefaultPluginUrlLoadDialog>("Import"));
+        cut.FindAll(".mud-dialog input")[0].Change("Sample");
+        cut.FindAll(".mud-dialog input")[1].Change("http://plugins.test/SamplePlugin.dll");
+        cut.FindAll(".mud-dialog button").Single(b => b.TextContent == "Import").Click();
+        return cut;
+    }
+
+    [Fact]
+    public async Task Plugin_dll_served_as_octet_stream_is_imported_from_a_url()
+    {
+        var cut = await ImportFromUrl(HttpStatusCode.OK, "application/octet-stream");
+        cut.WaitForAssertion(() => Assert.Equal("sample-plugin", Assert.Single(State.Plugins).Manifest.Id));
+    }
+
+    [Fact]
+    public async Task A_failed_url_import_leaves_no_folder_behind_to_block_a_retry()
+    {
+        var cut = await ImportFromUrl(HttpStatusCode.NotFound, "text/plain");
+        cut.WaitForAssertion(() => Assert.Contains("Failed to download", cut.Find(".mud-dialog .mud-alert").TextContent));
+        Assert.False(Directory.Exists(Path.Combine(_folder, "plugins", "Sample")));
+    }
+
+    [Fact]
+    public async Task A_failed_upgrade_download_keeps_the_installed_plugin_files()
+    {
+        Services.AddScoped<IPluginRegistryService>(_ => new FixedRegistry(
+            new RegistryPluginEntry { Id = "sample-plugin", Name = "SamplePlugin", Version = "1.1.0", Uri = "http://plugins.test/SamplePlugin.dll" }));
+        Services.ConfigureHttpClientDefaults(b => b.ConfigurePrimaryHttpMessageHandler(() => new ServedPlugin(HttpStatusCode.InternalServerError, "text/plain")));
+        await RegisterSample();
+        var cut = Layout();
+        await cut.InvokeAsync(() => Services.GetRequiredService<IDialogService>().ShowAsync<PluginManagementDialog>("Plugins"));
+        cut.WaitForAssertion(() => Assert.Contains("Available (1)", cut.Markup));
+        cut.FindAll(".mud-dialog a.mud-link").Single(a => a.TextContent.Contains("Available")).Click();
+
+        cut.FindAll(".mud-dialog tbody button").Single(b => b.TextContent.Contains("Upgrade")).Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Failed to download", Services.GetRequiredService<ISnackbar>().ShownSnackbars.Single().Message));
+        Assert.True(File.Exists(Path.Combine(_folder, "plugins", "SamplePlugin", "SamplePlugin.dll")));
     }
 }

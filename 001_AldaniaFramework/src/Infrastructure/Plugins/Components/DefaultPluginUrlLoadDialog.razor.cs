@@ -173,6 +173,7 @@ public class DefaultPluginUrlLoadDialog : ComponentBase
         _statusMessage = "Downloading...";
         StateHasChanged();
 
+        string? createdDir = null;
         try
         {
             var pluginsDir = GetPluginsDirectory();
@@ -187,6 +188,7 @@ public class DefaultPluginUrlLoadDialog : ComponentBase
 
             // Create target directory
             Directory.CreateDirectory(targetDir);
+            createdDir = targetDir;
 
             // Get HttpClient from DI
             var httpClient = GetHttpClient();
@@ -208,8 +210,7 @@ public class DefaultPluginUrlLoadDialog : ComponentBase
             var contentType = response.Content.Headers.ContentType?.MediaType ?? string.Empty;
             var fileName = GetFileNameFromUrl(_pluginUrl);
             var isZip = fileName.EndsWith(".zip", StringComparison.OrdinalIgnoreCase) ||
-                       contentType.Contains("zip", StringComparison.OrdinalIgnoreCase) ||
-                       contentType.Contains("octet-stream", StringComparison.OrdinalIgnoreCase);
+                       contentType.Contains("zip", StringComparison.OrdinalIgnoreCase);
 
             await using var contentStream = await response.Content.ReadAsStreamAsync();
 
@@ -286,6 +287,9 @@ public class DefaultPluginUrlLoadDialog : ComponentBase
         }
         finally
         {
+            // A failed import leaves no folder behind, so the same name can be tried again.
+            if (_errorMessage is not null && createdDir is not null && Directory.Exists(createdDir))
+                Directory.Delete(createdDir, recursive: true);
             _isLoading = false;
             _statusMessage = string.Empty;
             StateHasChanged();

@@ -188,29 +188,28 @@ public partial class PluginManagementDialog : ComponentBase, IDisposable
             var pluginFolderName = SanitizeFolderName(registryPlugin.Name);
             var targetDir = Path.Combine(pluginsDirectory, pluginFolderName);
 
-            if (Directory.Exists(targetDir))
-            {
-                Directory.Delete(targetDir, recursive: true);
-            }
-            Directory.CreateDirectory(targetDir);
-
             var httpClient = GetHttpClient();
             if (httpClient == null)
             {
                 Snackbar.Add("HttpClient not configured. Register IHttpClientFactory or HttpClient in DI.", Severity.Error);
-                Directory.Delete(targetDir, recursive: true);
                 return;
             }
 
             var response = await httpClient.GetAsync(registryPlugin.Uri);
             response.EnsureSuccessStatusCode();
 
+            // An installed version's folder is replaced only once the download has succeeded.
+            if (Directory.Exists(targetDir))
+            {
+                Directory.Delete(targetDir, recursive: true);
+            }
+            Directory.CreateDirectory(targetDir);
+
             var contentType = response.Content.Headers.ContentType?.MediaType ?? string.Empty;
             var fileName = GetFileNameFromUrl(registryPlugin.Uri);
 
             bool isZip = fileName.EndsWith(".zip", StringComparison.OrdinalIgnoreCase) ||
-                         contentType.Contains("zip", StringComparison.OrdinalIgnoreCase) ||
-                         contentType.Contains("octet-stream", StringComparison.OrdinalIgnoreCase);
+                         contentType.Contains("zip", StringComparison.OrdinalIgnoreCase);
 
             await using var stream = await response.Content.ReadAsStreamAsync();
 
