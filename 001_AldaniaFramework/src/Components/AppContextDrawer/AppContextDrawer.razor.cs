@@ -99,7 +99,7 @@ public partial class AppContextDrawer : ComponentBase, IAsyncDisposable, IConsum
         if (_removedPanelId is { } removedId)
         {
             _removedPanelId = null;
-            if (ActivePanelId == removedId)
+            if (ActivePanelId == removedId && _activeItem == null)
             {
                 await SetActivePanelId(null);
             }

@@ -7,7 +7,7 @@ public class FeatureFlagView : FeatureFlagCore
 
     private string[]? _featureFlagData;
 
-    protected override void OnInitialized()
+    protected override void OnParametersSet()
     {
         // A null Feature gives an empty array, never an array holding null.
         _featureFlagData = Feature is null ? Array.Empty<string>() : [Feature];

@@ -284,7 +284,7 @@ public class PluginGuard : ComponentBase, IDisposable
                     stack.AddComponentParameter(127, "Elevation", 0);
                     // The max-height with overflow keeps a long stack trace from stretching the
                     // card. It scrolls inside a box of at most 300px.
-                    stack.AddComponentParameter(128, "Style", "background-color: var(--mud-palette-dark-darkenen); max-height: 300px; overflow: auto;");
+                    stack.AddComponentParameter(128, "Style", "background-color: var(--mud-palette-dark-darken); max-height: 300px; overflow: auto;");
                     stack.AddAttribute(129, "ChildContent", (RenderFragment)(errorPaper =>
                     {
                         errorPaper.OpenComponent<MudText>(130);
