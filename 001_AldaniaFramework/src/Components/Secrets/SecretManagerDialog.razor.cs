@@ -337,7 +337,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
                     form.OpenComponent<MudPaper>(150);
                     form.AddComponentParameter(151, "Elevation", 0);
                     form.AddComponentParameter(152, "Class", "pa-2");
-                    form.AddComponentParameter(153, "Style", "background-color: var(--mud-palette-background-gray);");
+                    form.AddComponentParameter(153, "Style", "background-color: var(--mud-palette-background-grey);");
                     form.AddAttribute(154, "ChildContent", (RenderFragment)(result =>
                     {
                         result.OpenComponent<MudStack>(155);
@@ -810,7 +810,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
     /// </summary>
     private async Task SaveSecret()
     {
-        if (_isSaving || string.IsNullOrWhiteSpace(_newSecretKey) || string.IsNullOrWhiteSpace(_newSecretValue))
+        if (string.IsNullOrWhiteSpace(_newSecretKey) || string.IsNullOrWhiteSpace(_newSecretValue))
         {
             return;
         }
