@@ -100,7 +100,7 @@ public class PluginState( PluginSettings settings, ISettingsProvider settingsPro
 		foreach ( var registration in BusAssemblyScan.Get( plugin.Assembly ).Consumers )
 		{
 			var consumer = ActivatorUtilities.CreateInstance( services, registration.ConsumerType );
-			Subscription( nameof( IMessageBus.Subscribe ), registration.MessageType ).Invoke( bus, [consumer] );
+			BusMethod( nameof( IMessageBus.Subscribe ), registration.MessageType ).Invoke( bus, [consumer] );
 			plugin.Consumers.Add( (registration.MessageType, consumer) );
 		}
 		lock ( _plugins ) _plugins.Add( plugin );
@@ -109,12 +109,12 @@ public class PluginState( PluginSettings settings, ISettingsProvider settingsPro
 	private void Unload( PluginInfo plugin )
 	{
 		foreach ( var (messageType, consumer) in plugin.Consumers )
-			Subscription( nameof( IMessageBus.Unsubscribe ), messageType ).Invoke( bus, [consumer] );
+			BusMethod( nameof( IMessageBus.Unsubscribe ), messageType ).Invoke( bus, [consumer] );
 		lock ( _plugins ) _plugins.Remove( plugin );
 		plugin.LoadContext.Unload();
 	}
 
-	private static MethodInfo Subscription( string name, Type messageType ) => typeof( IMessageBus ).GetMethod( name )!.MakeGenericMethod( messageType );
+	private static MethodInfo BusMethod( string name, Type messageType ) => typeof( IMessageBus ).GetMethod( name )!.MakeGenericMethod( messageType );
 
 	/// <summary>The plugin's own folder in the plugins folder; null when it lives elsewhere.</summary>
 	private string? FolderOf( PluginInfo plugin )

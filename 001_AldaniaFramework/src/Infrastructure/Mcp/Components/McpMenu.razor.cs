@@ -36,9 +36,7 @@ public class McpMenu : ComponentBase, IDisposable
     {
         builder.OpenComponent<MudMenu>(0);
         builder.AddComponentParameter(1, "ActivationEvent", ActivationEvent);
-        // AnchorOrigin is cast to nullable because MudMenu declares that parameter as Origin?;
-        // passing the plain enum would not match the parameter type.
-        builder.AddComponentParameter(2, "AnchorOrigin", (Origin?)AnchorOrigin);
+        builder.AddComponentParameter(2, "AnchorOrigin", AnchorOrigin);
         builder.AddComponentParameter(3, "TransformOrigin", TransformOrigin);
         builder.AddComponentParameter(4, "Dense", Dense);
         builder.AddComponentParameter(5, "ListClass", ListClass);
@@ -50,7 +48,7 @@ public class McpMenu : ComponentBase, IDisposable
             menu.OpenComponent<MudMenuItem>(24);
             menu.AddComponentParameter(25, "Class", ItemClass);
             menu.AddComponentParameter(26, "Icon", McpState.IsRunning ? AldaniaFrameworkIcons.Stop : AldaniaFrameworkIcons.PlayArrow);
-            menu.AddComponentParameter(27, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(HandleToggleServer)));
+            menu.AddComponentParameter(27, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleToggleServer));
             menu.AddAttribute(28, "ChildContent", (RenderFragment)(text =>
                 text.AddContent(29, McpState.IsRunning ? "Disable Server" : "Enable Server")));
             menu.CloseComponent();
@@ -61,7 +59,7 @@ public class McpMenu : ComponentBase, IDisposable
             menu.OpenComponent<MudMenuItem>(33);
             menu.AddComponentParameter(34, "Class", ItemClass);
             menu.AddComponentParameter(35, "Icon", AldaniaFrameworkIcons.Info);
-            menu.AddComponentParameter(36, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(HandleShowInfo)));
+            menu.AddComponentParameter(36, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleShowInfo));
             menu.AddAttribute(37, "ChildContent", (RenderFragment)(text =>
                 text.AddContent(38, "MCP Info")));
             menu.CloseComponent();
@@ -77,8 +75,8 @@ public class McpMenu : ComponentBase, IDisposable
         // hover and closes it when the pointer leaves.
         if (ActivationEvent != MouseEvent.MouseOver)
         {
-            builder.AddAttribute(8, "onpointerenter", EventCallback.Factory.Create<PointerEventArgs>(this, new Func<PointerEventArgs, Task>(context.OpenAsync)));
-            builder.AddAttribute(9, "onpointerleave", EventCallback.Factory.Create<PointerEventArgs>(this, new Func<Task>(context.CloseAsync)));
+            builder.AddAttribute(8, "onpointerenter", EventCallback.Factory.Create<PointerEventArgs>(this, context.OpenAsync));
+            builder.AddAttribute(9, "onpointerleave", EventCallback.Factory.Create<PointerEventArgs>(this, context.CloseAsync));
         }
         builder.OpenComponent<MtButton>(10);
         builder.AddComponentParameter(11, "Size", ButtonSize);

@@ -30,7 +30,7 @@ public class McpMenuItems : ComponentBase, IDisposable
     {
         builder.OpenComponent<MudMenu>(0);
         builder.AddComponentParameter(1, "ActivationEvent", MouseEvent.MouseOver);
-        builder.AddComponentParameter(2, "AnchorOrigin", (Origin?)Origin.TopRight);
+        builder.AddComponentParameter(2, "AnchorOrigin", Origin.TopRight);
         builder.AddComponentParameter(3, "TransformOrigin", Origin.TopLeft);
         builder.AddComponentParameter(4, "Dense", true);
         builder.AddComponentParameter(5, "Label", MenuLabel);
@@ -41,7 +41,7 @@ public class McpMenuItems : ComponentBase, IDisposable
             menu.OpenComponent<MudMenuItem>(9);
             menu.AddComponentParameter(10, "Class", "rounded");
             menu.AddComponentParameter(11, "Icon", McpState.IsRunning ? AldaniaFrameworkIcons.Stop : AldaniaFrameworkIcons.PlayArrow);
-            menu.AddComponentParameter(12, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(HandleToggleServer)));
+            menu.AddComponentParameter(12, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleToggleServer));
             menu.AddAttribute(13, "ChildContent", (RenderFragment)(text =>
                 text.AddContent(14, McpState.IsRunning ? "Disable" : "Enable")));
             menu.CloseComponent();
@@ -52,7 +52,7 @@ public class McpMenuItems : ComponentBase, IDisposable
             // Disabled unless the server runs and has an endpoint, since registration needs a URL
             // to pass to the CLI.
             menu.AddComponentParameter(19, "Disabled", !McpState.IsRunning || string.IsNullOrEmpty(McpState.HttpEndpoint));
-            menu.AddComponentParameter(20, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(HandleAddToClaudeCode)));
+            menu.AddComponentParameter(20, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleAddToClaudeCode));
             menu.AddAttribute(21, "ChildContent", (RenderFragment)(text =>
                 text.AddContent(22, "Add to Claude Code")));
             menu.CloseComponent();
@@ -60,7 +60,7 @@ public class McpMenuItems : ComponentBase, IDisposable
             menu.OpenComponent<MudMenuItem>(24);
             menu.AddComponentParameter(25, "Class", "rounded");
             menu.AddComponentParameter(26, "Icon", AldaniaFrameworkIcons.Info);
-            menu.AddComponentParameter(27, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(HandleShowInfo)));
+            menu.AddComponentParameter(27, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleShowInfo));
             menu.AddAttribute(28, "ChildContent", (RenderFragment)(text =>
                 text.AddContent(29, "Info...")));
             menu.CloseComponent();

@@ -87,9 +87,7 @@ public class AboutPluginDialog : ComponentBase
                     field.CloseComponent();
                     field.OpenComponent<MudText>(35);
                     field.AddComponentParameter(36, "Typo", Typo.body1);
-                    // The cast picks the AddContent(object) overload, which renders the value's
-                    // string form. A null value renders nothing.
-                    field.AddAttribute(37, "ChildContent", (RenderFragment)(text => text.AddContent(38, (object?)Plugin.Manifest.Version)));
+                    field.AddAttribute(37, "ChildContent", (RenderFragment)(text => text.AddContent(38, Plugin.Manifest.Version)));
                     field.CloseComponent();
                 }));
                 stack.CloseComponent();
@@ -178,9 +176,7 @@ public class AboutPluginDialog : ComponentBase
                         field.CloseComponent();
                         field.OpenComponent<MudText>(92);
                         field.AddComponentParameter(93, "Typo", Typo.body1);
-                        // Like the Version row, this goes through the object overload, so the
-                        // version's own ToString decides the format.
-                        field.AddAttribute(94, "ChildContent", (RenderFragment)(text => text.AddContent(95, (object?)Plugin.Manifest.MinimumFrameworkVersion)));
+                        field.AddAttribute(94, "ChildContent", (RenderFragment)(text => text.AddContent(95, Plugin.Manifest.MinimumFrameworkVersion)));
                         field.CloseComponent();
                     }));
                     stack.CloseComponent();

@@ -44,8 +44,7 @@ public class PluginGuard : ComponentBase, IDisposable
     {
         get
         {
-            var plugin = PluginState.GetPlugin(PluginInfo.Manifest.Id);
-            return plugin == null;
+            return PluginState.GetPlugin(PluginInfo.Manifest.Id) == null;
         }
     }
 

@@ -64,9 +64,7 @@ public partial class PluginManagementDialog : ComponentBase, IDisposable
 
         try
         {
-            var result = await RegistryService.FetchRegistryAsync();
-
-            _registry = result;
+            _registry = await RegistryService.FetchRegistryAsync();
             if (_registry == null)
             {
                 _errorMessage = "Failed to load plugin registry. Please check your connection and try again.";
@@ -333,14 +331,12 @@ public partial class PluginManagementDialog : ComponentBase, IDisposable
 
     private static void ExtractZipFlattened(ZipArchive archive, string targetDir)
     {
-        string? rootFolder = null;
         var rootFolderPrefix = string.Empty;
 
         var detectedRootFolder = GetSingleRootFolder(archive);
         if (detectedRootFolder != null)
         {
-            rootFolder = detectedRootFolder;
-            rootFolderPrefix = rootFolder + "/";
+            rootFolderPrefix = detectedRootFolder + "/";
         }
 
         foreach (var entry in archive.Entries)

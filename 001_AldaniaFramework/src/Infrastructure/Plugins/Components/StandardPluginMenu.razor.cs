@@ -100,7 +100,7 @@ public class StandardPluginMenu : ComponentBase, IDisposable
                     // Icon and label name the action the click will perform, not the current
                     // state: an enabled plugin shows Block and "Disable".
                     __builder3.AddComponentParameter(40, "Icon", plugin.IsEnabled ? AldaniaFrameworkIcons.Block : AldaniaFrameworkIcons.CheckCircle);
-                    __builder3.AddComponentParameter(41, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleDisablePlugin(plugin)));
+                    __builder3.AddComponentParameter(41, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleTogglePlugin(plugin)));
                     __builder3.AddAttribute(42, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder4 =>
                     {
                         __builder4.AddContent(43, plugin.IsEnabled ? "Disable" : "Enable");
@@ -283,7 +283,7 @@ public class StandardPluginMenu : ComponentBase, IDisposable
     /// Toggles the plugin based on its state at click time; the label changes only once this menu
     /// re-renders.
     /// </summary>
-    private async Task HandleDisablePlugin(PluginInfo plugin)
+    private async Task HandleTogglePlugin(PluginInfo plugin)
     {
         if (plugin.IsEnabled)
         {
