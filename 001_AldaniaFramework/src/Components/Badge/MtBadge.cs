@@ -30,9 +30,9 @@ public class MtBadge : MudComponentBase
         if (!string.IsNullOrWhiteSpace(this.Icon))
         {
             __builder.OpenComponent<MudIcon>(7);
-            __builder.AddComponentParameter(8, "Icon", (object) this.Icon);
-            __builder.AddComponentParameter(9, "Size", (object) this.IconSize);
-            __builder.AddComponentParameter(10, "Class", (object) "aldania-badge-icon");
+            __builder.AddComponentParameter(8, "Icon", this.Icon);
+            __builder.AddComponentParameter(9, "Size", this.IconSize);
+            __builder.AddComponentParameter(10, "Class", "aldania-badge-icon");
             __builder.CloseComponent();
         }
         // ChildContent takes precedence, so Text is ignored whenever ChildContent is supplied.

@@ -136,30 +136,30 @@ public class MtCopyButton : MudComponentBase, IAsyncDisposable
         if (CopyVariant == Aldania.Framework.Enums.CopyButtonVariant.Text)
         {
             __builder.OpenComponent<MtButton>(6);
-            __builder.AddComponentParameter(7, "Text", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentLabel));
-            __builder.AddComponentParameter(8, "EndIcon", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentEndIcon));
-            __builder.AddComponentParameter(9, "Color", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(this.CurrentColor));
-            __builder.AddComponentParameter(10, "Size", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(this.Size));
-            __builder.AddComponentParameter(11, "Variant", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(this.Variant));
+            __builder.AddComponentParameter(7, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentLabel));
+            __builder.AddComponentParameter(8, "EndIcon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentEndIcon));
+            __builder.AddComponentParameter(9, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(this.CurrentColor));
+            __builder.AddComponentParameter(10, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(this.Size));
+            __builder.AddComponentParameter(11, "Variant", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(this.Variant));
             // Empty or null Text disables the button, so there is nothing to copy. Whitespace-only
             // text stays enabled.
-            __builder.AddComponentParameter(12, "Disabled", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.Disabled || string.IsNullOrEmpty(this.Text)));
-            __builder.AddComponentParameter(13, "Class", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Class));
-            __builder.AddComponentParameter(14, "Style", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Style));
+            __builder.AddComponentParameter(12, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.Disabled || string.IsNullOrEmpty(this.Text)));
+            __builder.AddComponentParameter(13, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Class));
+            __builder.AddComponentParameter(14, "Style", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Style));
             __builder.CloseComponent();
         }
         else
         {
             __builder.OpenComponent<MtIconButton>(15);
-            __builder.AddComponentParameter(16, "Icon", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentIcon));
-            __builder.AddComponentParameter(17, "Tooltip", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentTooltip));
-            __builder.AddComponentParameter(18, "TooltipPlacement", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Placement>(this.TooltipPlacement));
-            __builder.AddComponentParameter(19, "Color", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(this.CurrentColor));
-            __builder.AddComponentParameter(20, "Size", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(this.Size));
-            __builder.AddComponentParameter(21, "Variant", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(this.Variant));
-            __builder.AddComponentParameter(22, "Disabled", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.Disabled || string.IsNullOrEmpty(this.Text)));
-            __builder.AddComponentParameter(23, "Class", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Class));
-            __builder.AddComponentParameter(24, "Style", (object) global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Style));
+            __builder.AddComponentParameter(16, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentIcon));
+            __builder.AddComponentParameter(17, "Tooltip", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.CurrentTooltip));
+            __builder.AddComponentParameter(18, "TooltipPlacement", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Placement>(this.TooltipPlacement));
+            __builder.AddComponentParameter(19, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(this.CurrentColor));
+            __builder.AddComponentParameter(20, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(this.Size));
+            __builder.AddComponentParameter(21, "Variant", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(this.Variant));
+            __builder.AddComponentParameter(22, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.Disabled || string.IsNullOrEmpty(this.Text)));
+            __builder.AddComponentParameter(23, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Class));
+            __builder.AddComponentParameter(24, "Style", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Style));
             __builder.CloseComponent();
         }
         __builder.CloseElement();

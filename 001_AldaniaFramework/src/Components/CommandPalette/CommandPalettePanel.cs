@@ -312,7 +312,7 @@ public class CommandPalettePanel : ComponentBase, IDisposable
                 {
                     __builder.OpenComponent<MudStack>(43);
                     __builder.AddComponentParameter(44, "Row", true);
-                    __builder.AddComponentParameter(45, "AlignItems", (AlignItems?)AlignItems.Center);
+                    __builder.AddComponentParameter(45, "AlignItems", AlignItems.Center);
                     __builder.AddComponentParameter(46, "Spacing", 3);
                     __builder.AddComponentParameter(47, "Class", "mud-width-full");
                     __builder.AddAttribute(48, "ChildContent", (RenderFragment)(__builder2 =>

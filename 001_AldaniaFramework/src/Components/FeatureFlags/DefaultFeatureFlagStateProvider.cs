@@ -13,8 +13,8 @@ public class DefaultFeatureFlagStateProvider : FeatureFlagStateProvider
 
     public override async Task<FeatureFlagState> GetFeatureFlagState()
     {
-        return await Task.FromResult(new FeatureFlagState((
-                await _flagService.GetFeatureFlagsAsync(true)).Select(f => f.Feature).ToList()));
+        return new FeatureFlagState((
+                await _flagService.GetFeatureFlagsAsync(true)).Select(f => f.Feature).ToList());
     }
 
     /// <summary>

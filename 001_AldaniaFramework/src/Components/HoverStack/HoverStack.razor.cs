@@ -27,10 +27,10 @@ public class HoverStack : MudComponentBase
         builder.AddComponentParameter(6, "Row", Row);
         builder.AddComponentParameter(7, "Reverse", Reverse);
         builder.AddComponentParameter(8, "Spacing", Spacing);
-        builder.AddComponentParameter(9, "Wrap", (Wrap?)Wrap);
-        builder.AddComponentParameter(10, "Justify", (Justify?)Justify);
-        builder.AddComponentParameter(11, "AlignItems", (AlignItems?)AlignItems);
-        builder.AddComponentParameter(12, "StretchItems", (StretchItems?)StretchItems);
+        builder.AddComponentParameter(9, "Wrap", Wrap);
+        builder.AddComponentParameter(10, "Justify", Justify);
+        builder.AddComponentParameter(11, "AlignItems", AlignItems);
+        builder.AddComponentParameter(12, "StretchItems", StretchItems);
         // ChildContent is wrapped in a new fragment rather than passed directly. When ChildContent
         // is null, the stack still gets a fragment that renders nothing.
         builder.AddComponentParameter(13, "ChildContent", (RenderFragment)(content => content.AddContent(14, ChildContent)));

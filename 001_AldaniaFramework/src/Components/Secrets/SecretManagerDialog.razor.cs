@@ -78,7 +78,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
         builder.OpenComponent<MudStack>(5);
         builder.AddComponentParameter(6, "Row", true);
         builder.AddComponentParameter(7, "Spacing", 2);
-        builder.AddComponentParameter(8, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(8, "AlignItems", AlignItems.Center);
         builder.AddAttribute(9, "ChildContent", (RenderFragment)(row =>
         {
             row.OpenComponent<MudText>(10);
@@ -154,7 +154,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
         builder.OpenComponent<MudStack>(41);
         builder.AddComponentParameter(42, "Row", true);
         builder.AddComponentParameter(43, "Spacing", 2);
-        builder.AddComponentParameter(44, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(44, "AlignItems", AlignItems.Center);
         builder.AddAttribute(45, "ChildContent", (RenderFragment)(row =>
         {
             // Refresh and the search box both appear only for stores that support listing. Add
@@ -264,7 +264,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
                 form.OpenComponent<MudStack>(110);
                 form.AddComponentParameter(111, "Row", true);
                 form.AddComponentParameter(112, "Spacing", 2);
-                form.AddComponentParameter(113, "Justify", (Justify?)Justify.FlexEnd);
+                form.AddComponentParameter(113, "Justify", Justify.FlexEnd);
                 form.AddAttribute(114, "ChildContent", (RenderFragment)(buttons =>
                 {
                     buttons.OpenComponent<MtButton>(115);
@@ -368,7 +368,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
                 form.OpenComponent<MudStack>(169);
                 form.AddComponentParameter(170, "Row", true);
                 form.AddComponentParameter(171, "Spacing", 2);
-                form.AddComponentParameter(172, "Justify", (Justify?)Justify.FlexEnd);
+                form.AddComponentParameter(172, "Justify", Justify.FlexEnd);
                 form.AddAttribute(173, "ChildContent", (RenderFragment)(buttons =>
                 {
                     buttons.OpenComponent<MtButton>(174);
@@ -505,7 +505,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
             details.OpenComponent<MudStack>(223);
             details.AddComponentParameter(224, "Row", true);
             details.AddComponentParameter(225, "Spacing", 2);
-            details.AddComponentParameter(226, "AlignItems", (AlignItems?)AlignItems.Center);
+            details.AddComponentParameter(226, "AlignItems", AlignItems.Center);
             details.AddAttribute(227, "ChildContent", (RenderFragment)(row =>
             {
                 row.OpenComponent<MudText>(228);
@@ -586,11 +586,11 @@ public class SecretManagerDialog : ComponentBase, IDisposable
 
     protected override void OnInitialized()
     {
-        // The subscription is paired with the removal in Dispose. LoadSecrets runs right after it
+        // The subscription is paired with the removal in Dispose. UpdateFilteredSecrets runs right after it
         // so the list shows whatever SecretManagerState already holds when the dialog opens,
         // without waiting for a refresh.
         SecretManagerState.StateChanged += OnStateChanged;
-        LoadSecrets();
+        UpdateFilteredSecrets();
     }
 
     protected override void OnAfterRender(bool firstRender)
@@ -608,7 +608,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
     {
         InvokeAsync(() =>
         {
-            LoadSecrets();
+            UpdateFilteredSecrets();
             StateHasChanged();
         }).ContinueWith(t =>
         {
@@ -631,10 +631,10 @@ public class SecretManagerDialog : ComponentBase, IDisposable
             await SecretManagerState.SetActiveManagerAsync(managerName);
             _statusMessage = null;
             _searchTerm = string.Empty;
-            // The clear has to come before LoadSecrets. Otherwise _filteredSecrets would still
+            // The clear has to come before UpdateFilteredSecrets. Otherwise _filteredSecrets would still
             // point at the old store's secrets.
             SecretManagerState.ClearSecrets();
-            LoadSecrets();
+            UpdateFilteredSecrets();
         }
     }
 
@@ -642,7 +642,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
     {
         // A null from the text field is treated as an empty search, which shows all secrets.
         _searchTerm = newValue ?? string.Empty;
-        LoadSecrets();
+        UpdateFilteredSecrets();
         StateHasChanged();
     }
 
@@ -651,7 +651,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
     /// that changes either the secret collection or _searchTerm, because the rendered list reads
     /// only _filteredSecrets. An empty or whitespace term shows every secret unfiltered.
     /// </summary>
-    private void LoadSecrets()
+    private void UpdateFilteredSecrets()
     {
         if (string.IsNullOrWhiteSpace(_searchTerm))
         {
@@ -711,7 +711,7 @@ public class SecretManagerDialog : ComponentBase, IDisposable
 
         // The filter is re-applied whether or not the refresh succeeded. The current search term
         // stays in effect over the reloaded collection.
-        LoadSecrets();
+        UpdateFilteredSecrets();
         _isRefreshing = false;
         StateHasChanged();
     }

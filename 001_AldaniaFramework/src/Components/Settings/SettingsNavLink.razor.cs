@@ -57,12 +57,10 @@ public class SettingsNavLink : ComponentBase
                 content.OpenComponent<MudSpacer>(14);
                 content.CloseComponent();
 
-                // The nullable casts match the chip's nullable Size, Color and Variant parameters,
-                // which the builder assigns without converting from the plain enum values.
                 content.OpenComponent<MudChip<string>>(15);
-                content.AddComponentParameter(16, "Size", (Size?)Size.Small);
-                content.AddComponentParameter(17, "Color", (Color?)Color.Primary);
-                content.AddComponentParameter(18, "Variant", (Variant?)Variant.Text);
+                content.AddComponentParameter(16, "Size", Size.Small);
+                content.AddComponentParameter(17, "Color", Color.Primary);
+                content.AddComponentParameter(18, "Variant", Variant.Text);
                 content.AddComponentParameter(19, "Class", "mf-match-count");
                 content.AddAttribute(20, "ChildContent", (RenderFragment)(chip => chip.AddContent(21, MatchCount)));
                 content.CloseComponent();

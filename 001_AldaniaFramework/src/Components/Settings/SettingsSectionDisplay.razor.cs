@@ -109,11 +109,10 @@ namespace Aldania.Framework.Components.Settings
         private Dictionary<string, List<(PropertyInfo Property, SettingAttribute Attribute)>> GetSettingsGroups()
         {
             return SettingsPropertyCache.GetSettingProperties(Settings.GetType())
-                .Select(p => (p.Property, p.Attribute))
                 .Where(x => !x.Attribute.Hide)
                 .OrderBy(x => x.Attribute.Order)
                 .GroupBy(x => x.Attribute.Group ?? "")
-                .ToDictionary(g => g.Key, g => g.Select(x => (x.Property, x.Attribute)).ToList());
+                .ToDictionary(g => g.Key, g => g.ToList());
         }
     }
 }

@@ -48,9 +48,7 @@ namespace Aldania.Framework.Components.Snackbar
             {
                 // This splits only on the platform's newline sequence, so a bare "\n" on Windows
                 // stays inside a single line. An empty Message still renders one empty text line.
-                var messages = Message.Split(Environment.NewLine);
-
-                foreach (var message in messages)
+                foreach (var message in Message.Split(Environment.NewLine))
                 {
                     __builder3.OpenComponent<global::MudBlazor.MudText>(4);
                     __builder3.AddComponentParameter(5, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(GetColor(Severity)));

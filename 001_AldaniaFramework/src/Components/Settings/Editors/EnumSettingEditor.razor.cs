@@ -42,11 +42,11 @@ namespace Aldania.Framework.Components.Settings.Editors
             {
                 // The options list every declared name, including ones that share an underlying
                 // value.
-                foreach (var enumValue in Enum.GetNames(Property.PropertyType))
+                foreach (var enumName in Enum.GetNames(Property.PropertyType))
                 {
                     options.OpenComponent<MudSelectItem<string>>(8);
-                    options.AddComponentParameter(9, "Value", enumValue);
-                    options.AddComponentParameter(10, "ChildContent", (RenderFragment)(label => label.AddContent(11, FormatOptionLabel(enumValue))));
+                    options.AddComponentParameter(9, "Value", enumName);
+                    options.AddComponentParameter(10, "ChildContent", (RenderFragment)(label => label.AddContent(11, FormatOptionLabel(enumName))));
                     options.CloseComponent();
                 }
             }));
@@ -65,8 +65,7 @@ namespace Aldania.Framework.Components.Settings.Editors
         {
             // Enum.Parse throws if the string matches no member; values here come only from the
             // option list.
-            var enumValue = Enum.Parse(Property.PropertyType, value);
-            Property.SetValue(Settings, enumValue);
+            Property.SetValue(Settings, Enum.Parse(Property.PropertyType, value));
             await OnValueChanged.InvokeAsync();
         }
 
