@@ -132,8 +132,8 @@ public class BugReportDialog : ComponentBase
 
             stackBuilder.OpenComponent<MudStack>(1);
             stackBuilder.AddComponentParameter(2, "Row", true);
-            stackBuilder.AddComponentParameter(3, "AlignItems", (AlignItems?)AlignItems.End);
-            stackBuilder.AddComponentParameter(4, "Justify", (Justify?)Justify.FlexEnd);
+            stackBuilder.AddComponentParameter(3, "AlignItems", AlignItems.End);
+            stackBuilder.AddComponentParameter(4, "Justify", Justify.FlexEnd);
             stackBuilder.AddAttribute(5, "ChildContent", (RenderFragment)RenderButtons);
             stackBuilder.CloseComponent();
         }));

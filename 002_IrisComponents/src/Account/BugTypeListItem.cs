@@ -16,7 +16,7 @@ public class BugTypeListItem : ComponentBase
     {
         builder.OpenComponent<MudStack>(0);
         builder.AddComponentParameter(1, "Row", true);
-        builder.AddComponentParameter(2, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(2, "AlignItems", AlignItems.Center);
         builder.AddAttribute(3, "ChildContent", (RenderFragment)RenderContent);
         builder.CloseComponent();
     }

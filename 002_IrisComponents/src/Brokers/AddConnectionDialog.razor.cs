@@ -128,8 +128,8 @@ namespace Iris.Components.Brokers
         {
             builder.OpenComponent<MudStack>(34);
             builder.AddComponentParameter(35, "Row", true);
-            builder.AddComponentParameter(36, "AlignItems", (AlignItems?)AlignItems.End);
-            builder.AddComponentParameter(37, "Justify", (Justify?)Justify.FlexEnd);
+            builder.AddComponentParameter(36, "AlignItems", AlignItems.End);
+            builder.AddComponentParameter(37, "Justify", Justify.FlexEnd);
             builder.AddAttribute(38, "ChildContent", (RenderFragment)(stackBuilder =>
             {
                 stackBuilder.OpenComponent<MudButton>(39);

@@ -62,9 +62,7 @@ public class Connections : IrisPageBase
         {
             toolbar.OpenComponent<MudStack>(4);
             toolbar.AddComponentParameter(5, "Row", true);
-            // The cast to the nullable enum matches the parameter's declared type. A plain enum
-            // value would not match it.
-            toolbar.AddComponentParameter(6, "AlignItems", (AlignItems?)AlignItems.Center);
+            toolbar.AddComponentParameter(6, "AlignItems", AlignItems.Center);
             toolbar.AddComponentParameter(7, "Class", "mud-width-full");
             toolbar.AddAttribute(8, "ChildContent", (RenderFragment)(row =>
             {
@@ -111,8 +109,8 @@ public class Connections : IrisPageBase
     {
         builder.OpenComponent<MudStack>(31);
         builder.AddComponentParameter(32, "Class", "w-100");
-        builder.AddComponentParameter(33, "Justify", (Justify?)Justify.Center);
-        builder.AddComponentParameter(34, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(33, "Justify", Justify.Center);
+        builder.AddComponentParameter(34, "AlignItems", AlignItems.Center);
         builder.AddComponentParameter(35, "Style", "height:300px;");
         builder.AddAttribute(36, "ChildContent", (RenderFragment)(content =>
         {

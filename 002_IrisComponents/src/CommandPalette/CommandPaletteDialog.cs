@@ -13,7 +13,7 @@ public class CommandPaletteDialog : ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<MudBlazor.MudDialog>(0);
-        __builder.AddComponentParameter(1, "Class", (object)("iris-cmd-palette"));
+        __builder.AddComponentParameter(1, "Class", "iris-cmd-palette");
         __builder.AddComponentParameter(2, "Gutters", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(false));
         __builder.AddAttribute(3, "DialogContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
         {

@@ -101,22 +101,22 @@ public class CommandPalettePanel : ComponentBase, IDisposable
                 __builder.AddComponentParameter(44, "Row", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                 __builder.AddComponentParameter(45, "AlignItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AlignItems?>(AlignItems.Center));
                 __builder.AddComponentParameter(46, "Spacing", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(3));
-                __builder.AddComponentParameter(47, "Class", (object)("mud-width-full"));
+                __builder.AddComponentParameter(47, "Class", "mud-width-full");
                 __builder.AddAttribute(48, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
                 {
                     __builder2.OpenComponent<MudIcon>(49);
                     __builder2.AddComponentParameter(50, "Icon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(cmd.Icon));
-                    __builder2.AddComponentParameter(51, "Class", (object)("iris-cmd-palette-row__icon"));
+                    __builder2.AddComponentParameter(51, "Class", "iris-cmd-palette-row__icon");
                     __builder2.CloseComponent();
                     __builder2.AddMarkupContent(52, "\r\n                        ");
                     __builder2.OpenComponent<MudStack>(53);
                     __builder2.AddComponentParameter(54, "Spacing", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(0));
-                    __builder2.AddComponentParameter(55, "Class", (object)("iris-cmd-palette-row__text"));
+                    __builder2.AddComponentParameter(55, "Class", "iris-cmd-palette-row__text");
                     __builder2.AddAttribute(56, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                     {
                         __builder3.OpenComponent<MudText>(57);
                         __builder3.AddComponentParameter(58, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
-                        __builder3.AddComponentParameter(59, "Class", (object)("iris-cmd-palette-row__title"));
+                        __builder3.AddComponentParameter(59, "Class", "iris-cmd-palette-row__title");
                         __builder3.AddAttribute(60, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                         {
                             __builder4.AddContent(61, cmd.Title);
@@ -127,7 +127,7 @@ public class CommandPalettePanel : ComponentBase, IDisposable
                         {
                             __builder3.OpenComponent<MudText>(62);
                             __builder3.AddComponentParameter(63, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.caption));
-                            __builder3.AddComponentParameter(64, "Class", (object)("iris-cmd-palette-row__desc"));
+                            __builder3.AddComponentParameter(64, "Class", "iris-cmd-palette-row__desc");
                             __builder3.AddAttribute(65, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                             {
                                 __builder4.AddContent(66, cmd.Description);

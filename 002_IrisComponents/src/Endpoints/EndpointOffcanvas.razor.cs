@@ -78,13 +78,13 @@ public class EndpointOffcanvas : ComponentBase
             // Header: provider icon, endpoint name and refresh button
             content.OpenComponent<MudStack>(7);
             content.AddComponentParameter(8, "Row", true);
-            content.AddComponentParameter(9, "AlignItems", (AlignItems?)AlignItems.Center);
-            content.AddComponentParameter(10, "Justify", (Justify?)Justify.SpaceBetween);
+            content.AddComponentParameter(9, "AlignItems", AlignItems.Center);
+            content.AddComponentParameter(10, "Justify", Justify.SpaceBetween);
             content.AddAttribute(11, "ChildContent", (RenderFragment)(header =>
             {
                 header.OpenComponent<MudStack>(12);
                 header.AddComponentParameter(13, "Row", true);
-                header.AddComponentParameter(14, "AlignItems", (AlignItems?)AlignItems.Center);
+                header.AddComponentParameter(14, "AlignItems", AlignItems.Center);
                 header.AddComponentParameter(15, "Spacing", 2);
                 header.AddAttribute(16, "ChildContent", (RenderFragment)(title =>
                 {
@@ -209,8 +209,8 @@ public class EndpointOffcanvas : ComponentBase
             // Actions: read and send
             content.OpenComponent<MudStack>(71);
             content.AddComponentParameter(72, "Row", true);
-            content.AddComponentParameter(73, "AlignItems", (AlignItems?)AlignItems.Center);
-            content.AddComponentParameter(74, "Justify", (Justify?)Justify.FlexEnd);
+            content.AddComponentParameter(73, "AlignItems", AlignItems.Center);
+            content.AddComponentParameter(74, "Justify", Justify.FlexEnd);
             content.AddComponentParameter(75, "Spacing", 2);
             content.AddAttribute(76, "ChildContent", (RenderFragment)(actions =>
             {

@@ -107,7 +107,7 @@ public class ConnectionDoughnut : ComponentBase
             {
                 row.OpenComponent<Chart>(7);
                 row.AddComponentParameter(8, "Height", Height);
-                row.AddComponentParameter(9, "Config", (IChartConfig)_config);
+                row.AddComponentParameter(9, "Config", _config);
                 row.AddComponentReferenceCapture(10, value => doughnutChart = (Chart)value);
                 row.CloseComponent();
             }
@@ -129,8 +129,8 @@ public class ConnectionDoughnut : ComponentBase
         builder.OpenRegion(20);
         builder.OpenComponent<MudStack>(0);
         builder.AddComponentParameter(1, "Class", "w-75");
-        builder.AddComponentParameter(2, "Justify", (Justify?)Justify.Center);
-        builder.AddComponentParameter(3, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(2, "Justify", Justify.Center);
+        builder.AddComponentParameter(3, "AlignItems", AlignItems.Center);
         // Derives the empty-state height from Height by replacing every "2" with "3", so "200px"
         // becomes "300px"; a value without a "2" keeps its height.
         builder.AddComponentParameter(4, "Style", "height:" + Height.Replace("2", "3") + ";");

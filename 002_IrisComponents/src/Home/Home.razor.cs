@@ -95,8 +95,8 @@ namespace Iris.Components.Home
                             {
                                 connectionCard.OpenComponent<MudStack>(36);
                                 connectionCard.AddComponentParameter(37, "Class", "w-100");
-                                connectionCard.AddComponentParameter(38, "Justify", (Justify?)Justify.Center);
-                                connectionCard.AddComponentParameter(39, "AlignItems", (AlignItems?)AlignItems.Center);
+                                connectionCard.AddComponentParameter(38, "Justify", Justify.Center);
+                                connectionCard.AddComponentParameter(39, "AlignItems", AlignItems.Center);
                                 connectionCard.AddComponentParameter(40, "Style", "height:300px;");
                                 connectionCard.AddAttribute(41, "ChildContent", (RenderFragment)(emptyState =>
                                 {

@@ -40,13 +40,13 @@ public class IrisChip : ComponentBase
         builder.OpenComponent<MudChip<string>>(3);
         builder.AddComponentParameter(4, "Disabled", Active);
         builder.AddComponentParameter(5, "Class", "iris-chip");
-        builder.AddComponentParameter(6, "Size", (Size?)Size.Medium);
+        builder.AddComponentParameter(6, "Size", Size.Medium);
         // Color is placed inside rgb() and rgba(), so it must be a comma list of three channels
         // such as "33, 150, 243"; opacity is applied only through the background alpha.
         builder.AddComponentParameter(7, "Style", FormattableString.Invariant($"color:rgb({Color});background-color:rgba({Color}, {Opacity});--mud-ripple-color:rgb({Color});"));
-        builder.AddComponentParameter(8, "Variant", (Variant?)Variant.Text);
+        builder.AddComponentParameter(8, "Variant", Variant.Text);
         builder.AddComponentParameter(9, "Icon", Icon);
-        builder.AddComponentParameter(10, "Color", (MudBlazor.Color?)MudBlazor.Color.Inherit);
+        builder.AddComponentParameter(10, "Color", MudBlazor.Color.Inherit);
         builder.AddComponentParameter(11, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, OnClose));
         builder.AddComponentParameter(12, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
         {

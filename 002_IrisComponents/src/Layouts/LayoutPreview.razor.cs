@@ -30,7 +30,7 @@ public partial class LayoutPreview : ComponentBase
 
             stack.OpenComponent<MudStack>(9);
             stack.AddComponentParameter(10, "Row", true);
-            stack.AddComponentParameter(11, "AlignItems", (AlignItems?)AlignItems.Center);
+            stack.AddComponentParameter(11, "AlignItems", AlignItems.Center);
             stack.AddAttribute(12, "ChildContent", (RenderFragment)(row =>
             {
                 row.OpenComponent<MudText>(13);
@@ -55,7 +55,7 @@ public partial class LayoutPreview : ComponentBase
 
             stack.OpenComponent<MudStack>(23);
             stack.AddComponentParameter(24, "Row", true);
-            stack.AddComponentParameter(25, "AlignItems", (AlignItems?)AlignItems.Center);
+            stack.AddComponentParameter(25, "AlignItems", AlignItems.Center);
             stack.AddAttribute(26, "ChildContent", (RenderFragment)(row =>
             {
                 row.OpenComponent<MudText>(27);

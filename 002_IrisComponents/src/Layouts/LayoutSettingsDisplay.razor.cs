@@ -45,8 +45,8 @@ public partial class LayoutSettingsDisplay : ComponentBase
 
         builder.OpenComponent<MudStack>(9);
         builder.AddComponentParameter(10, "Row", true);
-        builder.AddComponentParameter(11, "AlignItems", (AlignItems?)AlignItems.Center);
-        builder.AddComponentParameter(12, "Justify", (Justify?)Justify.SpaceBetween);
+        builder.AddComponentParameter(11, "AlignItems", AlignItems.Center);
+        builder.AddComponentParameter(12, "Justify", Justify.SpaceBetween);
         builder.AddAttribute(13, "ChildContent", (RenderFragment)(stack =>
         {
             stack.OpenComponent<LayoutPreview>(14);

@@ -55,11 +55,9 @@ public partial class FrameworkSelector : DynamicTabView
                 stack.AddComponentParameter(16, "Class", "iris-table");
                 stack.AddComponentParameter(17, "Hover", true);
                 stack.AddComponentParameter(18, "Dense", true);
-                // The Items parameter is declared as IEnumerable, so the collection is cast to
-                // match the parameter type exactly.
-                stack.AddComponentParameter(19, "Items", (IEnumerable<DictionaryViewModel>)MessageState.AdditionalProperties);
+                stack.AddComponentParameter(19, "Items", MessageState.AdditionalProperties);
                 stack.AddComponentParameter(20, "ReadOnly", false);
-                stack.AddComponentParameter(21, "EditMode", (DataGridEditMode?)DataGridEditMode.Form);
+                stack.AddComponentParameter(21, "EditMode", DataGridEditMode.Form);
                 // A row click opens its form, so the key and value of a property can be edited.
                 stack.AddComponentParameter(50, "EditTrigger", DataGridEditTrigger.OnRowClick);
                 stack.AddComponentParameter(22, "ColumnResizeMode", ResizeMode.Column);

@@ -67,7 +67,7 @@ public class MessageReaderDialog : ComponentBase
         {
             title.OpenComponent<MudStack>(2);
             title.AddComponentParameter(3, "Row", true);
-            title.AddComponentParameter(4, "AlignItems", (AlignItems?)AlignItems.Center);
+            title.AddComponentParameter(4, "AlignItems", AlignItems.Center);
             title.AddAttribute(5, "ChildContent", (RenderFragment)(row =>
             {
                 row.OpenComponent<MudIcon>(6);
@@ -103,7 +103,7 @@ public class MessageReaderDialog : ComponentBase
                 stack.OpenComponent<MudStack>(24);
                 stack.AddComponentParameter(25, "Row", true);
                 stack.AddComponentParameter(26, "Spacing", 2);
-                stack.AddComponentParameter(27, "AlignItems", (AlignItems?)AlignItems.Center);
+                stack.AddComponentParameter(27, "AlignItems", AlignItems.Center);
                 stack.AddAttribute(28, "ChildContent", (RenderFragment)(toolbar => BuildToolbar(toolbar)));
                 stack.CloseComponent();
 

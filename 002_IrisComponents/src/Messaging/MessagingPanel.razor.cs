@@ -51,10 +51,8 @@ namespace Iris.Components.Messaging
                 stack.AddMarkupContent(15, "\r\n\r\n    ");
 
                 stack.OpenComponent<MudStack>(16);
-                // The casts to nullable enums match the parameter types MudStack declares; passing
-                // the plain enum would fail parameter assignment.
-                stack.AddComponentParameter(17, "AlignItems", (AlignItems?)AlignItems.Center);
-                stack.AddComponentParameter(18, "Justify", (Justify?)Justify.Center);
+                stack.AddComponentParameter(17, "AlignItems", AlignItems.Center);
+                stack.AddComponentParameter(18, "Justify", Justify.Center);
                 stack.AddComponentParameter(19, "Class", "w-100 flex-grow-1");
                 stack.AddAttribute(20, "ChildContent", (RenderFragment)(inner =>
                 {

@@ -37,8 +37,8 @@ namespace Iris.Components.Messaging
                 if (HistoryState.History == null || _loading)
                 {
                     content.OpenComponent<MudStack>(2);
-                    content.AddComponentParameter(3, "AlignItems", (AlignItems?)AlignItems.Center);
-                    content.AddComponentParameter(4, "Justify", (Justify?)Justify.Center);
+                    content.AddComponentParameter(3, "AlignItems", AlignItems.Center);
+                    content.AddComponentParameter(4, "Justify", Justify.Center);
                     content.AddAttribute(5, "ChildContent", (RenderFragment)(loading =>
                     {
                         loading.OpenComponent<MudProgressCircular>(6);
@@ -88,7 +88,7 @@ namespace Iris.Components.Messaging
                     content.OpenComponent<MudStack>(27);
                     content.AddComponentParameter(28, "Row", true);
                     content.AddComponentParameter(29, "Class", "mud-width-full");
-                    content.AddComponentParameter(30, "AlignItems", (AlignItems?)AlignItems.Center);
+                    content.AddComponentParameter(30, "AlignItems", AlignItems.Center);
                     content.AddAttribute(31, "ChildContent", (RenderFragment)(row =>
                     {
                         row.OpenComponent<MudTooltip>(32);

@@ -101,7 +101,7 @@ namespace Iris.Components.Messaging
                 if (TemplatesState.Templates == null || _loading)
                 {
                     content.OpenComponent<MudStack>(2);
-                    content.AddComponentParameter(3, "AlignItems", (AlignItems?)AlignItems.Center);
+                    content.AddComponentParameter(3, "AlignItems", AlignItems.Center);
                     content.AddAttribute(4, "ChildContent", (RenderFragment)(loading =>
                     {
                         loading.OpenComponent<MudProgressCircular>(5);
@@ -142,7 +142,7 @@ namespace Iris.Components.Messaging
                     content.OpenComponent<MudStack>(26);
                     content.AddComponentParameter(27, "Row", true);
                     content.AddComponentParameter(28, "Class", "mud-width-full");
-                    content.AddComponentParameter(29, "AlignItems", (AlignItems?)AlignItems.Center);
+                    content.AddComponentParameter(29, "AlignItems", AlignItems.Center);
                     content.AddAttribute(30, "ChildContent", (RenderFragment)(row =>
                     {
                         row.OpenComponent<IconButton>(31);

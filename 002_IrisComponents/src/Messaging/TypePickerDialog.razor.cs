@@ -49,7 +49,7 @@ public class TypePickerDialog : ComponentBase
         {
             title.OpenComponent<MudStack>(2);
             title.AddComponentParameter(3, "Row", true);
-            title.AddComponentParameter(4, "AlignItems", (AlignItems?)AlignItems.Center);
+            title.AddComponentParameter(4, "AlignItems", AlignItems.Center);
             title.AddComponentParameter(5, "Spacing", 2);
             title.AddAttribute(6, "ChildContent", (RenderFragment)(stack =>
             {

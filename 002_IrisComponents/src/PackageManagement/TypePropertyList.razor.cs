@@ -91,15 +91,12 @@ public class TypePropertyList: ComponentBase
     {
         builder.OpenComponent<MudStack>(0);
         builder.AddComponentParameter(1, "Row", true);
-        // MudStack takes a nullable AlignItems, so the value is cast to match the parameter type
-        // exactly.
-        builder.AddComponentParameter(2, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(2, "AlignItems", AlignItems.Center);
         builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(stack =>
         {
             stack.OpenComponent<TypeIcon>(0);
             stack.AddComponentParameter(1, "Type", property.TypeName);
-            // Cast to the nullable type so the boxed value matches the parameter type of TypeIcon.
-            stack.AddComponentParameter(2, "Kind", (TypeKind?)property.Kind);
+            stack.AddComponentParameter(2, "Kind", property.Kind);
             stack.CloseComponent();
 
             stack.OpenComponent<MudText>(3);
@@ -110,9 +107,9 @@ public class TypePropertyList: ComponentBase
             stack.CloseComponent();
 
             stack.OpenComponent<MudChip<PropertyData>>(6);
-            stack.AddComponentParameter(7, "Variant", (Variant?)Variant.Text);
-            stack.AddComponentParameter(8, "Size", (Size?)Size.Small);
-            stack.AddComponentParameter(9, "Color", (Color?)Color.Info);
+            stack.AddComponentParameter(7, "Variant", Variant.Text);
+            stack.AddComponentParameter(8, "Size", Size.Small);
+            stack.AddComponentParameter(9, "Color", Color.Info);
             stack.AddComponentParameter(10, "ChildContent", (RenderFragment)(chip => chip.AddContent(0, property.TypeName)));
             stack.CloseComponent();
         }));

@@ -17,32 +17,32 @@ public class GridActionsMenu : ComponentBase
         // row or element that contains this menu.
         Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventStopPropagationAttribute(__builder, 1, "onclick", true);
         __builder.OpenComponent<global::MudBlazor.MudMenu>(2);
-        __builder.AddComponentParameter(3, "Dense", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-        __builder.AddComponentParameter(4, "AnchorOrigin", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.Origin>>(new global::System.Nullable<global::MudBlazor.Origin>((global::MudBlazor.Origin)8)));
+        __builder.AddComponentParameter(3, "Dense", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+        __builder.AddComponentParameter(4, "AnchorOrigin", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.Origin>>(new global::System.Nullable<global::MudBlazor.Origin>((global::MudBlazor.Origin)8)));
         // The activator receives the menu context, so its own click toggles the menu through
         // context.ToggleAsync instead of any local open flag.
         __builder.AddAttribute(5, "ActivatorContent", (global::Microsoft.AspNetCore.Components.RenderFragment<global::MudBlazor.MenuContext>)((context) => (__builder2) =>
         {
             __builder2.OpenComponent<global::MudBlazor.MudIconButton>(6);
-            __builder2.AddComponentParameter(7, "Size", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>((global::MudBlazor.Size)0));
-            __builder2.AddComponentParameter(8, "Icon", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(global::Iris.Components.Theme.IrisIcons.MoreOptions));
-            __builder2.AddComponentParameter(9, "OnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new global::System.Func<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs, global::System.Threading.Tasks.Task>(context.ToggleAsync))));
-            __builder2.AddComponentParameter(10, "Title", (object)"Actions");
+            __builder2.AddComponentParameter(7, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>((global::MudBlazor.Size)0));
+            __builder2.AddComponentParameter(8, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(global::Iris.Components.Theme.IrisIcons.MoreOptions));
+            __builder2.AddComponentParameter(9, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new global::System.Func<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs, global::System.Threading.Tasks.Task>(context.ToggleAsync))));
+            __builder2.AddComponentParameter(10, "Title", "Actions");
             __builder2.CloseComponent();
         }));
         __builder.AddAttribute(11, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
         {
             __builder2.OpenComponent<global::MudBlazor.MudMenuItem>(12);
-            __builder2.AddComponentParameter(13, "Class", (object)"d-flex w-100");
-            __builder2.AddComponentParameter(14, "OnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new global::System.Func<global::System.Threading.Tasks.Task>(HandleSendClicked))));
+            __builder2.AddComponentParameter(13, "Class", "d-flex w-100");
+            __builder2.AddComponentParameter(14, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new global::System.Func<global::System.Threading.Tasks.Task>(HandleSendClicked))));
             __builder2.AddAttribute(15, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
             {
                 __builder3.OpenComponent<global::MudBlazor.MudStack>(16);
-                __builder3.AddComponentParameter(17, "Row", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                __builder3.AddComponentParameter(17, "Row", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                 __builder3.AddAttribute(18, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                 {
                     __builder4.OpenComponent<global::MudBlazor.MudText>(19);
-                    __builder4.AddComponentParameter(20, "Class", (object)"mr-4");
+                    __builder4.AddComponentParameter(20, "Class", "mr-4");
                     __builder4.AddAttribute(21, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
                     {
                         __builder5.AddContent(22, "Send");
@@ -51,7 +51,7 @@ public class GridActionsMenu : ComponentBase
                     __builder4.CloseComponent();
                     __builder4.AddContent(23, " ");
                     __builder4.OpenComponent<global::MudBlazor.MudIcon>(24);
-                    __builder4.AddComponentParameter(25, "Icon", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(global::Iris.Components.Theme.IrisIcons.Send));
+                    __builder4.AddComponentParameter(25, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(global::Iris.Components.Theme.IrisIcons.Send));
                     __builder4.CloseComponent();
                 }
                 ));
@@ -63,23 +63,23 @@ public class GridActionsMenu : ComponentBase
             __builder2.OpenComponent<global::MudBlazor.MudTooltip>(27);
             // The tooltip wraps the Read item so the reason stays visible while the item is
             // disabled; its text switches to ReadDisabledReason whenever CanRead is false.
-            __builder2.AddComponentParameter(28, "Text", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CanRead ? "Peek or receive messages" : ReadDisabledReason));
+            __builder2.AddComponentParameter(28, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CanRead ? "Peek or receive messages" : ReadDisabledReason));
             __builder2.AddAttribute(29, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
             {
                 __builder3.OpenComponent<global::MudBlazor.MudMenuItem>(30);
-                __builder3.AddComponentParameter(31, "Class", (object)"d-flex w-100");
-                __builder3.AddComponentParameter(32, "OnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new global::System.Func<global::System.Threading.Tasks.Task>(HandleReadClicked))));
+                __builder3.AddComponentParameter(31, "Class", "d-flex w-100");
+                __builder3.AddComponentParameter(32, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new global::System.Func<global::System.Threading.Tasks.Task>(HandleReadClicked))));
                 // Disabled mirrors CanRead, so HandleReadClicked only runs when reading is
                 // allowed, and CanRead defaults to false.
-                __builder3.AddComponentParameter(33, "Disabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!CanRead));
+                __builder3.AddComponentParameter(33, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!CanRead));
                 __builder3.AddAttribute(34, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                 {
                     __builder4.OpenComponent<global::MudBlazor.MudStack>(35);
-                    __builder4.AddComponentParameter(36, "Row", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                    __builder4.AddComponentParameter(36, "Row", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                     __builder4.AddAttribute(37, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
                     {
                         __builder5.OpenComponent<global::MudBlazor.MudText>(38);
-                        __builder5.AddComponentParameter(39, "Class", (object)"mr-4");
+                        __builder5.AddComponentParameter(39, "Class", "mr-4");
                         __builder5.AddAttribute(40, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder6) =>
                         {
                             __builder6.AddContent(41, "Read");
@@ -88,7 +88,7 @@ public class GridActionsMenu : ComponentBase
                         __builder5.CloseComponent();
                         __builder5.AddContent(42, " ");
                         __builder5.OpenComponent<global::MudBlazor.MudIcon>(43);
-                        __builder5.AddComponentParameter(44, "Icon", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M19 3H4.99c-1.11 0-1.98.89-1.98 2L3 19c0 1.1.88 2 1.99 2H19c1.1 0 2-.9 2-2V5c0-1.11-.9-2-2-2zm0 12h-4c0 1.66-1.35 3-3 3s-3-1.34-3-3H4.99V5H19v10z\"/>"));
+                        __builder5.AddComponentParameter(44, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M19 3H4.99c-1.11 0-1.98.89-1.98 2L3 19c0 1.1.88 2 1.99 2H19c1.1 0 2-.9 2-2V5c0-1.11-.9-2-2-2zm0 12h-4c0 1.66-1.35 3-3 3s-3-1.34-3-3H4.99V5H19v10z\"/>"));
                         __builder5.CloseComponent();
                     }
                     ));

@@ -13,20 +13,20 @@ public class IrisCard : IrisBaseComponent
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<global::MudBlazor.MudCard>(0);
-        __builder.AddComponentParameter(1, "Outlined", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+        __builder.AddComponentParameter(1, "Outlined", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
         // The fixed classes come before Class, so a caller's classes are added and can override
         // them by CSS precedence.
-        __builder.AddComponentParameter(2, "Class", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("glassmorphic box-shadow-primary pa-4 " + Class));
+        __builder.AddComponentParameter(2, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("glassmorphic box-shadow-primary pa-4 " + Class));
         // Height goes in before the caller's Style, so a height inside Style wins because it comes
         // later in the declaration. For example, Height "300px" and Style "height:50px" give
         // "...height:300px;height:50px", which renders 50px.
-        __builder.AddComponentParameter(3, "Style", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("background:color-mix(in srgb, var(--mud-palette-surface) 90%, transparent);height:" + Height + ";" + Style));
+        __builder.AddComponentParameter(3, "Style", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("background:color-mix(in srgb, var(--mud-palette-surface) 90%, transparent);height:" + Height + ";" + Style));
         __builder.AddAttribute(4, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
         {
             __builder2.OpenComponent<global::MudBlazor.MudStack>(5);
-            __builder2.AddComponentParameter(6, "Row", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-            __builder2.AddComponentParameter(7, "Class", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(HeaderClass));
-            __builder2.AddComponentParameter(8, "AlignItems", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.AlignItems>>(new global::System.Nullable<global::MudBlazor.AlignItems>((global::MudBlazor.AlignItems)1)));
+            __builder2.AddComponentParameter(6, "Row", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+            __builder2.AddComponentParameter(7, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(HeaderClass));
+            __builder2.AddComponentParameter(8, "AlignItems", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.AlignItems>>(new global::System.Nullable<global::MudBlazor.AlignItems>((global::MudBlazor.AlignItems)1)));
             __builder2.AddAttribute(9, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
             {
                 // The icon only renders for a non-blank HeaderIcon, so the empty default leaves
@@ -34,12 +34,12 @@ public class IrisCard : IrisBaseComponent
                 if (!string.IsNullOrWhiteSpace(HeaderIcon))
                 {
                     __builder3.OpenComponent<global::MudBlazor.MudIcon>(10);
-                    __builder3.AddComponentParameter(11, "Size", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>((global::MudBlazor.Size)0));
-                    __builder3.AddComponentParameter(12, "Icon", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(HeaderIcon));
+                    __builder3.AddComponentParameter(11, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>((global::MudBlazor.Size)0));
+                    __builder3.AddComponentParameter(12, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(HeaderIcon));
                     __builder3.CloseComponent();
                 }
                 __builder3.OpenComponent<global::MudBlazor.MudText>(13);
-                __builder3.AddComponentParameter(14, "Typo", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Typo>((global::MudBlazor.Typo)5));
+                __builder3.AddComponentParameter(14, "Typo", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Typo>((global::MudBlazor.Typo)5));
                 __builder3.AddAttribute(15, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                 {
                     __builder4.AddContent(16, Title);

@@ -13,22 +13,22 @@ public class IrisLoadingButton : ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<global::MudBlazor.MudButton>(0);
-        __builder.AddComponentParameter(1, "Variant", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Variant>((global::MudBlazor.Variant)2));
-        __builder.AddComponentParameter(2, "Color", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Color>(Color));
+        __builder.AddComponentParameter(1, "Variant", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Variant>((global::MudBlazor.Variant)2));
+        __builder.AddComponentParameter(2, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Color>(Color));
         // Tying Disabled to Loading blocks repeat clicks until the parent clears Loading; this
         // component never sets Loading itself.
-        __builder.AddComponentParameter(3, "Disabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Loading));
-        __builder.AddComponentParameter(4, "Class", (object)"btn-sm");
-        __builder.AddComponentParameter(5, "OnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, OnClick)));
-        __builder.AddComponentParameter(6, "FullWidth", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(FullWidth));
+        __builder.AddComponentParameter(3, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Loading));
+        __builder.AddComponentParameter(4, "Class", "btn-sm");
+        __builder.AddComponentParameter(5, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnClick)));
+        __builder.AddComponentParameter(6, "FullWidth", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(FullWidth));
         __builder.AddAttribute(7, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
         {
             // The icon renders in both states, so it stays in place when the label switches.
             if (!string.IsNullOrWhiteSpace(Icon))
             {
                 __builder2.OpenComponent<global::MudBlazor.MudIcon>(8);
-                __builder2.AddComponentParameter(9, "Icon", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Icon));
-                __builder2.AddComponentParameter(10, "Size", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Size>(global::MudBlazor.Size.Small));
+                __builder2.AddComponentParameter(9, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Icon));
+                __builder2.AddComponentParameter(10, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Size>(global::MudBlazor.Size.Small));
                 __builder2.CloseComponent();
             }
             if (!Loading)
@@ -48,8 +48,8 @@ public class IrisLoadingButton : ComponentBase
                 // The negative left margin pulls the dots back over the span's right padding, so
                 // they sit next to the loading text.
                 __builder2.OpenComponent<global::Iris.Components.Shared.Loaders.LoadingDots>(18);
-                __builder2.AddComponentParameter(19, "Class", (object)"mt-1");
-                __builder2.AddComponentParameter(20, "Style", (object)"margin-left:-0.5em;");
+                __builder2.AddComponentParameter(19, "Class", "mt-1");
+                __builder2.AddComponentParameter(20, "Style", "margin-left:-0.5em;");
                 __builder2.CloseComponent();
             }
         }

@@ -15,8 +15,8 @@ public class IrisRainbowContainer : IrisBaseComponent
         __builder.AddAttribute(2, "class", irisCardClass + " " + Class);
         // These handlers go through EventCallback, so each mouse event triggers a re-render that
         // applies the new class; a plain field change alone would not refresh the div.
-        __builder.AddAttribute<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(3, "onmouseover", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, new global::System.Action(AddShadow)));
-        __builder.AddAttribute<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(4, "onmouseout", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, new global::System.Action(RemoveShadow)));
+        __builder.AddAttribute<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(3, "onmouseover", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new global::System.Action(AddShadow)));
+        __builder.AddAttribute<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(4, "onmouseout", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new global::System.Action(RemoveShadow)));
         __builder.AddContent(5, ChildContent);
         __builder.CloseElement();
     }

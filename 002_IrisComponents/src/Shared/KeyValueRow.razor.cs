@@ -24,7 +24,7 @@ public class KeyValueRow : ComponentBase
         builder.OpenComponent<MudStack>(0);
         builder.AddComponentParameter(1, "Row", true);
         builder.AddComponentParameter(2, "Spacing", 2);
-        builder.AddComponentParameter(3, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(3, "AlignItems", AlignItems.Center);
         // Caller classes are appended after the fixed ones, so an empty Class leaves a trailing
         // space, which the browser ignores.
         builder.AddComponentParameter(4, "Class", "key-value-row w-100 " + Class);

@@ -56,7 +56,7 @@ public class TemplateCard : ComponentBase
 	{
 		builder.OpenComponent<MudStack>(0);
 		builder.AddComponentParameter(1, "Row", true);
-		builder.AddComponentParameter(2, "AlignItems", (AlignItems?)AlignItems.Center);
+		builder.AddComponentParameter(2, "AlignItems", AlignItems.Center);
 		builder.AddComponentParameter(3, "Spacing", 2);
 		builder.AddComponentParameter(4, "ChildContent", (RenderFragment)BuildRowContent);
 		builder.CloseComponent();

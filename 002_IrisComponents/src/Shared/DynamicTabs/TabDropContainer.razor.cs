@@ -70,8 +70,7 @@ public class TabDropContainer : IrisBaseComponent
                 link.OpenComponent<MudBadge>(5);
                 link.AddComponentParameter(6, "Origin", Origin.TopRight);
                 link.AddComponentParameter(7, "Color", context.IsActive ? MudBlazor.Color.Primary : MudBlazor.Color.Tertiary);
-                // Content is object-typed, so the count is boxed here.
-                link.AddComponentParameter(8, "Content", (object)context.BadgeCount);
+                link.AddComponentParameter(8, "Content", context.BadgeCount);
                 link.AddComponentParameter(9, "BadgeClass", context.IsActive ? "boxshadow-primary" : "");
                 link.AddComponentParameter(10, "ChildContent", (RenderFragment)(badge => badge.AddContent(11, context.Name)));
                 link.CloseComponent();

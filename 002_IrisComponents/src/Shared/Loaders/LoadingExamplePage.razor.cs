@@ -23,7 +23,7 @@ public class LoadingExamplePage : IrisPageBase
         __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) =>
         {
             __builder2.OpenComponent<IrisCard>(2);
-            __builder2.AddComponentParameter(3, "Title", (object)"Pulse Loader");
+            __builder2.AddComponentParameter(3, "Title", "Pulse Loader");
             __builder2.AddAttribute(4, "ChildContent", (RenderFragment)((__builder3) =>
             {
                 __builder3.OpenComponent<IrisWingLoader>(5);
@@ -34,7 +34,7 @@ public class LoadingExamplePage : IrisPageBase
             // visible element.
             __builder2.AddMarkupContent(6, "\r\n\r\n    ");
             __builder2.OpenComponent<IrisCard>(7);
-            __builder2.AddComponentParameter(8, "Title", (object)"Animated Pulse Loader");
+            __builder2.AddComponentParameter(8, "Title", "Animated Pulse Loader");
             __builder2.AddAttribute(9, "ChildContent", (RenderFragment)((__builder3) =>
             {
                 __builder3.OpenComponent<AnimatedIrisWingLoader>(10);
@@ -43,7 +43,7 @@ public class LoadingExamplePage : IrisPageBase
             __builder2.CloseComponent();
             __builder2.AddMarkupContent(11, "\r\n\r\n    ");
             __builder2.OpenComponent<IrisCard>(12);
-            __builder2.AddComponentParameter(13, "Title", (object)"Quick Cycle Loader");
+            __builder2.AddComponentParameter(13, "Title", "Quick Cycle Loader");
             __builder2.AddAttribute(14, "ChildContent", (RenderFragment)((__builder3) =>
             {
                 __builder3.OpenComponent<QuickIrisWingLoader>(15);

@@ -17,10 +17,10 @@ public class ProgressCountdown : ComponentBase, IDisposable
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<MudBlazor.MudProgressLinear>(0);
-        __builder.AddComponentParameter(1, "Color", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(Color));
-        __builder.AddComponentParameter(2, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<double>((double)Value));
-        __builder.AddComponentParameter(3, "Rounded", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Rounded));
-        __builder.AddComponentParameter(4, "Striped", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Striped));
+        __builder.AddComponentParameter(1, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(Color));
+        __builder.AddComponentParameter(2, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<double>(Value));
+        __builder.AddComponentParameter(3, "Rounded", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Rounded));
+        __builder.AddComponentParameter(4, "Striped", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Striped));
         __builder.CloseComponent();
     }
     [global::Microsoft.AspNetCore.Components.ParameterAttribute]

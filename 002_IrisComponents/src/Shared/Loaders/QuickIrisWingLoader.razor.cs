@@ -30,8 +30,8 @@ public class QuickIrisWingLoader : ComponentBase, IDisposable
     {
         builder.OpenComponent<MudStack>(0);
         builder.AddComponentParameter(1, "Class", "mud-width-full");
-        builder.AddComponentParameter(2, "AlignItems", (AlignItems?)AlignItems.Center);
-        builder.AddComponentParameter(3, "Justify", (Justify?)Justify.Center);
+        builder.AddComponentParameter(2, "AlignItems", AlignItems.Center);
+        builder.AddComponentParameter(3, "Justify", Justify.Center);
         builder.AddComponentParameter(4, "Spacing", 1);
         builder.AddComponentParameter(5, "Row", true);
         builder.AddComponentParameter(6, "ChildContent", (RenderFragment)RenderWings);
