@@ -62,7 +62,7 @@ public class StandardPluginMenu : ComponentBase, IDisposable
                 __builder2.AddComponentParameter(22, "Label", plugin.Manifest?.Name);
                 // Falls back to a built-in icon when the plugin has no manifest or its manifest
                 // gives no icon.
-                __builder2.AddComponentParameter(23, "StartIcon", plugin.Manifest?.Icon ?? "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M20.5 11H19V7c0-1.1-.9-2-2-2h-4V3.5C13 2.12 11.88 1 10.5 1S8 2.12 8 3.5V5H4c-1.1 0-1.99.9-1.99 2v3.8H3.5c1.49 0 2.7 1.21 2.7 2.7s-1.21 2.7-2.7 2.7H2V20c0 1.1.9 2 2 2h3.8v-1.5c0-1.49 1.21-2.7 2.7-2.7 1.49 0 2.7 1.21 2.7 2.7V22H17c1.1 0 2-.9 2-2v-4h1.5c1.38 0 2.5-1.12 2.5-2.5S21.88 11 20.5 11z\"/>");
+                __builder2.AddComponentParameter(23, "StartIcon", plugin.Manifest?.Icon ?? Icons.Material.Filled.Extension);
                 __builder2.AddComponentParameter(24, "ListClass", ListClass);
                 __builder2.AddAttribute(25, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder3 =>
                 {
@@ -143,7 +143,7 @@ public class StandardPluginMenu : ComponentBase, IDisposable
             {
                 __builder3.OpenComponent<MudMenuItem>(61);
                 __builder3.AddComponentParameter(62, "Class", ItemClass);
-                __builder3.AddComponentParameter(63, "Icon", "<path d=\"M19,20H4C2.89,20 2,19.1 2,18V6C2,4.89 2.89,4 4,4H10L12,6H19A2,2 0 0,1 21,8H21L4,8V18L6.14,10H23.21L20.93,18.5C20.7,19.37 19.92,20 19,20Z\"/>");
+                __builder3.AddComponentParameter(63, "Icon", Icons.Custom.Uncategorized.FolderOpen);
                 __builder3.AddComponentParameter(64, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleOpenDirectory));
                 // Greyed out while no plugin directory is known, null or empty alike.
                 __builder3.AddComponentParameter(65, "Disabled", string.IsNullOrEmpty(PluginState.PluginDirectory));
