@@ -16,10 +16,10 @@ namespace Iris.Components.Endpoints;
 public class EndpointOffcanvas : ComponentBase
 {
     private const string RefreshIcon =
-        "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M17.65 6.35C16.2 4.9 14.21 4 12 4c-4.42 0-7.99 3.58-7.99 8s3.57 8 7.99 8c3.73 0 6.84-2.55 7.73-6h-2.08c-.82 2.33-3.04 4-5.65 4-3.31 0-6-2.69-6-6s2.69-6 6-6c1.66 0 3.14.69 4.22 1.78L13 11h7V4l-2.35 2.35z\"/>";
+        Icons.Material.Filled.Refresh;
 
     private const string ReadIcon =
-        "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M19 3H4.99c-1.11 0-1.98.89-1.98 2L3 19c0 1.1.88 2 1.99 2H19c1.1 0 2-.9 2-2V5c0-1.11-.9-2-2-2zm0 12h-4c0 1.66-1.35 3-3 3s-3-1.34-3-3H4.99V5H19v10z\"/>";
+        Icons.Material.Filled.Inbox;
 
     private readonly Dictionary<(string Address, string EndpointName), EndpointPropertiesDto>
         _propertiesCache = new();

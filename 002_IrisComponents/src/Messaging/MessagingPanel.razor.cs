@@ -12,7 +12,7 @@ namespace Iris.Components.Messaging
         /// The SVG path markup is passed straight to MudButton as EndIcon, so it must stay inner
         /// path elements without an outer svg tag.
         /// </summary>
-        private const string OpenInNewIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 19H5V5h7V3H5c-1.11 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2v-7h-2v7zM14 3v2h3.59l-9.83 9.83 1.41 1.41L19 6.41V10h2V3h-7z\"/>";
+        private const string OpenInNewIcon = Icons.Material.Filled.Launch;
 
         [Inject]
         private NavigationManager NavigationManager { get; set; }

@@ -18,13 +18,13 @@ public class GridActionsMenu : ComponentBase
         Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventStopPropagationAttribute(__builder, 1, "onclick", true);
         __builder.OpenComponent<global::MudBlazor.MudMenu>(2);
         __builder.AddComponentParameter(3, "Dense", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-        __builder.AddComponentParameter(4, "AnchorOrigin", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.Origin>>(new global::System.Nullable<global::MudBlazor.Origin>((global::MudBlazor.Origin)8)));
+        __builder.AddComponentParameter(4, "AnchorOrigin", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.Origin>>(new global::System.Nullable<global::MudBlazor.Origin>(global::MudBlazor.Origin.BottomRight)));
         // The activator receives the menu context, so its own click toggles the menu through
         // context.ToggleAsync instead of any local open flag.
         __builder.AddAttribute(5, "ActivatorContent", (global::Microsoft.AspNetCore.Components.RenderFragment<global::MudBlazor.MenuContext>)((context) => (__builder2) =>
         {
             __builder2.OpenComponent<global::MudBlazor.MudIconButton>(6);
-            __builder2.AddComponentParameter(7, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>((global::MudBlazor.Size)0));
+            __builder2.AddComponentParameter(7, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>(global::MudBlazor.Size.Small));
             __builder2.AddComponentParameter(8, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(global::Iris.Components.Theme.IrisIcons.MoreOptions));
             __builder2.AddComponentParameter(9, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new global::System.Func<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs, global::System.Threading.Tasks.Task>(context.ToggleAsync))));
             __builder2.AddComponentParameter(10, "Title", "Actions");
@@ -88,7 +88,7 @@ public class GridActionsMenu : ComponentBase
                         __builder5.CloseComponent();
                         __builder5.AddContent(42, " ");
                         __builder5.OpenComponent<global::MudBlazor.MudIcon>(43);
-                        __builder5.AddComponentParameter(44, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M19 3H4.99c-1.11 0-1.98.89-1.98 2L3 19c0 1.1.88 2 1.99 2H19c1.1 0 2-.9 2-2V5c0-1.11-.9-2-2-2zm0 12h-4c0 1.66-1.35 3-3 3s-3-1.34-3-3H4.99V5H19v10z\"/>"));
+                        __builder5.AddComponentParameter(44, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(global::MudBlazor.Icons.Material.Filled.Inbox));
                         __builder5.CloseComponent();
                     }
                     ));

@@ -46,7 +46,7 @@ public class IconButton : IrisBaseComponent
     /// Title feeds the tooltip text; the empty default gives the tooltip nothing to show.
     /// </summary>
     [Parameter] public string Title { get; set; } = "";
-    [Parameter] public Placement Placement { get; set; } = (Placement)5;
+    [Parameter] public Placement Placement { get; set; } = Placement.Bottom;
     [Parameter] public Size Size { get; set; } = Size.Medium;
     [Parameter] public Color Color { get; set; } = Color.Primary;
     [Parameter] public string? Name { get; set; }

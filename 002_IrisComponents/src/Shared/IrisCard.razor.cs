@@ -26,7 +26,7 @@ public class IrisCard : IrisBaseComponent
             __builder2.OpenComponent<global::MudBlazor.MudStack>(5);
             __builder2.AddComponentParameter(6, "Row", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
             __builder2.AddComponentParameter(7, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(HeaderClass));
-            __builder2.AddComponentParameter(8, "AlignItems", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.AlignItems>>(new global::System.Nullable<global::MudBlazor.AlignItems>((global::MudBlazor.AlignItems)1)));
+            __builder2.AddComponentParameter(8, "AlignItems", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.AlignItems>>(new global::System.Nullable<global::MudBlazor.AlignItems>(global::MudBlazor.AlignItems.Center)));
             __builder2.AddAttribute(9, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
             {
                 // The icon only renders for a non-blank HeaderIcon, so the empty default leaves
@@ -34,12 +34,12 @@ public class IrisCard : IrisBaseComponent
                 if (!string.IsNullOrWhiteSpace(HeaderIcon))
                 {
                     __builder3.OpenComponent<global::MudBlazor.MudIcon>(10);
-                    __builder3.AddComponentParameter(11, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>((global::MudBlazor.Size)0));
+                    __builder3.AddComponentParameter(11, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Size>(global::MudBlazor.Size.Small));
                     __builder3.AddComponentParameter(12, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(HeaderIcon));
                     __builder3.CloseComponent();
                 }
                 __builder3.OpenComponent<global::MudBlazor.MudText>(13);
-                __builder3.AddComponentParameter(14, "Typo", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Typo>((global::MudBlazor.Typo)5));
+                __builder3.AddComponentParameter(14, "Typo", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Typo>(global::MudBlazor.Typo.h5));
                 __builder3.AddAttribute(15, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                 {
                     __builder4.AddContent(16, Title);

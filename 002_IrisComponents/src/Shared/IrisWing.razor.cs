@@ -12,7 +12,7 @@ public class IrisWing : IrisBaseComponent
     {
         __builder.OpenComponent<global::MudBlazor.MudSkeleton>(0);
         __builder.AddComponentParameter(1, "Animation", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Animation>(Animation));
-        __builder.AddComponentParameter(2, "SkeletonType", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.SkeletonType>((global::MudBlazor.SkeletonType)2));
+        __builder.AddComponentParameter(2, "SkeletonType", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.SkeletonType>(global::MudBlazor.SkeletonType.Rectangle));
         __builder.AddComponentParameter(3, "Height", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Height));
         __builder.AddComponentParameter(4, "Width", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Width));
         // Reverse swaps which CSS class is applied; the caller's Class is added after whichever

@@ -56,7 +56,7 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                     builder3.AddComponentParameter(8, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
                     // StartIcon takes raw SVG path markup. The peek and dead-letter peek buttons
                     // use the same path, so changing one icon means changing both.
-                    builder3.AddComponentParameter(9, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M12 6c3.79 0 7.17 2.13 8.82 5.5C19.17 14.87 15.79 17 12 17s-7.17-2.13-8.82-5.5C4.83 8.13 8.21 6 12 6m0-2C7 4 2.73 7.11 1 11.5 2.73 15.89 7 19 12 19s9.27-3.11 11-7.5C21.27 7.11 17 4 12 4zm0 5c1.38 0 2.5 1.12 2.5 2.5S13.38 14 12 14s-2.5-1.12-2.5-2.5S10.62 9 12 9m0-2c-2.48 0-4.5 2.02-4.5 4.5S9.52 16 12 16s4.5-2.02 4.5-4.5S14.48 7 12 7z""/>");
+                    builder3.AddComponentParameter(9, nameof(MudBlazor.MudButton.StartIcon), Icons.Material.Outlined.Visibility);
                     builder3.AddComponentParameter(140, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
                     builder3.AddComponentParameter(141, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Peek", false)));
                     builder3.AddAttribute(10, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
@@ -71,7 +71,7 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                 {
                     builder3.OpenComponent<MudBlazor.MudButton>(12);
                     builder3.AddComponentParameter(13, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
-                    builder3.AddComponentParameter(14, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M19 3H5c-1.1 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2V5c0-1.1-.9-2-2-2zm0 16H5v-3h3.56c.69 1.19 1.97 2 3.45 2s2.75-.81 3.45-2H19v3zm0-5h-4.99c0 1.1-.9 2-2 2s-2-.9-2-2H5V5h14v9z""/>");
+                    builder3.AddComponentParameter(14, nameof(MudBlazor.MudButton.StartIcon), Icons.Material.Outlined.Inbox);
                     builder3.AddComponentParameter(190, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
                     builder3.AddComponentParameter(191, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Receive", false)));
                     builder3.AddAttribute(15, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
@@ -111,7 +111,7 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                     {
                         builder3.OpenComponent<MudBlazor.MudButton>(28);
                         builder3.AddComponentParameter(29, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
-                        builder3.AddComponentParameter(30, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M12 6c3.79 0 7.17 2.13 8.82 5.5C19.17 14.87 15.79 17 12 17s-7.17-2.13-8.82-5.5C4.83 8.13 8.21 6 12 6m0-2C7 4 2.73 7.11 1 11.5 2.73 15.89 7 19 12 19s9.27-3.11 11-7.5C21.27 7.11 17 4 12 4zm0 5c1.38 0 2.5 1.12 2.5 2.5S13.38 14 12 14s-2.5-1.12-2.5-2.5S10.62 9 12 9m0-2c-2.48 0-4.5 2.02-4.5 4.5S9.52 16 12 16s4.5-2.02 4.5-4.5S14.48 7 12 7z""/>");
+                        builder3.AddComponentParameter(30, nameof(MudBlazor.MudButton.StartIcon), Icons.Material.Outlined.Visibility);
                         builder3.AddComponentParameter(350, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
                         builder3.AddComponentParameter(351, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Peek", true)));
                         builder3.AddAttribute(31, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
@@ -126,7 +126,7 @@ public class DefaultReadView : ComponentBase, IConnectionReadView
                     {
                         builder3.OpenComponent<MudBlazor.MudButton>(33);
                         builder3.AddComponentParameter(34, nameof(MudBlazor.MudButton.Variant), MudBlazor.Variant.Outlined);
-                        builder3.AddComponentParameter(35, nameof(MudBlazor.MudButton.StartIcon), @"<path d=""M0 0h24v24H0V0z"" fill=""none""/><path d=""M19 3H5c-1.1 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2V5c0-1.1-.9-2-2-2zm0 16H5v-3h3.56c.69 1.19 1.97 2 3.45 2s2.75-.81 3.45-2H19v3zm0-5h-4.99c0 1.1-.9 2-2 2s-2-.9-2-2H5V5h14v9z""/>");
+                        builder3.AddComponentParameter(35, nameof(MudBlazor.MudButton.StartIcon), Icons.Material.Outlined.Inbox);
                         builder3.AddComponentParameter(400, nameof(MudBlazor.MudButton.Disabled), _endpoint is null);
                         builder3.AddComponentParameter(401, nameof(MudBlazor.MudButton.OnClick), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Read("Receive", true)));
                         builder3.AddAttribute(36, nameof(MudBlazor.MudButton.ChildContent), (Microsoft.AspNetCore.Components.RenderFragment)((builder4) =>
