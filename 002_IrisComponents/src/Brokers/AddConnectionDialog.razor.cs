@@ -134,7 +134,7 @@ namespace Iris.Components.Brokers
             {
                 stackBuilder.OpenComponent<MudButton>(39);
                 stackBuilder.AddComponentParameter(40, "Variant", Variant.Text);
-                stackBuilder.AddComponentParameter(41, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(CloseClicked)));
+                stackBuilder.AddComponentParameter(41, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseClicked));
                 stackBuilder.AddAttribute(42, "ChildContent", (RenderFragment)(buttonBuilder =>
                 {
                     buttonBuilder.AddMarkupContent(43, "\r\n            Cancel\r\n        ");
@@ -145,7 +145,7 @@ namespace Iris.Components.Brokers
                 stackBuilder.AddComponentParameter(46, "Loading", _connecting);
                 stackBuilder.AddComponentParameter(47, "Text", "Connect");
                 stackBuilder.AddComponentParameter(48, "LoadingText", "Connecting");
-                stackBuilder.AddComponentParameter(49, "OnClick", EventCallback.Factory.Create(this, new Func<Task>(ConnectAsync)));
+                stackBuilder.AddComponentParameter(49, "OnClick", EventCallback.Factory.Create(this, ConnectAsync));
                 stackBuilder.CloseComponent();
             }));
             builder.CloseComponent();
@@ -179,8 +179,7 @@ namespace Iris.Components.Brokers
             }
             
             _connecting = true;
-            var data = _providerConnectionData.GetData();
-            _data = data;
+            _data = _providerConnectionData.GetData();
             // Falls back to an empty provider name if no provider is selected.
             _data.Provider = _selectedProvider?.Name ?? "";
             // Renders the loading button before the await, so it shows while the request is

@@ -68,11 +68,11 @@ public class CommandPalettePanel : ComponentBase, IDisposable
             // so results should arrive grouped: groups A, A, B, A give headers A, B, A. A null
             // group writes no header and does not reset the current one.
             string currentGroup = null;
-            for (int _i = 0; _i < _results.Count; _i++)
+            for (int i = 0; i < _results.Count; i++)
             {
                 // Per-iteration copy. Without it the handlers below would all capture the loop
                 // variable and see its final value, Count.
-                int idx = _i;
+                int idx = i;
                 var cmd = _results[idx];
                 if (cmd.Group is not null && cmd.Group != currentGroup)
                 {

@@ -85,10 +85,10 @@ public partial class History : IrisPageBase, IDisposable
         return false;
     }
 
-    private string ToJson(string compressed)
+    private string ToJson(string details)
     {
         // No details give no JSON, so the details card shows its placeholder.
-        return compressed == null ? null : ToJson(JsonSerializer.Deserialize<Dictionary<string,string>>(compressed));
+        return details == null ? null : ToJson(JsonSerializer.Deserialize<Dictionary<string,string>>(details));
     }
 
     private string ToJson(Dictionary<string,string> d)
@@ -111,8 +111,7 @@ public partial class History : IrisPageBase, IDisposable
                 {
                     try 
                     { 
-                        var parsed = JsonNode.Parse(raw);
-                        transformed[entry.Key] = parsed;
+                        transformed[entry.Key] = JsonNode.Parse(raw);
                     } 
                     catch (JsonException) // If inner JSON is invalid, leave it as is
                     { 
@@ -170,7 +169,7 @@ public class HistoryActionIcon : ComponentBase
             builder.AddComponentParameter(3,"Color", Color.Info);
             builder.CloseComponent();
         }
-        else if (Action == "Messaging.Sent")
+        else if (Action == Actions.MessagingSent)
         {
             builder.OpenComponent<MudIcon>(4);
             builder.AddComponentParameter(5,"Size", Size.Small);

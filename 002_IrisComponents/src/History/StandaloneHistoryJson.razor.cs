@@ -18,7 +18,6 @@ public partial class StandaloneHistoryJson : ComponentBase
         result.TryGetValue("Message", out var messageValue);
         // A missing or null Message falls back to empty-object JSON, so the tree view still gets
         // parseable text.
-        var messageString = messageValue?.ToString() ?? "{\n\n}";
-        return messageString;
+        return messageValue?.ToString() ?? "{\n\n}";
     }
 }

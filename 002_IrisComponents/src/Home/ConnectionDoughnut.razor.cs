@@ -247,12 +247,12 @@ public class ConnectionDoughnut : ComponentBase
 
             // Distinct uses exact string comparison, so addresses that differ only by case become
             // separate slices.
-            foreach (var mixItem in Connections.Select(x => x.Address).Distinct())
+            foreach (var address in Connections.Select(x => x.Address).Distinct())
             {
                 // The index increments in the same order as the data values, keeping lookup keys
                 // equal to Chart.js data indices.
-                _dataIndexToProviderLookup.Add(i++, mixItem);
-                labelValues.Add(Connections.Where(y => y.Address.Equals(mixItem)).Count());
+                _dataIndexToProviderLookup.Add(i++, address);
+                labelValues.Add(Connections.Where(y => y.Address.Equals(address)).Count());
             }
 
 
@@ -270,10 +270,10 @@ public class ConnectionDoughnut : ComponentBase
 
     public async ValueTask HandleClickAsync(CallbackGenericContext value)
     {
-        // An unknown index leaves selectedMix null, which HandleConnectionClicked ignores.
-        _dataIndexToProviderLookup.TryGetValue(value.DataIndex, out var selectedMix);
+        // An unknown index leaves selectedAddress null, which HandleConnectionClicked ignores.
+        _dataIndexToProviderLookup.TryGetValue(value.DataIndex, out var selectedAddress);
 
-        await HandleConnectionClicked(selectedMix);
+        await HandleConnectionClicked(selectedAddress);
 
         await ValueTask.CompletedTask;
     }

@@ -159,7 +159,7 @@ namespace Iris.Components.Home
                             endpointCard.AddComponentParameter(76, "FilterSelectedProvider", FilterEndpointsByActiveProvider);
                             endpointCard.AddComponentParameter(77, "SelectedProvider", _activeProvider?.Address);
                             endpointCard.AddComponentParameter(78, "EndpointFiltersUpdated",
-                                EventCallback.Factory.Create<IReadOnlyCollection<string>>(this, new Func<IReadOnlyCollection<string>, Task>(EndpointFiltersUpdated)));
+                                EventCallback.Factory.Create<IReadOnlyCollection<string>>(this, EndpointFiltersUpdated));
                             endpointCard.AddComponentReferenceCapture(79, value => endpointChart = (ProviderEndpointBarChart)value);
                             endpointCard.CloseComponent();
                         }
@@ -333,9 +333,9 @@ namespace Iris.Components.Home
             // Both lookups here, and the one on _activeProviders, use case-sensitive ordinal
             // comparison. The carousel index lookup below ignores case.
             var endpointCount = _endpoints?.Where(x => x.Address.Equals(address)).Count() ?? 0;
-            var provider = _endpoints?.FirstOrDefault(x => x.Address.Equals(address));
+            var endpoint = _endpoints?.FirstOrDefault(x => x.Address.Equals(address));
 
-            if (provider is null)
+            if (endpoint is null)
                 return;
 
             var activeProvider = _activeProviders?.FirstOrDefault(x => x.Address.Equals(address));
@@ -354,8 +354,8 @@ namespace Iris.Components.Home
                 {
                     Address = address,
                     Endpoints = endpointCount,
-                    Name = provider.Provider,
-                    Transport = provider.Provider
+                    Name = endpoint.Provider,
+                    Transport = endpoint.Provider
                 };
             }
 

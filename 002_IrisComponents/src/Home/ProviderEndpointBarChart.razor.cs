@@ -29,17 +29,17 @@ public class ProviderEndpointBarChart : ComponentBase
         IrisColors[3].Opacity(0.8)
     };
 
-    private static double border = 0.9;
+    private static double borderOpacity = 0.9;
     private string[] IrisBorderColors = new[]
     {
-        IrisColors[0].Opacity(border),
-        IrisColors[1].Opacity(border),
-        IrisColors[2].Opacity(border),
-        IrisColors[3].Opacity(border)
+        IrisColors[0].Opacity(borderOpacity),
+        IrisColors[1].Opacity(borderOpacity),
+        IrisColors[2].Opacity(borderOpacity),
+        IrisColors[3].Opacity(borderOpacity)
     };
     
-    private BarChartConfig _config1 = null!;
-    private Chart _chart1 = null!;
+    private BarChartConfig _config = null!;
+    private Chart _chart = null!;
     private MudChipSet<string> _chipset = null!;
 
     [Parameter]
@@ -55,7 +55,7 @@ public class ProviderEndpointBarChart : ComponentBase
     [Parameter]
     public EventCallback<IReadOnlyCollection<string>> EndpointFiltersUpdated { get; set; }
     private IReadOnlyCollection<string>? _filters { get; set; }
-    private List<string> __filters_internal { get; set; } = [];
+    private List<string> _activeFilters { get; set; } = [];
     
     
     public Dictionary<string, string> EndpointTypeToColor { get; set; } = new();
@@ -84,8 +84,8 @@ public class ProviderEndpointBarChart : ComponentBase
         if (Endpoints.Count > 0)
         {
             builder.OpenComponent<Chart>(7);
-            builder.AddComponentParameter(8, "Config", _config1);
-            builder.AddComponentReferenceCapture(9, chart => _chart1 = (Chart)chart);
+            builder.AddComponentParameter(8, "Config", _config);
+            builder.AddComponentReferenceCapture(9, chart => _chart = (Chart)chart);
             builder.CloseComponent();
         }
         else
@@ -158,7 +158,7 @@ public class ProviderEndpointBarChart : ComponentBase
     
     protected override async Task OnInitializedAsync()
     {
-        _config1 = new BarChartConfig()
+        _config = new BarChartConfig()
         {
             Options = new Options
             {
@@ -200,8 +200,8 @@ public class ProviderEndpointBarChart : ComponentBase
         // Labels come from Distinct and counts from GroupBy, and both keep the order in which each
         // type first appears. That keeps every label next to its own count: types Queue, Topic,
         // Queue give labels [Queue, Topic] and data [2, 1].
-        _config1.Data.Labels = FilterEndpoints(Endpoints).Select(x => x.Type).Distinct().ToList();
-        _config1.Data.Datasets.Add(new BarDataset(){
+        _config.Data.Labels = FilterEndpoints(Endpoints).Select(x => x.Type).Distinct().ToList();
+        _config.Data.Datasets.Add(new BarDataset(){
             Label = "Count",
             Data = FilterEndpoints(Endpoints)
                 .GroupBy(x => x.Type)
@@ -246,13 +246,13 @@ public class ProviderEndpointBarChart : ComponentBase
     /// </summary>
     private async Task EndpointFilterUpdated(string filter)
     {
-        __filters_internal ??= [];
-        if (__filters_internal.Contains(filter))
-            __filters_internal.Remove(filter);
+        _activeFilters ??= [];
+        if (_activeFilters.Contains(filter))
+            _activeFilters.Remove(filter);
         else 
-            __filters_internal.Add(filter);
+            _activeFilters.Add(filter);
 
-        await EndpointFiltersUpdated.InvokeAsync(__filters_internal);
+        await EndpointFiltersUpdated.InvokeAsync(_activeFilters);
     }
 
     /// <summary>
@@ -269,7 +269,7 @@ public class ProviderEndpointBarChart : ComponentBase
     {
         // The list is replaced before the chips are cleared, so a toggle that runs during clearing
         // starts from an empty set.
-        __filters_internal = [];
+        _activeFilters = [];
 
         foreach (var chip in ChipLookup.Values)
         {

@@ -173,10 +173,10 @@ public class Messaging : IrisPageBase, IDisposable
         // implementations never push loaded templates into this editor.
         if (TemplatesState is TemplatesState ts)
         {
-            // Delegate.Combine keeps any handlers already attached; Dispose removes the same
+            // += keeps any handlers already attached; Dispose removes the same
             // method group, which compares equal for this instance, so only this page's handler is
             // detached.
-            ts.TemplateLoaded = (Action<Contracts.Templates.Models.Template>)Delegate.Combine(ts.TemplateLoaded, (Action<Contracts.Templates.Models.Template>)LoadTemplateToEditor);
+            ts.TemplateLoaded += LoadTemplateToEditor;
         }
         base.OnInitialized();
     }
@@ -185,7 +185,7 @@ public class Messaging : IrisPageBase, IDisposable
     {
         if (TemplatesState is TemplatesState ts)
         {
-            ts.TemplateLoaded = (Action<Contracts.Templates.Models.Template>)Delegate.Remove(ts.TemplateLoaded, (Action<Contracts.Templates.Models.Template>)LoadTemplateToEditor);
+            ts.TemplateLoaded -= LoadTemplateToEditor;
         }
     }
 

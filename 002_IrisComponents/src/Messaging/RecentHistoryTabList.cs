@@ -2,6 +2,7 @@ using Iris.Components.Brokers;
 using Iris.Components.History;
 using Iris.Components.Shared;
 using Iris.Components.Theme;
+using Iris.Contracts.Audit;
 using Iris.Contracts.Audit.Models;
 using Iris.Contracts.Messaging.Models;
 using Microsoft.AspNetCore.Components;
@@ -177,7 +178,7 @@ namespace Iris.Components.Messaging
         /// </summary>
         protected List<HistoryRecord> Filter(IEnumerable<HistoryRecord> records)
         {
-            return records.Where(x => x.Action.Equals("Messaging.Sent")).OrderByDescending(x => x.Timestamp).ToList();
+            return records.Where(x => x.Action.Equals(Actions.MessagingSent)).OrderByDescending(x => x.Timestamp).ToList();
         }
 
         /// <summary>

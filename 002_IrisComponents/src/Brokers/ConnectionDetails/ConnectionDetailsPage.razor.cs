@@ -42,10 +42,9 @@ public partial class ConnectionDetailsPage : IrisPageBase
             return;
         }
 
-        var capabilities = await BrokerService.GetReaderCapabilitiesAsync(_provider.Address);
         // A missing capability set counts as all-false with zero limits, so the Read tab stays
         // hidden and no capability chips show.
-        _capabilities = capabilities ?? new ReaderCapabilitiesDto(false, false, false, false, 0, 0);
+        _capabilities = await BrokerService.GetReaderCapabilitiesAsync(_provider.Address) ?? new ReaderCapabilitiesDto(false, false, false, false, 0, 0);
         _showReadTab = _capabilities.CanPeek || _capabilities.CanReceive;
 
         _endpointsViewType = ResolveView(EndpointsRegistry, _provider, typeof(DefaultEndpointsView));

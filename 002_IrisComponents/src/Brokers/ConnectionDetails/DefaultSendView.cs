@@ -49,7 +49,7 @@ public class DefaultSendView : ComponentBase, IConnectionSendView
                 builder3.AddComponentParameter(10, nameof(EndpointSelector.SelectedProviderAddress), Provider.Address);
                 // Selecting an endpoint raises this callback with its name, which loads that
                 // endpoint's message structure into the editor.
-                builder3.AddComponentParameter(11, nameof(EndpointSelector.SelectedEndpointChanged), Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, new System.Func<string, System.Threading.Tasks.Task>(TrySetMessageStructure)));
+                builder3.AddComponentParameter(11, nameof(EndpointSelector.SelectedEndpointChanged), Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, TrySetMessageStructure));
                 builder3.AddComponentParameter(12, nameof(EndpointSelector.Value), _selectedEndpoint);
                 builder3.AddComponentParameter(13, nameof(EndpointSelector.ValueChanged), Microsoft.AspNetCore.Components.EventCallback.Factory.Create<EndpointDetails?>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<EndpointDetails?>(this, __value => _selectedEndpoint = __value, _selectedEndpoint)));
                 builder3.CloseComponent();
@@ -59,7 +59,7 @@ public class DefaultSendView : ComponentBase, IConnectionSendView
                 builder3.AddMarkupContent(16, "\r\n        ");
                 builder3.OpenComponent<IrisLoadingButton>(17);
                 builder3.AddComponentParameter(18, nameof(IrisLoadingButton.Loading), _loading);
-                builder3.AddComponentParameter(19, nameof(IrisLoadingButton.OnClick), Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, new System.Func<System.Threading.Tasks.Task>(SendClicked)));
+                builder3.AddComponentParameter(19, nameof(IrisLoadingButton.OnClick), Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, SendClicked));
                 builder3.AddComponentParameter(20, nameof(IrisLoadingButton.Icon), IrisIcons.Send);
                 builder3.AddComponentParameter(21, nameof(IrisLoadingButton.Text), "Send");
                 builder3.AddComponentParameter(22, nameof(IrisLoadingButton.LoadingText), "Sending");
