@@ -16,7 +16,7 @@ public partial class LayoutSettingsDisplay : ComponentBase
     /// Reset overwrites the saved layout with a freshly built default rather than editing the
     /// current one in place.
     /// </summary>
-    protected async Task RefreshLayout()
+    protected async Task ResetLayout()
     {
         await LayoutState.SaveLayoutAsync(LayoutState.GetDefaultTabLayout());
     }
@@ -68,7 +68,7 @@ public partial class LayoutSettingsDisplay : ComponentBase
             stack.AddComponentParameter(24, "Text", "Reset");
             // After the reset, this component only shows the change once LayoutState.Layout
             // reflects the saved default and a render occurs.
-            stack.AddComponentParameter(25, "OnClick", EventCallback.Factory.Create(this, RefreshLayout));
+            stack.AddComponentParameter(25, "OnClick", EventCallback.Factory.Create(this, ResetLayout));
             stack.CloseComponent();
         }));
         builder.CloseComponent();

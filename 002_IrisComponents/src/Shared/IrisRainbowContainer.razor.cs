@@ -12,7 +12,7 @@ public class IrisRainbowContainer : IrisBaseComponent
     {
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "style", Style ?? "");
-        __builder.AddAttribute(2, "class", irisCardClass + " " + Class);
+        __builder.AddAttribute(2, "class", _shadowClass + " " + Class);
         // These handlers go through EventCallback, so each mouse event triggers a re-render that
         // applies the new class; a plain field change alone would not refresh the div.
         __builder.AddAttribute<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(3, "onmouseover", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new global::System.Action(AddShadow)));
@@ -23,15 +23,15 @@ public class IrisRainbowContainer : IrisBaseComponent
 #nullable enable
     [Parameter] public RenderFragment? ChildContent { get; set; }
 
-    private string irisCardClass = "";
+    private string _shadowClass = "";
 
     private void AddShadow()
     {
-        irisCardClass = "iris-rainbow-shadow";
+        _shadowClass = "iris-rainbow-shadow";
     }
 
     private void RemoveShadow()
     {
-        irisCardClass = "";
+        _shadowClass = "";
     }
 }

@@ -28,7 +28,6 @@ public partial class ExpressionPicker : ComponentBase
     private async Task SelectExpression(string name)
     {
         // Inserts an empty call, e.g. "now" becomes "now()", leaving any arguments to the user.
-        var expression = $"{name}()";
-        await OnExpressionSelected.InvokeAsync(expression);
+        await OnExpressionSelected.InvokeAsync($"{name}()");
     }
 }

@@ -123,9 +123,9 @@ public class TabDropContainer : IrisBaseComponent
         }
 
         // Every item needs a non-null AreaIdentifier because Equals is called on it.
-        var currentzone = Items.Where(x => x.AreaIdentifier.Equals(item.AreaIdentifier) && x.IsActive);
+        var activeInZone = Items.Where(x => x.AreaIdentifier.Equals(item.AreaIdentifier) && x.IsActive);
 
-        foreach (var i in currentzone)
+        foreach (var i in activeInZone)
         {
             i.IsActive = false;
         }

@@ -16,7 +16,7 @@ public class JsonTreeViewItem : ComponentBase
     [Parameter] public string Value { get; set; } = "";
     [Parameter] public string Icon { get; set; } = "";
     [Parameter] public RenderFragment? ChildContent { get; set; }
-    protected bool _expanded { get; set; } = true;
+    protected bool Expanded { get; set; } = true;
     protected MudTreeViewItem<string>? _treeViewItem;
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
@@ -29,12 +29,12 @@ public class JsonTreeViewItem : ComponentBase
         __builder.AddComponentParameter(5, "IconColor", MudBlazor.Color.Default);
         // The expand button icon and its colour follow the local expanded state, which starts as
         // true, so every row is open at first render.
-        __builder.AddComponentParameter(6, "ExpandButtonIcon", "icon-size-xs bi " + (_expanded == true ? "bi-record-circle" : "bi-circle"));
-        __builder.AddComponentParameter(7, "ExpandButtonIconColor", _expanded == true ? MudBlazor.Color.Primary : MudBlazor.Color.Secondary);
-        __builder.AddComponentParameter(8, "Expanded", _expanded);
-        // Two-way binding of Expanded keeps _expanded in step when the user toggles the row, so
-        // the icon and colour above change with it.
-        __builder.AddComponentParameter(9, "ExpandedChanged", EventCallback.Factory.Create<bool>(this, __value => _expanded = __value));
+        __builder.AddComponentParameter(6, "ExpandButtonIcon", "icon-size-xs bi " + (Expanded == true ? "bi-record-circle" : "bi-circle"));
+        __builder.AddComponentParameter(7, "ExpandButtonIconColor", Expanded == true ? MudBlazor.Color.Primary : MudBlazor.Color.Secondary);
+        __builder.AddComponentParameter(8, "Expanded", Expanded);
+        // Two-way binding of the tree item's Expanded keeps this Expanded in step when the user
+        // toggles the row, so the icon and colour above change with it.
+        __builder.AddComponentParameter(9, "ExpandedChanged", EventCallback.Factory.Create<bool>(this, __value => Expanded = __value));
         __builder.AddAttribute(10, "BodyContent", (RenderFragment<MudTreeViewItem<string>>)((context) => (__builder2) =>
         {
             __builder2.OpenComponent<MudBlazor.MudStack>(11);
@@ -104,7 +104,7 @@ public class JsonTreeViewItem : ComponentBase
             __builder2.CloseComponent();
         }));
         // The reference to the inner tree item is captured after each render.
-        __builder.AddComponentReferenceCapture(44, _ => _treeViewItem = (MudBlazor.MudTreeViewItem<string>)_);
+        __builder.AddComponentReferenceCapture(44, value => _treeViewItem = (MudBlazor.MudTreeViewItem<string>)value);
         __builder.CloseComponent();
     }
 }

@@ -21,9 +21,9 @@ public class JsonTreeViewNode : ComponentBase
             // With Sorted, keys are ordered by the default string comparer; otherwise the object's
             // own key order is kept. Copying into a dictionary relies on keys being unique, which
             // JsonObject already enforces. An array's elements keep their order.
-            var child = Node is JsonArray ? Node.AsArray().Select((x, i) => KeyValuePair.Create($"{i}", x)).ToDictionary() : Sorted ? Node.AsObject().OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value) : Node.AsObject().ToDictionary(x => x.Key, x => x.Value);
+            var children = Node is JsonArray ? Node.AsArray().Select((x, i) => KeyValuePair.Create($"{i}", x)).ToDictionary() : Sorted ? Node.AsObject().OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value) : Node.AsObject().ToDictionary(x => x.Key, x => x.Value);
 
-            foreach (var item in child)
+            foreach (var item in children)
             {
                 // An array's values: strings as they are, other values as their JSON text
                 if (item.Value is JsonValue element && Node is JsonArray)
@@ -39,13 +39,13 @@ public class JsonTreeViewNode : ComponentBase
                 {
                     // The value is read as a JsonElement to learn its JSON kind; this covers
                     // values that came from parsing.
-                    var type = value.AsValue().GetValue<JsonElement>().ValueKind;
+                    var type = value.GetValue<JsonElement>().ValueKind;
 
                     switch (type)
                     {
                         case JsonValueKind.String:
                             // If the Value Type is a string, switch string values (e.g. null | date | guid)
-                            var currentValue = value.AsValue().GetValue<string>();
+                            var currentValue = value.GetValue<string>();
                             if (currentValue == "null")  // Check if value is null and handle
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(0);
@@ -81,7 +81,7 @@ public class JsonTreeViewNode : ComponentBase
                             break;
                         case JsonValueKind.Number:
                             // If the Value Type is a number, switch number values (e.g. int | decimal | float)
-                            if (value.AsValue().TryGetValue<long>(out var resultIntValue))  // Check if value is an int and handle
+                            if (value.TryGetValue<long>(out var resultIntValue))  // Check if value is an int and handle
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(16);
                                 __builder.AddComponentParameter(17, "Key", item.Key);
@@ -89,7 +89,7 @@ public class JsonTreeViewNode : ComponentBase
                                 __builder.AddComponentParameter(19, "Icon", "bi-hash");
                                 __builder.CloseComponent();
                             }
-                            else if (value.AsValue().TryGetValue<decimal>(out var resultDecimalValue))
+                            else if (value.TryGetValue<decimal>(out var resultDecimalValue))
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(20);
                                 __builder.AddComponentParameter(21, "Key", item.Key);
@@ -97,7 +97,7 @@ public class JsonTreeViewNode : ComponentBase
                                 __builder.AddComponentParameter(23, "Icon", "bi-hash");
                                 __builder.CloseComponent();
                             }
-                            else if (value.AsValue().TryGetValue<double>(out var resultFloatValue))
+                            else if (value.TryGetValue<double>(out var resultFloatValue))
                             {
                                 __builder.OpenComponent<JsonTreeViewItem>(24);
                                 __builder.AddComponentParameter(25, "Key", item.Key);
@@ -167,7 +167,7 @@ public class JsonTreeViewNode : ComponentBase
                         __builder.OpenComponent<JsonTreeViewItem>(57);
                         __builder.AddComponentParameter(58, "Nested", true);
                         __builder.AddComponentParameter(59, "Key", item.Key);
-                        __builder.AddComponentParameter(60, "Value", $"Object {jsonObject.AsObject().Count}");
+                        __builder.AddComponentParameter(60, "Value", $"Object {jsonObject.Count}");
                         __builder.AddComponentParameter(61, "Icon", "bi-braces");
                         __builder.AddAttribute(62, "ChildContent", (RenderFragment)((__builder2) =>
                         {

@@ -49,12 +49,12 @@ public class ProgressCountdown : ComponentBase, IDisposable
         await StartCountdownAsync(Duration);
     }
 
-    private async Task StartCountdownAsync(int durationInSeconds)
+    private async Task StartCountdownAsync(int durationInMilliseconds)
     {
         int interval = 100;
         // Integer division: any Duration below 100, zero or negative included, gives 0 ticks, so
         // the loop is skipped and the bar jumps straight to 0.
-        int totalIntervals = durationInSeconds / interval;
+        int totalIntervals = durationInMilliseconds / interval;
 
         for (int i = 0; i < totalIntervals; i++)
         {
